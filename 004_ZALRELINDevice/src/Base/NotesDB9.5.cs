@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using ZALRELIN.Common;
+using ZALRELIN.Common.Data;
+
+namespace ZALRELIN.Device.Base
+{
+	public partial class NotesDB9 : NotesDB, INotesDB, IDisposable
+	{
+		public enum NoteFolderType
+		{
+			Local,
+			iCloud,
+			UserLocal,
+			UseriCloud,
+			Smart
+		}
+
+		/// <summary>
+		/// Yields nothing when the database is absent, so callers get an empty sequence rather than
+		/// an error.
+		/// </summary>
+		private IEnumerable<BaseIOSNoteAttachmentThumbnailRecord> EnumerateAttachmentThumbnails(BaseIOSNoteAttachmentRecord item)
+		{
+			if (!Exists)
+			{
+				yield break;
+			}
+			string text = NoteSql.GetiOS9AttachmentThumbnails;
+			// Major 18 and above use a different thumbnail query; earlier versions share the
+			// version 9 query.
+			if (version.Major >= 18)
+			{
+				text = NoteSql.GetiOS18AttachmentThumbnails;
+			}
+			foreach (ThumbnailItem current in helper.ExecuteDataReader<ThumbnailItem>(text, new SQLiteParameter("@attachmentid", (object)item.id)))
+			{
+				BaseIOSNoteAttachmentThumbnailRecord record = new BaseIOSNoteAttachmentThumbnailRecord();
+				current.Fill(record);
+				yield return record;
+			}
+		}
+
+		private IEnumerable<BaseNoteRecord> EnumerateFolderNotes(INoteFolder folder)
+		{
+			string text = NoteSql.GetNotesiOS9Fields;
+			string text2 = string.Empty;
+			// Passed to Fill so the reader knows whether the extra 9.3 columns are present in the
+			// result.
+			bool isIOS93 = version >= new Version(9, 3);
+			if (version >= new Version(15, 0))
+			{
+				text = NoteSql.GetNotesiOS15Fields;
+			}
+			else if (version >= new Version(10, 0))
+			{
+				text = NoteSql.GetNotesiOS10Fields;
+			}
+			else if (isIOS93)
+			{
+				text += NoteSql.GetNotesiOS93Fields;
+			}
+			string text3;
+			// From major 11, the local root folder (Notes category, parent id 0) uses its own
+			// filter; every other folder uses the general folder filter.
+			if (version.Major >= 11)
+			{
+				text3 = ((folder.Category != MediaFolderCategory.Notes || folder.ParentId != 0) ? (text + NoteSql.GetNotesiOS9From + NoteSql.GetNotesiOS9Where + NoteSql.SelectFolderNoteRecordsWhereiOS11 + text2 + NoteSql.GetNoteiOS9Order) : (text + NoteSql.GetNotesiOS9From + NoteSql.GetNotesiOS9Where + NoteSql.SelectLoclRootNoteRecordsWhereiOS11 + text2 + NoteSql.GetNoteiOS9Order));
+			}
+			else
+			{
+				// Before 11, folder membership goes through a join whose table and column keys are
+				// formatted into the query text.
+				string arg = string.Format(NoteSql.SelectFolderNoteRecordsFrom, userFolderKey);
+				string arg2 = string.Format(NoteSql.SelectFolderNoteRecordsWhereiOS9, noteKey, userFolderKey);
+				text3 = text + NoteSql.GetNotesiOS9From + arg + NoteSql.GetNotesiOS9Where + arg2 + text2 + NoteSql.GetNoteiOS9Order;
+			}
+			foreach (NoteDB9Item current in helper.ExecuteDataReader<NoteDB9Item>(text3, new SQLiteParameter("@folderid", (object)((IRWIntIdKeyDataItem)folder).Id)))
+			{
+				BaseNoteRecord baseNoteRecord = new BaseNoteRecord();
+				current.Fill(baseNoteRecord, isIOS93);
+				SetNoteTip(baseNoteRecord);
+				// Recovered notes are filled and given a tip but never yielded.
+				if (baseNoteRecord.IsRecovered)
+				{
+					continue;
+				}
+				yield return baseNoteRecord;
+			}
+		}
+
+		private IEnumerable<BaseIOSNoteFolderRecord> EnumerateFolders()
+		{
+			// The name dictionary is rebuilt on each enumeration; because this is an iterator, the
+			// clear runs only when enumeration starts.
+			DicFoldersNames.Clear();
+			string text = NoteSql.GetRootFolders;
+			string userFoldersSql = NoteSql.GetUserFolders;
+			if (version.Major >= 16)
+			{
+				text = NoteSql.GetRootFoldersIOS16;
+				userFoldersSql = NoteSql.GetUserFoldersiOS16;
+			}
+			else if (version.Major >= 15)
+			{
+				text = NoteSql.GetRootFoldersIOS15;
+			}
+			// Each root folder runs a second query for its child folders, so there is one query
+			// per root.
+			foreach (FolderItem current in helper.ExecuteDataReader<FolderItem>(text, new SQLiteParameter("@accountType", (object)accountFolderKey)))
+			{
+				BaseIOSNoteFolderRecord rootRecord = new BaseIOSNoteFolderRecord();
+				current.Fill(rootRecord);
+				foreach (FolderItem child in helper.ExecuteDataReader<FolderItem>(userFoldersSql, new SQLiteParameter("@parentid", (object)current.id)))
+				{
+					BaseIOSNoteFolderRecord folderRecord = new BaseIOSNoteFolderRecord();
+					child.Fill(folderRecord);
+					// A child without a title takes its root's title, and it always takes its
+					// root's category.
+					if (string.IsNullOrEmpty(folderRecord.title))
+					{
+						folderRecord.title = rootRecord.title;
+					}
+					folderRecord.category = rootRecord.category;
+					// Deleted folders are not yielded but are still added to the dictionary.
+					if (!folderRecord.isdelete)
+					{
+						yield return folderRecord;
+					}
+					SetFolderDic(folderRecord);
+				}
+				// The root is registered after its children and is never yielded itself.
+				SetFolderDic(rootRecord);
+			}
+		}
+	}
+}

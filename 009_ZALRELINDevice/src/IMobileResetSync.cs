@@ -1,0 +1,10 @@
+namespace ZALRELIN.Device
+{
+    public interface IMobileResetSync
+    {
+        /// <summary>
+        /// Synchronous, with no completion callback.
+        /// </summary>
+        void Reset();
+    }
+}

@@ -1,0 +1,69 @@
+using System.Reflection;
+
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Values are implicit and sequential from Unknown = 0, so inserting or reordering members
+    /// shifts every later number. Append new kinds at the end if the numbers are stored or
+    /// exchanged.
+    /// </summary>
+    public enum MobileDataType
+    {
+        [Obfuscation]
+        Unknown, 
+        [Obfuscation]
+        Contact, 
+        [Obfuscation]
+        Message, 
+        [Obfuscation]
+        Sms, 
+        [Obfuscation]
+        Mms, 
+        [Obfuscation]
+        iMessage, 
+        [Obfuscation]
+        Calllog, 
+        [Obfuscation]
+        Event, 
+        [Obfuscation]
+        Reminder, 
+        [Obfuscation]
+        Bookmark, 
+        [Obfuscation]
+        Note, 
+        [Obfuscation]
+        Camera, 
+        [Obfuscation]
+        Photo, 
+        [Obfuscation]
+        Music, 
+        [Obfuscation]
+        Movie, 
+        [Obfuscation]
+        Media, 
+        [Obfuscation]
+        Playlist, 
+        [Obfuscation]
+        Recording, 
+        [Obfuscation]
+        Ringtone,
+        [Obfuscation]
+        Voicemail,
+        [Obfuscation]
+        Book,
+        [Obfuscation]
+        App,
+        [Obfuscation]
+        AppPhoto,
+        [Obfuscation]
+        AppVideo,
+        [Obfuscation]
+        AppDocument,
+        [Obfuscation]
+        AppData, 
+        [Obfuscation]
+        Picture,
+        [Obfuscation]
+        UserData, 
+    }
+}

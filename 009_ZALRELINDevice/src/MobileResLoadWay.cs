@@ -1,0 +1,50 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// 资源读取方式
+    /// </summary>
+    [Flags]
+    public enum MobileResLoadWay
+    {
+        /// <summary>
+        /// 未知/自动
+        /// </summary>
+        Unknown = 0,
+        /// <summary>
+        /// 自动
+        /// </summary>
+        Auto = 0,
+        /// <summary>
+        /// 协议
+        /// </summary>
+        Protocol = 0x1,
+        /// <summary>
+        /// 解析文件
+        /// </summary>
+        File = 0x2,
+        /// <summary>
+        /// 中继
+        /// </summary>
+        Relay = 0x8,
+        /// <summary>
+        /// 不能备份
+        /// </summary>
+        NoBackup = Protocol | File | Relay,
+        /// <summary>
+        /// 可备份
+        /// </summary>
+        Backup = 0x10,
+        /// <summary>
+        /// 全部
+        /// </summary>
+        All = NoBackup | Backup,
+
+        /// <summary>
+        /// AllMask covers only the low four bits. Backup (0x10) lies outside it, so All &amp;
+        /// AllMask equals NoBackup (0xB).
+        /// </summary>
+        AllMask = 0xF
+    }
+}

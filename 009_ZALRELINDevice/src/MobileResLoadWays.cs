@@ -1,0 +1,25 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+    [Flags]
+    public enum MobileResLoadWays
+    {
+        Unknown = 0,
+        Protocol = 0x1,
+        File = 0x2,
+        Database = 0x4,
+        /// <summary>
+        /// Relay and Backup reuse the MobileResLoadWay bits, so these members keep their meaning
+        /// when cast between the two enums. Database (0x4) exists only here.
+        /// </summary>
+        Relay = MobileResLoadWay.Relay,
+        Backup = MobileResLoadWay.Backup,
+
+        BackupDatabase = Database | Backup,
+        RelayDatabase = Database | Relay,
+        FileDatabase = Database | File,
+
+        NoBackup = Protocol | File | Relay,
+    }
+}

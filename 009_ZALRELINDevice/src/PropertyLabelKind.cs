@@ -1,0 +1,16 @@
+namespace ZALRELIN.Device
+{
+    public enum PropertyLabelKind
+    {
+        [System.Reflection.Obfuscation]
+        None = 0,
+        [System.Reflection.Obfuscation]
+        Preset = 1,
+        [System.Reflection.Obfuscation]
+        User = 2,
+        /// <summary>
+        /// All is 3, Preset and User combined, even though the enum is not marked Flags.
+        /// </summary>
+        All = Preset | User,
+    }
+}

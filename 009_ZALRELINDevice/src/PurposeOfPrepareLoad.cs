@@ -1,0 +1,11 @@
+namespace ZALRELIN.Device
+{
+    public enum PurposeOfPrepareLoad
+    {
+        /// <summary>
+        /// Load is zero, so the default purpose is an ordinary load rather than a restore.
+        /// </summary>
+        Load = 0,
+        RestoreLoad = 1,
+    }
+}

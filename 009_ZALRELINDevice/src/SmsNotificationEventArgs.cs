@@ -1,0 +1,13 @@
+namespace ZALRELIN.Device
+{
+    public delegate void SmsNotificationEventHandler(object sender, SmsNotificationEventArgs e);
+
+    /// <summary>
+    /// Inbox is zero, so a default direction means received.
+    /// </summary>
+    public enum SmsDirection
+    {
+        Inbox = 0,
+        Outbox = 1,
+    }
+}

@@ -1,0 +1,15 @@
+using System.Reflection;
+
+namespace ZALRELIN.Device
+{
+    public enum WallpaperKind
+    {
+        /// <summary>
+        /// User is zero, so an unset kind means a user wallpaper.
+        /// </summary>
+        [Obfuscation]
+        User = 0,
+        [Obfuscation]
+        Preset = 1,
+    }
+}
