@@ -3,12 +3,7 @@ using Microsoft.Win32;
 
 namespace ZALRELIN.Device
 {
-    public delegate void SyncCompletedHandler(IAsyncTask task);
-
-    /// <summary>
-    /// Pages report progress as index out of total, together with the element just read.
-    /// </summary>
-    public delegate void SyncPageReadHandler(int index, int total, object element);   //index：当前读取位置， total：总数
+    public delegate void SyncCompletedHandler(object sender, SyncCompletedEventArgs e);
 
     /// <summary>
     /// Controls the helper service on the phone: its presence, version, root status, and lifecycle.

@@ -1,5 +1,4 @@
 using ZALRELIN.Tasks;
-using ZALRELIN.Device.Model;
 
 namespace ZALRELIN.Device
 {

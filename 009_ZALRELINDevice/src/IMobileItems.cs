@@ -59,15 +59,6 @@ namespace ZALRELIN.Device
 
     #region ContactInfoTypes
 
-    public interface IContactPropertyLabel : IDataItem
-    {
-        int Id { get; }
-
-        string Name { get; }
-
-        bool IsCustomLabel { get; }
-    }
-
     /// <summary>
     /// Marker that combines an int id key with data-item behaviour for every contact field.
     /// </summary>

@@ -18,6 +18,11 @@ namespace ZALRELIN.Device
         Live = 0x01,
         OriginalOrJPEG = 0x02,
         AdjustmentOrOriginal = 0x03,
+        /// <summary>
+        /// The edited (altered) image, with its video for a live photo; no fallback to the
+        /// original, so callers check for null.
+        /// </summary>
+        AlterImageAndVideo = 0x04,
     }
 
     /// <summary>
@@ -35,6 +40,11 @@ namespace ZALRELIN.Device
         Portrait = 0x10,
         Favorited = 0x20,
         BurstCover = 0x40,
-        Raw = 0x80
+        Raw = 0x80,
+        IsBurstHandled = 0x100,
+
+        Adjusted = Adjustment,
+        LivePhoto = Live,
+        Heic = HEIF,
     }
 }

@@ -23,6 +23,8 @@ namespace ZALRELIN.Device
         System = 0x200,
         NeedDaemonAdd = 0x400,
         CanParallelRead = 0x800,
+        Hidden = 0x1000,
+        ShareContent = 0x2000,
     }
 
     /// <summary>
@@ -39,5 +41,15 @@ namespace ZALRELIN.Device
         FavoriteFolder = 0x10,
         CameraReadOnly = 0x20,
         CanSetThumbnail = 0x40,
+        Insert = 0x80,
+        Select = 0x100,
+        Export = 0x200,
+        Delete = 0x400,
+        Update = 0x800,
+        /// <summary>
+        /// Add and Remove are other names of Insert and Delete.
+        /// </summary>
+        Add = Insert,
+        Remove = Delete,
     }
 }

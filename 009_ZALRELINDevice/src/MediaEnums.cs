@@ -69,6 +69,17 @@ namespace ZALRELIN.Device
         /// value is 0x1C, from 4 | 8 | 0x10.
         /// </summary>
         AllPhoto = Photo | CameraPhoto | CameraVideo,
+
+        /// <summary>
+        /// UnKnown is a misspelling of Unknown. Recorder and Tape are other names of the
+        /// recording category (VoiceMemos, Recording).
+        /// </summary>
+        [System.Reflection.Obfuscation]
+        UnKnown = Unknown,
+        [System.Reflection.Obfuscation]
+        Recorder = VoiceMemos,
+        [System.Reflection.Obfuscation]
+        Tape = VoiceMemos,
     }
 
     /// <summary>
@@ -112,6 +123,45 @@ namespace ZALRELIN.Device
         RecentlyViewed = 0x00000010,
         [System.Reflection.Obfuscation]
         Activicty = 0x00000011,
+        [System.Reflection.Obfuscation]
+        Default = 0x00000012,
+        [System.Reflection.Obfuscation]
+        Device = 0x00000013,
+        [System.Reflection.Obfuscation]
+        OfflineDownloads = 0x00000014,
+        [System.Reflection.Obfuscation]
+        Photo = 0x00000015,
+        [System.Reflection.Obfuscation]
+        Notes = 0x00000016,
+        [System.Reflection.Obfuscation]
+        MFC_iCloudNotes = 0x00000017,
+        [System.Reflection.Obfuscation]
+        iPhoneBackup = 0x00000018,
+        [System.Reflection.Obfuscation]
+        i_CloudBackup = 0x00000019,
+
+        /// <summary>
+        /// Other builds' names of the categories above (Activity is the right spelling of
+        /// Activicty).
+        /// </summary>
+        [System.Reflection.Obfuscation]
+        UnknownMediaFolder = None,
+        [System.Reflection.Obfuscation]
+        MyMedia = Library,
+        [System.Reflection.Obfuscation]
+        CameraRoll = Camera,
+        [System.Reflection.Obfuscation]
+        PhotoCamera = Camera,
+        [System.Reflection.Obfuscation]
+        AlbumPhotoStream = MyStream,
+        [System.Reflection.Obfuscation]
+        iCloudSharedAlbum = SharedStream,
+        [System.Reflection.Obfuscation]
+        iCloudCameraRoll = CloudCamera,
+        [System.Reflection.Obfuscation]
+        Deleted = RecentlyDeleted,
+        [System.Reflection.Obfuscation]
+        Activity = Activicty,
     }
 
     public enum MediaFolderKind
@@ -127,5 +177,17 @@ namespace ZALRELIN.Device
         /// </summary>
         [System.Reflection.Obfuscation]
         Auto = 4,
+        [System.Reflection.Obfuscation]
+        Root = 5,
+        [System.Reflection.Obfuscation]
+        Album = 6,
+        [System.Reflection.Obfuscation]
+        VirtualAlbum = 7,
+        [System.Reflection.Obfuscation]
+        MediaAlbumFolder = 8,
+        [System.Reflection.Obfuscation]
+        Official = 9,
+        [System.Reflection.Obfuscation]
+        UserCreated = 10,
     }
 }

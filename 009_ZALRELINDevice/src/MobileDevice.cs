@@ -207,6 +207,8 @@ namespace ZALRELIN.Device
 		Cloud,
 		[Obfuscation]
 		SIM,
+		[Obfuscation]
+		iTunes,
 	}
 	[Flags]
 	public enum AlarmRepeats
@@ -228,6 +230,11 @@ namespace ZALRELIN.Device
 		Everyday = 0x7F,
 		Weekdays = Monday | Tuesday | Wednesday | Thursday | Friday,
 		Weekends = Sunday | Saturday,
+		/// <summary>
+		/// Default is Nerver (0), as Default is 0 in the other option flags here
+		/// (AppInstallOptions, AppUninstallOptions); loaded alarms carry no repeat days.
+		/// </summary>
+		Default = Nerver,
 	};
 	[Flags]
 	public enum AppAttributes
@@ -248,6 +255,8 @@ namespace ZALRELIN.Device
 		IsUser = 0x40,
 		[Obfuscation]
 		IsIllegal = 0x80,
+		[Obfuscation]
+		Encrypt = 0x100,
 	}
 	public enum AppInstallMedia
 	{
@@ -328,6 +337,17 @@ namespace ZALRELIN.Device
 		Normal = 0,
 		[Obfuscation]
 		Preset = 1,
+		[Obfuscation]
+		Folder = 2,
+		[Obfuscation]
+		Favorites = 3,
+		/// <summary>
+		/// None and Bookmark are other names of Normal: the plain, non-special bookmark kind.
+		/// </summary>
+		[Obfuscation]
+		None = Normal,
+		[Obfuscation]
+		Bookmark = Normal,
 	}
 	public enum BookmarkSpecialType
 	{
@@ -339,6 +359,16 @@ namespace ZALRELIN.Device
 		ReadingList = 3,
 		[Obfuscation]
 		FrequentlyVisitedSites = 5,
+		/// <summary>
+		/// None and Unknown are other names of Normal (no special type); Favorates is a
+		/// misspelling of Favorites.
+		/// </summary>
+		[Obfuscation]
+		None = Normal,
+		[Obfuscation]
+		Unknown = Normal,
+		[Obfuscation]
+		Favorates = Favorites,
 	};
 	public enum BookmarkType
 	{
@@ -346,6 +376,13 @@ namespace ZALRELIN.Device
 		Bookmark = 0,
 		[Obfuscation]
 		Folder = 1,
+		[Obfuscation]
+		Google = 2,
+		/// <summary>
+		/// Url is another name of Bookmark: an entry with an address, as opposed to a folder.
+		/// </summary>
+		[Obfuscation]
+		Url = Bookmark,
 	}
 	/// <summary>
 	/// 日历事件邀请状态
@@ -362,6 +399,18 @@ namespace ZALRELIN.Device
 		Maybe = 3,
 		[Obfuscation]
 		Untreated = 7,
+		/// <summary>
+		/// The iCalendar PARTSTAT names: ACCEPTED, DECLINED, TENTATIVE (maybe) and NEEDS-ACTION
+		/// (not answered yet).
+		/// </summary>
+		[Obfuscation]
+		Accepted = Accept,
+		[Obfuscation]
+		Declined = Decline,
+		[Obfuscation]
+		Tentative = Maybe,
+		[Obfuscation]
+		NeedsAction = Untreated,
 	}
 
 	[Obfuscation]
@@ -380,6 +429,13 @@ namespace ZALRELIN.Device
 		EveryMonthWeeks = 5,
 		EveryMonth = 6,
 		EveryYear = 7,
+		/// <summary>
+		/// The iCalendar FREQ names of the same repeats.
+		/// </summary>
+		Daily = EveryDay,
+		Weekly = EveryWeek,
+		Monthly = EveryMonth,
+		Yearly = EveryYear,
 	}
 
 	[Obfuscation]
@@ -445,6 +501,8 @@ namespace ZALRELIN.Device
 		Hangup = 0x04,
 		CallInNotify = 0x08,
 		BlockedList = 0x10,
+		callLog = 0x20,
+		block = BlockedList,
 	}
 	public enum CallType
 	{
@@ -460,6 +518,19 @@ namespace ZALRELIN.Device
 		InMissed,
 		[Obfuscation]
 		Unsaved,
+		/// <summary>
+		/// Other names of the same calls: Incomming is an answered incoming call, Missed an
+		/// unanswered incoming one, Outgoing an answered outgoing one and Rejected an outgoing call
+		/// that was not answered (duration 0).
+		/// </summary>
+		[Obfuscation]
+		Incomming = InAccept,
+		[Obfuscation]
+		Missed = InMissed,
+		[Obfuscation]
+		Outgoing = OutAccept,
+		[Obfuscation]
+		Rejected = OutMissed,
 	}
 	[Flags]
 	public enum ContactCapacitabilities
@@ -472,6 +543,11 @@ namespace ZALRELIN.Device
 		MultiDates = 0x20,
 		IMLabels = 0x40,
 		IMProviders = 0x80,
+		/// <summary>
+		/// A device that supports nicknames (notes) keeps each one as its own entry.
+		/// </summary>
+		SupportNickName = MultiNickNames,
+		SupportNote = MultiNotes,
 	}
 	/// <summary>
 	/// 数据项行动作
@@ -489,6 +565,8 @@ namespace ZALRELIN.Device
 		Rollback = 0x04,
 		Commit = 0x08,
 		Add = 0x10,
+		ValueChanged = Change,
+		Remove = Delete,
 	}
 	/// <summary>
 	/// 数据项状态
@@ -506,6 +584,18 @@ namespace ZALRELIN.Device
 		Added = 0x04,
 		Deleted = 0x08,
 		Modified = 0x10,
+		/// <summary>
+		/// Other builds' names of the same states: a new row (to be inserted), a row marked for
+		/// deletion, an updated row, and an unchanged (original) row.
+		/// </summary>
+		New = Added,
+		Add = Added,
+		Inserted = Added,
+		Created = Added,
+		Deleting = Deleted,
+		Removed = Deleted,
+		Updated = Modified,
+		Original = Unchanged,
 	}
 	/// <summary>
 	/// 设备能力
@@ -648,6 +738,51 @@ namespace ZALRELIN.Device
 		/// 壁纸
 		/// </summary>
 		Wallpaper = 0x0000000400000000,
+		PlatformManager = 0x0000000800000000,
+		DeviceIconv0 = 0x0000001000000000,
+		AppDataIconv0 = 0x0000002000000000,
+		Storagev0 = 0x0000004000000000,
+		DeviceSettings = 0x0000008000000000,
+		Statistics = 0x0000010000000000,
+		Screenshot = 0x0000020000000000,
+		CfgSetting = 0x0000040000000000,
+		WpdKernel = 0x0000080000000000,
+		AndroidShellKernel = 0x0000100000000000,
+		ShareFileKernel = 0x0000200000000000,
+		/// <summary>
+		/// Root grant: the daemon asks the user to confirm elevation (ElevationRootConfirm).
+		/// </summary>
+		Grant = 0x0000400000000000,
+
+		/// <summary>
+		/// Other builds' names of the capabilities above: one per manager, and one per kind of
+		/// content a transfer moves.
+		/// </summary>
+		PhotoManager = Photo,
+		MusicManager = Music,
+		ContactManager = Contact,
+		SmsManager = Sms,
+		CallLogManager = CallLog,
+		CalendarManager = Calendar,
+		FileManager = FileManagable,
+		AppManager = AppManagable,
+		VideoManager = Video,
+		MediaLibManager = Media,
+		Backup = BackupMode,
+		Restore = RestoreMode,
+		Contacts = Contact,
+		Messages = Sms,
+		CallLogs = CallLog,
+		Reminders = Reminder,
+		Photos = Photo,
+		Videos = Video,
+		Apps = AppManagable,
+		AppDatas = AppData,
+		AppFiles = AppDocument,
+		Ringtones = Ringtone,
+		Recordings = Recording,
+		BrowserMarks = BrowserMark,
+		BrowserHistorys = BrowserHistory,
 	}
 	public delegate void DeviceListChangedEventHandler(IMobileDevice connection);
 	/// <summary>
@@ -745,6 +880,18 @@ namespace ZALRELIN.Device
 		RecentlyEdited = -21,
 		[Obfuscation]
 		Activicty = -22,
+		[Obfuscation]
+		GenericAlbum = 6,
+		/// <summary>
+		/// UserAlbum and Album are other names of User (an album the user made), FaceAlbum of
+		/// Face.
+		/// </summary>
+		[Obfuscation]
+		UserAlbum = User,
+		[Obfuscation]
+		Album = User,
+		[Obfuscation]
+		FaceAlbum = Face,
 	}
 	public enum FileAttribute
 	{

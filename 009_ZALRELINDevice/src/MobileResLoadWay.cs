@@ -45,6 +45,23 @@ namespace ZALRELIN.Device
         /// AllMask covers only the low four bits. Backup (0x10) lies outside it, so All &amp;
         /// AllMask equals NoBackup (0xB).
         /// </summary>
-        AllMask = 0xF
+        AllMask = 0xF,
+
+        /// <summary>
+        /// Full, Quick and Tranditional are the ways that do not go through a backup; the
+        /// transfer passes them together when no backup is made. Their bits lie outside
+        /// MobileResLoadWays' own bits, so a cast of them to MobileResLoadWays matches none of
+        /// that enum's ways.
+        /// </summary>
+        Full = 0x20,
+        Quick = 0x40,
+        Tranditional = 0x80,
+        AccurateEnum = 0x100,
+        WithThumbnail = 0x200,
+
+        /// <summary>
+        /// None is another name of Unknown/Auto (0): no particular way asked for.
+        /// </summary>
+        None = Unknown,
     }
 }

@@ -21,5 +21,13 @@ namespace ZALRELIN.Device
         FileDatabase = Database | File,
 
         NoBackup = Protocol | File | Relay,
+
+        /// <summary>
+        /// MediaDir takes a bit that MobileResLoadWay does not use (its bits run to 0x200), so a
+        /// cast between the two enums does not turn a MobileResLoadWay member into MediaDir.
+        /// </summary>
+        MediaDir = 0x400,
+
+        BackupLoad = Backup,
     }
 }

@@ -8,5 +8,7 @@ namespace ZALRELIN.Device
         Auto,
         GivenFamilyName,
         FamilyGivenName,
+
+        FirstNameFirst = GivenFamilyName,
     }
 }

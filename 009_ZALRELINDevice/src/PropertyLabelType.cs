@@ -48,11 +48,26 @@ namespace ZALRELIN.Device
         [System.Reflection.Obfuscation]
         SocialProfile = RelatedName,
         /// <summary>
-        /// All sets every one of the low sixteen bits. It covers each declared label and also the
-        /// unassigned 0x10.
+        /// All sets every one of the low sixteen bits. It covers each declared label, CustomPhonetic
+        /// (0x10) included.
         /// </summary>
         [System.Reflection.Obfuscation]
         All = 0xFFFF,
-        
+        [System.Reflection.Obfuscation]
+        CustomPhonetic = 0x00000010,
+
+        /// <summary>
+        /// Other builds' names of the labels above.
+        /// </summary>
+        [System.Reflection.Obfuscation]
+        Phone = Number,
+        [System.Reflection.Obfuscation]
+        IM = Im,
+        [System.Reflection.Obfuscation]
+        Sip = SipAddress,
+        [System.Reflection.Obfuscation]
+        Url = WebSites,
+        [System.Reflection.Obfuscation]
+        Date = Dates,
     }
 }

@@ -7,5 +7,7 @@ namespace ZALRELIN.Device
         /// </summary>
         Load = 0,
         RestoreLoad = 1,
+        Transferring = 2,
+        Cleanup = 3,
     }
 }

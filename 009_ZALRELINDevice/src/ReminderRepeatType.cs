@@ -18,5 +18,11 @@ namespace ZALRELIN.Device
         Monthly,
         [Obfuscation]
         Yearly,
+        [Obfuscation]
+        Week = Weekly,
+        [Obfuscation]
+        Month = Monthly,
+        [Obfuscation]
+        Year = Yearly,
     }
 }

@@ -21,5 +21,15 @@ namespace ZALRELIN.Device
         Fourth = 4,
         [Obfuscation]
         Fifth = 5,
+        [Obfuscation]
+        One = First,
+        [Obfuscation]
+        Two = Second,
+        [Obfuscation]
+        Three = Third,
+        [Obfuscation]
+        Four = Fourth,
+        [Obfuscation]
+        Five = Fifth,
     }
 }

@@ -20,5 +20,11 @@ namespace ZALRELIN.Device
         Voicemail = 0x00000010,
         [System.Reflection.Obfuscation]
         Email = 0x00000020,
+        [System.Reflection.Obfuscation]
+        NotifyRingtone = 0x00000040,
+        [System.Reflection.Obfuscation]
+        CallRingtone = Call,
+        [System.Reflection.Obfuscation]
+        AlarmRingtone = Alarm,
     }
 }

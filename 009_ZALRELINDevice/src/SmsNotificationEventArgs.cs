@@ -1,7 +1,5 @@
 namespace ZALRELIN.Device
 {
-    public delegate void SmsNotificationEventHandler(object sender, SmsNotificationEventArgs e);
-
     /// <summary>
     /// Inbox is zero, so a default direction means received.
     /// </summary>

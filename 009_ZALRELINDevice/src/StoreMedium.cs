@@ -5,7 +5,7 @@ namespace ZALRELIN.Device
     public enum StoreMedium
     {
         /// <summary>
-        /// These are exclusive codes from 0 to 6, not flags. Unknown is zero, so an unset medium
+        /// These are exclusive codes from 0 to 0xD, not flags. Unknown is zero, so an unset medium
         /// reads as unknown.
         /// </summary>
         [Obfuscation]
@@ -22,5 +22,30 @@ namespace ZALRELIN.Device
         Cloud = 0x5,
         [Obfuscation]
         Root = 0x6,
+        [Obfuscation]
+        Card = 0x7,
+        [Obfuscation]
+        PrimitiveStore = 0x8,
+        [Obfuscation]
+        ExternalStore = 0x9,
+        [Obfuscation]
+        iPhone = 0xA,
+        [Obfuscation]
+        MMA = 0xB,
+        [Obfuscation]
+        SMA = 0xC,
+        [Obfuscation]
+        PHAssetSourceTypeCloudShared = 0xD,
+
+        /// <summary>
+        /// Internal and MainMemory are other names of Memory (the phone's own storage); File is
+        /// another name of Local (a file on this computer, read by its path).
+        /// </summary>
+        [Obfuscation]
+        Internal = Memory,
+        [Obfuscation]
+        MainMemory = Memory,
+        [Obfuscation]
+        File = Local,
     }
 }

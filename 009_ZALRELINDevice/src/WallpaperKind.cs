@@ -11,5 +11,10 @@ namespace ZALRELIN.Device
         User = 0,
         [Obfuscation]
         Preset = 1,
+        /// <summary>
+        /// MyDocuments is another name of User: the user's own pictures, not the presets.
+        /// </summary>
+        [Obfuscation]
+        MyDocuments = User,
     }
 }

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZALRELIN.Device
+{
+    public interface IMultiAsyncTask
+    {
+        ICollection<IAsyncTask> Tasks { get; }
+    }
+}

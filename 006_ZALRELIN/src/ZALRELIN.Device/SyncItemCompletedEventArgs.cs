@@ -1,0 +1,21 @@
+namespace ZALRELIN.Device
+{
+    public delegate void SyncItemCompletedHandler(object sender, SyncItemCompletedEventArgs e);
+
+    /// <summary>
+    /// The end of one item's sync within a list's save.
+    /// </summary>
+    public class SyncItemCompletedEventArgs : SyncCompletedEventArgs
+    {
+        public SyncItemCompletedEventArgs(object userState, object item, SyncResult result, int errorCode, string errorText, SyncItemAction action)
+            : base(userState, result, errorCode, errorText)
+        {
+            Item = item;
+            Action = action;
+        }
+
+        public object Item { get; private set; }
+
+        public SyncItemAction Action { get; private set; }
+    }
+}

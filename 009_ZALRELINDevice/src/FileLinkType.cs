@@ -1,0 +1,6 @@
+namespace ZALRELIN.Device
+{
+    public enum FileLinkType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+    /// <summary>
+    /// Marks a directory in which links can be made.
+    /// </summary>
+    public interface IDirectoryInfoMakeLink
+    {
+    }
+}

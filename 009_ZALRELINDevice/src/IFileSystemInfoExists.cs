@@ -1,0 +1,7 @@
+namespace ZALRELIN.Device
+{
+    public interface IFileSystemInfoExists
+    {
+        bool Exists { get; }
+    }
+}

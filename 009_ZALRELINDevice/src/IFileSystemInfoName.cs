@@ -1,0 +1,9 @@
+namespace ZALRELIN.Device
+{
+    public interface IFileSystemInfoName
+    {
+        string Name { get; }
+
+        string FullName { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ZALRELIN.Device
+{
+    public interface IFileSystemInfoTime
+    {
+        DateTime CreationTime { get; set; }
+
+        DateTime LastWriteTime { get; }
+    }
+}
