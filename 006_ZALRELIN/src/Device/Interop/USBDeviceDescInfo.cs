@@ -235,7 +235,8 @@ namespace ZALRELIN.Device.Interop {
         }
 
         /// <summary>
-        /// Builds the description and one interface entry per Android interface of the device.
+        /// Builds the description and one interface entry per Android interface of the device. The
+        /// device's class guid is its interfaces' class: an Android or iOS one before WPD.
         /// </summary>
         public USBDeviceDescInfo(global::Android.Hardware.Usb.UsbDevice device) {
             interfaces = new List<IUSBInterfaceDescInfo>();
@@ -263,6 +264,8 @@ namespace ZALRELIN.Device.Interop {
                 for (int j = 0; j < device.InterfaceCount; j++) {
                     var iface = device.GetInterface(j);
                     this.Interfaces.Add(new USBInterfaceDescInfo(iface));
+                    var guid = this.interfaces[j].ClassGuid;
+                    if (guid != Guid.Empty && (classGuid == Guid.Empty || classGuid == DeviceClassGuids.GUID_DEVINTERCLASS_WPD)) classGuid = guid;
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace ZALRELIN.Device.Interop {
         public USBEndpointDescInfo(global::Android.Hardware.Usb.UsbEndpoint ep) {
             // The endpoint address is kept as an int, including its direction bit.
             address = (int)ep.Address;
-            direction = ep.Direction;
+            direction = (USBEndpointDirection)ep.Direction;
             interval = ep.Interval;
             attributes = ep.Attributes;
             maxPacketSize = ep.MaxPacketSize;

@@ -8,12 +8,8 @@ using Android.Content;
 using Android.Graphics;
 using Android.Net;
 using Android.OS;
-using Android.Views;
-using Android.Widget;
 using Android.Database;
 using Android.Provider;
-using Android.Telephony;
-using Android.Accounts;
 
 namespace ZALRELIN.DeviceHelper.AndroidHelper
 {

@@ -1,7 +1,8 @@
 namespace ZALRELIN.DeviceHelper.AndroidHelper
 {
     /// <summary>
-    /// Change state of a record: 0 none, 1 insert, 2 update, 3 delete, 4 error.
+    /// Change state of a record: 0 none, 1 insert, 2 update, 3 delete, 4 error. usingOld,
+    /// Inserted, Updated and Deleted are other names of none, insert, update and delete.
     /// </summary>
     public enum EIState
     {
@@ -24,6 +25,13 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
         /// <summary>
         /// 发置错误 未检验
         /// </summary>
-        error=4
+        error=4,
+        /// <summary>
+        /// Sent without a marker (still none): setState turns it into update.
+        /// </summary>
+        usingOld=none,
+        Inserted=insert,
+        Updated=update,
+        Deleted=delete
     }
 }

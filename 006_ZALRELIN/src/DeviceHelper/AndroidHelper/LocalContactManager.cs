@@ -5,7 +5,6 @@ using Android.Database;
 using Android.Net;
 using Android.Provider;
 using Android.Graphics;
-using Java.IO;
 using ZALRELIN.Common;
 using Android.App;
 using System.IO;

@@ -4,8 +4,6 @@ using Android.Content;
 using Android.Hardware.Usb;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
-using Java.Interop;
 using Java.Lang;
 using Microsoft.Win32.SafeHandles;
 using System;
@@ -202,7 +200,7 @@ namespace ZALRELIN.Device.Interop.Android
             if(!inited)
             {
                 AndroidAppleService.Init();
-                DeviceHelper.AndroidHelper.LocalContactManager.Init(context.ApplicationContext);
+                global::ZALRELIN.DeviceHelper.AndroidHelper.LocalContactManager.Init(context.ApplicationContext);
                 manager = (UsbManager)context.GetSystemService(Context.UsbService);
                 inited = true;
             }
@@ -464,7 +462,7 @@ namespace ZALRELIN.Device.Interop.Android
             {
                 // info.Handle, Id and ClassGuid are read after the event handlers run. A null info
                 // would throw here.
-                notification(new EnumDevNodeInfo(info.Handle, info.Id, info.ClassGuid), isArrival);
+                notification(new EnumDevNodeInfo(info.Handle, info.Id, info.ClassGuid, isArrival ? DevNodeStatus.Succeed : DevNodeStatus.DeviceNotThere), isArrival);
             }
         }
 
@@ -675,7 +673,7 @@ namespace ZALRELIN.Device.Interop.Android
                     {
                         // Builds a new, non-owning handle on every read of Current, with an empty
                         // class GUID.
-                        return new EnumDevNodeInfo(new IOObjectHandle(new IntPtr(current.DeviceId), false), current.DeviceName, Guid.Empty);
+                        return new EnumDevNodeInfo(new IOObjectHandle(new IntPtr(current.DeviceId), false), current.DeviceName, Guid.Empty, DevNodeStatus.Succeed);
                     }      
 
                     return null;
@@ -853,7 +851,7 @@ namespace ZALRELIN.Device.Interop.Android
                             current = new EnumDevNodeInfo(
                                 new IOObjectHandle(AndroidUsbNotifier.GetDeviceInterfaceHandle(device, intf), false),
                                 AndroidUsbNotifier.GetDeviceInterfacePath(device, intf),
-                                classGuid);
+                                classGuid, DevNodeStatus.Succeed);
                             break;
                         }
 
