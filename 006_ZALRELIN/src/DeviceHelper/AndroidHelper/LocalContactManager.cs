@@ -568,6 +568,7 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
 					}
 					while (cursor.MoveToNext());
 				}
+				iContactGroup.end();
 				if( cursor != null )
                 {
 					cursor.Close();

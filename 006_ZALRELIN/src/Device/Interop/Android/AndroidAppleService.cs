@@ -34,7 +34,7 @@ namespace ZALRELIN.Device.Interop.Android {
             if (!started && !starting) {
                 starting = true;
                 Thread task = new Thread(DoStart);
-                task.SetApartmentState(ApartmentState.MTA);
+                task.TrySetApartmentState(ApartmentState.MTA);
                 task.Priority = ThreadPriority.AboveNormal;
                 task.IsBackground = true;
                 task.Start();
