@@ -142,6 +142,10 @@ namespace Android.Content
             string token = Next();
             if (token == "?")
             {
+                if (argIndex >= args.Length)
+                {
+                    throw new ArgumentException("Too few selection arguments");
+                }
                 object arg = args[argIndex++];
                 return row => arg;
             }
