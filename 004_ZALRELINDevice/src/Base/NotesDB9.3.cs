@@ -4,7 +4,6 @@ using System.Text;
 using System.Reflection;
 
 using ZALRELIN.Common;
-using ZALRELIN.Contact;
 using System.Data.SQLite;
 using System.Data;
 using System.Security.Cryptography;

@@ -1,8 +1,4 @@
 using System.Data.SQLite;
-using VFS;
-using Zip;
-using WqUtilities;
-using BCLib.Joveblue;
 using ZALRELIN.Device;
 using System.CodeDom;
 
@@ -890,6 +886,58 @@ namespace ZALRELIN.Device.Base
 
             public static string UpdateObjectMax =
                 "update  Z_PRIMARYKEY set Z_MAX = @maxnote where Z_NAME = 'ICCloudSyncingObject' ";
+
+            /// <summary>
+            /// The clear lists of ClearAll. Every kind of object lives in ZICCLOUDSYNCINGOBJECT, told
+            /// apart by its Z_ENT (named in Z_PRIMARYKEY); each statement removes one kind, the
+            /// dependent kinds first, and accounts stay. Kinds this class never reads or writes
+            /// (shares, sync logs, search data...) are all removed by DeleteOtherObjects; a kind a
+            /// store version lacks deletes nothing.
+            /// </summary>
+            static string DeleteEntity(string name)
+            {
+                return "delete from ZICCLOUDSYNCINGOBJECT where Z_ENT in (select Z_ENT from Z_PRIMARYKEY where Z_NAME = '" + name + "')";
+            }
+            static readonly string DeleteOtherObjects = "delete from ZICCLOUDSYNCINGOBJECT where Z_ENT not in " +
+                "(select Z_ENT from Z_PRIMARYKEY where Z_NAME in ('ICAccount', 'ICFolder', 'ICNote', 'ICAttachment', " +
+                "'ICAttachmentPreviewImage', 'ICMedia', 'ICInlineAttachment'))";
+            public static readonly string DeleteNoteShareOwner = DeleteOtherObjects;
+            public static readonly string DeleteNoteAdditionalData = DeleteOtherObjects;
+            public static readonly string DeleteNoteShareMetaData = DeleteOtherObjects;
+            public static readonly string DeleteNoteSyncLogData = DeleteOtherObjects;
+            public static readonly string DeleteNoteShareEncryptData = DeleteOtherObjects;
+            public static readonly string DeleteNoteShareInfoData = DeleteOtherObjects;
+            public static readonly string DeleteNoteShareInfo = DeleteOtherObjects;
+            public static readonly string DeleteNoteOwner = DeleteOtherObjects;
+            public static readonly string DeleteNoteAttachmentAssetData = "delete from ZICCLOUDSYNCINGOBJECT where ZATTACHMENT1 is not null";
+            public static readonly string DeleteNoteAttachmentPreView = DeleteEntity("ICAttachmentPreviewImage");
+            public static readonly string DeleteNoteAttachmentDataCount = DeleteOtherObjects;
+            public static readonly string DeleteNoteAttachmentData = DeleteEntity("ICInlineAttachment");
+            public static readonly string DeleteNoteAttachmentMetaData = "delete from Z_12ATTACHMENTS";
+            public static readonly string DeleteUnknownSequence = DeleteOtherObjects;
+            public static readonly string DeleteNoteAttachment = DeleteEntity("ICAttachment");
+            public static readonly string DeleteNoteMentionData = DeleteOtherObjects;
+            public static readonly string DeleteNoteModernDeleteMap = DeleteOtherObjects;
+            public static readonly string DeleteNoteModernSearch = DeleteOtherObjects;
+            public static readonly string DeleteNoteInstantBaseData = DeleteOtherObjects;
+            public static readonly string DeleteNoteState = DeleteOtherObjects;
+            public static readonly string DeleteNoteFolderHierarchyData = DeleteOtherObjects;
+            public static readonly string DeleteNoteData = "delete from ZICNOTEDATA";
+            public static readonly string DeleteNoteCloudStateData = "delete from ZICCLOUDSTATE where ZCLOUDSYNCINGOBJECT not in " +
+                "(select Z_PK from ZICCLOUDSYNCINGOBJECT where Z_ENT in (select Z_ENT from Z_PRIMARYKEY where Z_NAME = 'ICAccount'))";
+            public static readonly string DeleteNoteMedia = DeleteEntity("ICMedia");
+            public static readonly string DeleteNoteInfo = DeleteEntity("ICNote");
+            public static readonly string DeleteNoteFolderLink = "delete from Z_11NOTES";
+            public static readonly string DeleteNoteFolderData = DeleteEntity("ICFolder");
+            public static readonly string DeleteNoteFolderInfo = DeleteOtherObjects;
+            public static readonly string DeleteNoteNewer = DeleteOtherObjects;
+            public static readonly string DeleteNoteAccountPush = DeleteOtherObjects;
+            public static readonly string DeleteNoteBaseData = DeleteOtherObjects;
+            public static readonly string DeleteNoteBase = DeleteOtherObjects;
+            public static readonly string Delete10NoteData = DeleteNoteData;
+            public static readonly string Delete10NoteToFolder = DeleteNoteFolderLink;
+            public static readonly string Delete10Folder = DeleteNoteFolderData;
+            public static readonly string Delete10BaseData = DeleteNoteInfo;
 
             #endregion
         }

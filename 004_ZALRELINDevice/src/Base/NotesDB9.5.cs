@@ -21,7 +21,7 @@ namespace ZALRELIN.Device.Base
 		/// Yields nothing when the database is absent, so callers get an empty sequence rather than
 		/// an error.
 		/// </summary>
-		private IEnumerable<BaseIOSNoteAttachmentThumbnailRecord> EnumerateAttachmentThumbnails(BaseIOSNoteAttachmentRecord item)
+		public IEnumerable<BaseIOSNoteAttachmentThumbnailRecord> EnumerateAttachmentThumbnails(BaseIOSNoteAttachmentRecord item)
 		{
 			if (!Exists)
 			{
@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.Base
 			}
 		}
 
-		private IEnumerable<BaseNoteRecord> EnumerateFolderNotes(INoteFolder folder)
+		public IEnumerable<BaseNoteRecord> EnumerateFolderNotes(INoteFolder folder)
 		{
 			string text = NoteSql.GetNotesiOS9Fields;
 			string text2 = string.Empty;
@@ -90,7 +90,7 @@ namespace ZALRELIN.Device.Base
 			}
 		}
 
-		private IEnumerable<BaseIOSNoteFolderRecord> EnumerateFolders()
+		public IEnumerable<BaseIOSNoteFolderRecord> EnumerateFolders()
 		{
 			// The name dictionary is rebuilt on each enumeration; because this is an iterator, the
 			// clear runs only when enumeration starts.

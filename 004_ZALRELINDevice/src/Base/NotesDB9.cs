@@ -8,7 +8,6 @@ namespace ZALRELIN.Device.Base
     using ZALRELIN.Common;
     using ZALRELIN.Device;
     using System.Collections.Generic;
-    using ZALRELIN.Device.Base.Misc;
     using System.Text;
     public partial class NotesDB9 : NotesDB, INotesDB, IDisposable
     {

@@ -6,7 +6,6 @@ using System.Data;
 using System.Drawing;
 using ZALRELIN.Common;
 using WUL.Localization;
-using ZALRELIN.Device.VirtualFS;
 using ZALRELIN.Conversion;
 
 
