@@ -1,6 +1,4 @@
 using ZALRELIN.Device.Base;
-using ZALRELIN.Device.Properties;
-using ZALRELIN.Localization;
 using System;
 using ZALRELIN.Common;
 namespace ZALRELIN.Device.iCloudBackupAndSync
@@ -31,6 +29,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
         /// </summary>
         int IRWIntIdKeyDataItem.Id
         {
+            get { return base.Id; }
             set { base.Id = value; }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SQLite;
 using ZALRELIN.Common.Data;
-using ZALRELIN.Localization;
 
 namespace ZALRELIN.Device.iCloudBackupAndSync
 {

@@ -1,6 +1,4 @@
 using ZALRELIN.Device.Base;
-using ZALRELIN.Device.Properties;
-using ZALRELIN.Localization;
 using System;
 
 namespace ZALRELIN.Device.iCloudBackupAndSync

@@ -10,7 +10,7 @@ namespace ZALRELIN.Device
     /// phone are accepted after ListAdd. Remove and Clear mark items Deleted, and deleted items
     /// stay in the list until their change is accepted.
     /// </summary>
-    public class DataItemList<T, TI> : ICollection<TI>, ICollection, IDataItemList, IDataItemListInternal
+    public class DataItemList<T, TI> : IList<TI>, ICollection, IDataItemList, IDataItemListInternal
         where T : class, TI
         where TI : class
     {
@@ -27,9 +27,20 @@ namespace ZALRELIN.Device
             get { return items.Count; }
         }
 
+        /// <summary>
+        /// Setting puts the item in place of the one at index, which leaves the list unaccepted.
+        /// </summary>
         public TI this[int index]
         {
             get { return items[index]; }
+            set
+            {
+                ((IDataItem)items[index]).Detach();
+                items[index] = (T)value;
+                ((IDataItem)value).Attach(this);
+                OnAddItem((T)value);
+                RaiseItemChanged((IDataItem)value, DataItemAction.Change);
+            }
         }
 
         public object SyncRoot
@@ -92,6 +103,19 @@ namespace ZALRELIN.Device
         {
             ListAdd((T)item);
             RaiseItemChanged((IDataItem)item, DataItemAction.Add);
+        }
+
+        public void Insert(int index, TI item)
+        {
+            ((IDataItem)item).Attach(this);
+            items.Insert(index, (T)item);
+            OnAddItem((T)item);
+            RaiseItemChanged((IDataItem)item, DataItemAction.Add);
+        }
+
+        public int IndexOf(TI item)
+        {
+            return items.IndexOf(item as T);
         }
 
         public bool Remove(TI item)

@@ -7,9 +7,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 using ZALRELIN.Common;
 using ZALRELIN.Common.Data;
-using ZALRELIN.Common.Security.Cryptography;
 using ZALRELIN.Device;
-using ZALRELIN.Device.iCloudBackupAndSync.Common;
+using ZALRELIN.Device.IOS.Contacts;
 using WUL.Localization;
 namespace ZALRELIN.Device.iCloudBackupAndSync.Contacts
 {
@@ -324,7 +323,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.Contacts
                 }
 
                 addressHelper = new SqliteHelper(task.AddressDBPath);
-                accountHelper = new SqliteHelper(task.AddressDBPath);
+                accountHelper = new SqliteHelper(task.AccountDBPath);
                 imageHelper = new SqliteHelper(task.AddressImageDBPath);
                 this.manager = manager;
                 this.task = task;
