@@ -43,6 +43,8 @@ namespace ZALRELIN.Device.Base
                             "CREATE TABLE IF NOT EXISTS  ZICNOTEDATA  (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZCOMPRESSED INTEGER, ZISSHAREDREADONLY INTEGER, ZVERSION INTEGER, ZCOMPRESSEDDATA BLOB, ZDATA BLOB, ZMERGEABLEDATA BLOB, ZNOTE INTEGER);",
                             "CREATE INDEX ZICNOTEDATA_note_index ON ZICNOTEDATA (ZNOTE);",
                             "CREATE INDEX ZICNOTEDATA_validity_index ON ZICNOTEDATA (ZCOMPRESSED, ZDATA, ZVERSION);",
+                            "CREATE TABLE IF NOT EXISTS Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);",
+                            "CREATE TABLE IF NOT EXISTS Z_METADATA (Z_VERSION INTEGER PRIMARY KEY, Z_UUID VARCHAR(255), Z_PLIST BLOB);",
                             "DELETE FROM Z_PRIMARYKEY;",
                             "DELETE FROM Z_METADATA;",
                             "CREATE TABLE IF NOT EXISTS Z_MODELCACHE (Z_CONTENT BLOB);",
@@ -90,6 +92,8 @@ namespace ZALRELIN.Device.Base
                             "CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, Z_OPT INTEGER, ZCOMPRESSED INTEGER, ZCOMPRESSEDDATA BLOB, ZDATA BLOB, ZMERGEABLEDATA BLOB, ZNOTE INTEGER);",
                             "CREATE INDEX ZICNOTEDATA_note_index ON ZICNOTEDATA (ZNOTE);",
                             "CREATE INDEX ZICNOTEDATA_validity_index ON ZICNOTEDATA (ZCOMPRESSED, ZDATA);",
+                            "CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);",
+                            "CREATE TABLE Z_METADATA (Z_VERSION INTEGER PRIMARY KEY, Z_UUID VARCHAR(255), Z_PLIST BLOB);",
                             "DELETE FROM Z_PRIMARYKEY;",
                             "DELETE FROM Z_METADATA;",
 
@@ -209,8 +213,8 @@ namespace ZALRELIN.Device.Base
                     }
                     // The file has to exist before the schema arrays run. The table set is chosen
                     // by major version: 11 and above use create11DBSqls, lower versions use
-                    // create10DBSqls. Both arrays clear Z_PRIMARYKEY and Z_METADATA and refill
-                    // them, so those tables are expected to exist already.
+                    // create10DBSqls. Both arrays create Z_PRIMARYKEY and Z_METADATA, then clear
+                    // and refill them.
                     SQLiteConnection.CreateFile(this.dbPath);
                     if (this.version.Major >= 11)
                     {
