@@ -269,7 +269,7 @@ namespace ZALRELIN.Common.Data
                     StringBuilder values = new StringBuilder();
                     foreach (FieldInfo field in fields)
                     {
-                        sql.Append(sql.Length == 0 ? "" : ", ").Append(field.Name);
+                        sql.Append(sql.Length == 0 ? "[" : ", [").Append(field.Name).Append("]");
                         values.Append(values.Length == 0 ? "@" : ", @").Append(field.Name);
                         parameters.Add(new SQLiteParameter("@" + field.Name, field.GetValue(current)));
                     }
@@ -281,7 +281,7 @@ namespace ZALRELIN.Common.Data
                         object value = field.GetValue(current);
                         if (original == null || !object.Equals(value, field.GetValue(original)))
                         {
-                            sql.Append(sql.Length == 0 ? "" : ", ").Append(field.Name).Append(" = @").Append(field.Name);
+                            sql.Append(sql.Length == 0 ? "[" : ", [").Append(field.Name).Append("] = @").Append(field.Name);
                             parameters.Add(new SQLiteParameter("@" + field.Name, value));
                         }
                     }
