@@ -31,8 +31,6 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
             this.groups = new GroupPropertyList(this);
         }
 
-        public ContactManager Owner => owner;
-
         public int Id { get => Record.Id; set => Record.Id = value; }
         public int AccountId { get; set; }
         public string ExternalUUID { get; set; }
