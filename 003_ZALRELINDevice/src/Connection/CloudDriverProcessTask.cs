@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using ZALRELIN.Common;
+using ZALRELIN.Configuration;
 using ZALRELIN.Net;
 using ZALRELIN.Device;
 using ZALRELIN.Device.DriverManager;
@@ -15,10 +16,10 @@ namespace ZALRELIN.Device.Connection
     internal class CloudDriverProcessTask : AsyncTask
     {
         //驱动下载状态上报接口
-        private static readonly string UpdataDriverDownloadStatus = "http://driver-api.example/mgcloud/front/index.php?r=site/drivedlreturn";
+        private static string UpdataDriverDownloadStatus => "http://" + BaseConfig.Instance.Servers.DriverApiHost + "/mgcloud/front/index.php?r=site/drivedlreturn";
 
         //驱动安装状态上报接口
-        private static readonly string UpdataDriverInstallStatus = "http://driver-api.example/mgcloud/front/index.php?r=site/updatedrires";
+        private static string UpdataDriverInstallStatus => "http://" + BaseConfig.Instance.Servers.DriverApiHost + "/mgcloud/front/index.php?r=site/updatedrires";
 
         private DeviceConnection connection;
 

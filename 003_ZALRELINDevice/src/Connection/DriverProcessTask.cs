@@ -4,9 +4,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Net;
 using ZALRELIN.Device.Interop;
-using ZALRELIN.Device.Manager;
 using ZALRELIN.Common;
-using ZALRELIN.Device.Connection.Task.Epilogue;
 using ZALRELIN.Tasks;
 using System.IO;
 using ZALRELIN.Configuration;
@@ -257,7 +255,7 @@ namespace ZALRELIN.Device.Connection
     class ProcessCloudDriver : AsyncTask
     {
         static readonly string CloudRootFolder = "CloudDriverFolder";
-        static readonly string DriverDownloadHost = @"http://drivers.example/api/find_driver";
+        static string DriverDownloadHost => "http://" + BaseConfig.Instance.Servers.DriversHost + "/api/find_driver";
         IUSBDeviceConnection connection;
 
         IntPtr wndOwner;
@@ -283,7 +281,7 @@ namespace ZALRELIN.Device.Connection
                 if (!InstallCloudDriver())
                     return false;
 
-                if (ndi == null)
+                if ((ndi = connection.DeviceInfo.FindExpectInterface()) == null)
                 {
                     return false;
                 }
@@ -389,7 +387,7 @@ namespace ZALRELIN.Device.Connection
 
         bool downloadAdbDriver()
         {
-            string downloadUrl = "http://drivers.example/drivers/adb.zip";
+            string downloadUrl = "http://" + BaseConfig.Instance.Servers.DriversHost + "/drivers/adb.zip";
             string downloadFolder = Path.Combine(BaseConfig.Instance.Drivers.DriversPath, CloudRootFolder);
             Tasks.Download.DownloadFileTask df
                 = new Tasks.Download.DownloadFileTask(downloadFolder, string.Empty,

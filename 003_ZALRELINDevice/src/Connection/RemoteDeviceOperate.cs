@@ -16,8 +16,8 @@ namespace ZALRELIN.Device.Connection
     /// </summary>
     public static class RemoteDeviceOperate
     {
-        const string ReportUrl = "http://connect-api.example/api/report_device";
-        const string FindDeviceUrl = "http://connect-api.example/api/find_device";
+        static string ReportUrl => "http://" + ZALRELIN.Configuration.BaseConfig.Instance.Servers.ConnectApiHost + "/api/report_device";
+        static string FindDeviceUrl => "http://" + ZALRELIN.Configuration.BaseConfig.Instance.Servers.ConnectApiHost + "/api/find_device";
 
         const int timeout = 3; //3s
 

@@ -136,7 +136,7 @@ namespace ZALRELIN.Device.Connection
         private void AsyncCall(WrapConnect connect, bool isSingle)
         {
             DelegateReportConnectResult dcr = new DelegateReportConnectResult(ReportConnectResult);
-            dcr.BeginInvoke(connect, isSingle, null, null);
+            System.Threading.Tasks.Task.Run(() => dcr(connect, isSingle));
         }
         
         private Dictionary<string, WrapConnect> ConnectList = new Dictionary<string, WrapConnect>();
@@ -178,7 +178,7 @@ namespace ZALRELIN.Device.Connection
 
         private void DoReport(WrapConnect connect)
         {
-            const string url = "http://connect-api.example/api/report_connection";
+            string url = "http://" + BaseConfig.Instance.Servers.ConnectApiHost + "/api/report_connection";
 
             NameValueCollection postData = new NameValueCollection();
             foreach (var data in connect.dicDatas)

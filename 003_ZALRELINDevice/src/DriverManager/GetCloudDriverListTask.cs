@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using ZALRELIN.Configuration;
 using ZALRELIN.Net;
 
 namespace ZALRELIN.Device.DriverManager
@@ -12,7 +13,7 @@ namespace ZALRELIN.Device.DriverManager
     /// </summary>
     class GetCloudDriverListTask : AsyncTask
     {
-        static readonly string QueryDriverUrlHost = "http://cloud-api.example/mgcloud/front/index.php?r=site/drivedownload";
+        static string QueryDriverUrlHost => "http://" + BaseConfig.Instance.Servers.CloudApiHost + "/mgcloud/front/index.php?r=site/drivedownload";
 
         private string hardwareId;
         private string osInfo;

@@ -32,8 +32,8 @@ namespace ZALRELIN.Device.DriverManager
 
         string zipFilePath = null;
 
-        public static readonly string uploadDriverQueryHostUrl = "http://cloud-api.example/mgcloud/front/index.php?r=site/frequpload";
-        public static readonly string uploadPostDriverFileHostUrl = "http://cloud-api.example/mgcloud/front/index.php?r=site/fpostupload";
+        public static string uploadDriverQueryHostUrl => "http://" + BaseConfig.Instance.Servers.CloudApiHost + "/mgcloud/front/index.php?r=site/frequpload";
+        public static string uploadPostDriverFileHostUrl => "http://" + BaseConfig.Instance.Servers.CloudApiHost + "/mgcloud/front/index.php?r=site/fpostupload";
 
         Dictionary<string, object> existDriversignDic = new Dictionary<string, object>();
 

@@ -22,6 +22,7 @@ namespace ZALRELIN.Configuration
             Transfer = Add("Transfer", new TransferSection());
             WorkingDirectory = Add("WorkingDirectory", new WorkingDirectorySection());
             Converter = Add("Converter", new ConverterSection());
+            Servers = Add("Servers", new ServersSection());
 
             if (!File.Exists(fileName))
                 return;
@@ -80,6 +81,8 @@ namespace ZALRELIN.Configuration
         public WorkingDirectorySection WorkingDirectory { get; private set; }
 
         public ConverterSection Converter { get; private set; }
+
+        public ServersSection Servers { get; private set; }
 
         /// <summary>
         /// The named section; one the file lacks is empty, so every read gives its default.
@@ -229,6 +232,44 @@ namespace ZALRELIN.Configuration
             public string OutputDir
             {
                 get { return ReadValue("OutputDir", Path.Combine(MyAppDataPath, "Converted")); }
+            }
+        }
+
+        /// <summary>
+        /// Hosts (a name, or name:port) of the web services the program calls.
+        /// </summary>
+        public class ServersSection : Section
+        {
+            /// <summary>
+            /// Driver look-up and driver downloads.
+            /// </summary>
+            public string DriversHost
+            {
+                get { return ReadValue("DriversHost", "drivers.example"); }
+            }
+
+            /// <summary>
+            /// The cloud driver service: driver lists and driver uploads.
+            /// </summary>
+            public string CloudApiHost
+            {
+                get { return ReadValue("CloudApiHost", "cloud-api.example"); }
+            }
+
+            /// <summary>
+            /// Reports of cloud driver downloads and installs.
+            /// </summary>
+            public string DriverApiHost
+            {
+                get { return ReadValue("DriverApiHost", "driver-api.example"); }
+            }
+
+            /// <summary>
+            /// Connect reports and the device catalogue.
+            /// </summary>
+            public string ConnectApiHost
+            {
+                get { return ReadValue("ConnectApiHost", "connect-api.example"); }
             }
         }
     }

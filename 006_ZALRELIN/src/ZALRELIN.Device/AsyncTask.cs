@@ -66,6 +66,7 @@ namespace ZALRELIN.Device
             this.worker = worker;
             this.workUserState = workUserState;
             this.userState = userState;
+            ErrorText = string.Empty;
             AllocatedWeight = 1;
             AutoStart = true;
             Completed += completed;

@@ -1,0 +1,7 @@
+namespace ZALRELIN.Device
+{
+    public interface IUSBDeviceConnection : IDeviceConnection, IDeviceConnectionEventsPreventing
+    {
+        new IUSBDeviceBaseInfo DeviceInfo { get; }
+    }
+}
