@@ -52,7 +52,17 @@ namespace Servers
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(delegate { Answer(context); });
+                ThreadPool.QueueUserWorkItem(delegate
+                {
+                    try
+                    {
+                        Answer(context);
+                    }
+                    catch (Exception)
+                    {
+                        // The client went away, or the server was closed, while it was answered.
+                    }
+                });
             }
         }
 

@@ -106,6 +106,21 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void ACloudDriverListedForTheIdsIsDownloaded()
+        {
+            string package = Path.Combine(fixture.ServerFolder, "drivers", "22b8_2e76.zip");
+            ConnectionFixture.MakeDriverZip(package, "moto.inf");
+            GetCloudDriverListTask list = new GetCloudDriverListTask(@"USB\VID_22B8&PID_2E76", "22b8", "2e76", string.Empty, OSUtils.GetCloudDriverOSInfo().ToString());
+            Assert.True(list.Start(true));
+            KeyValuePair<string, string> ids = Assert.Single(list.CloudDriverList).Value;
+
+            CloudDriverDownloadTask download = new CloudDriverDownloadTask(ids.Key, ids.Value);
+
+            Assert.True(download.Start(true));
+            Assert.Equal(File.ReadAllBytes(package), File.ReadAllBytes(download.DriverFilePath));
+        }
+
+        [Fact]
         public void TheDeviceCatalogueAnswersFromWhatWasReported()
         {
             DeviceNodeInfo node = new DeviceNodeInfo(@"USB\VID_0000&PID_0000\" + Guid.NewGuid().ToString("N"));
