@@ -145,11 +145,11 @@ namespace ZALRELIN.Device.Tests
             List<WaitReadyState> waits = new List<WaitReadyState>();
             connection.WaitReady = state => { waits.Add(state); return ready = true; };
 
-            Assert.True(connection.BeginConnect(DeviceConnectionToStatus.Connected, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone(Timeout));
+            Assert.True(connection.BeginConnect(DeviceConnectionToStatus.Normal, IntPtr.Zero, ConnectionOptions.None, null, null).WaitDone(Timeout));
 
             Assert.Equal(new[] { WaitReadyState.VirtualSerialMTP }, waits);
-            Assert.Equal(DeviceConnectionStatus.Connected, connection.Status);
-            Assert.True(connection.IsOnline);
+            Assert.Equal(DeviceConnectionStatus.Normal, connection.Status);
+            Assert.True(connection.IsReady);
         }
 
         /// <summary>
