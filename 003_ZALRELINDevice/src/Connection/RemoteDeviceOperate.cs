@@ -11,13 +11,15 @@ using Newtonsoft.Json.Linq;
 
 namespace ZALRELIN.Device.Connection
 {
+    using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
+
     /// <summary>
     /// Report and search connected devices from remote server.
     /// </summary>
     public static class RemoteDeviceOperate
     {
-        const string ReportUrl = "http://connect-api.example/api/report_device";
-        const string FindDeviceUrl = "http://connect-api.example/api/find_device";
+        static string ReportUrl => "http://" + ZALRELIN.Configuration.BaseConfig.Instance.Servers.ConnectApiHost + "/api/report_device";
+        static string FindDeviceUrl => "http://" + ZALRELIN.Configuration.BaseConfig.Instance.Servers.ConnectApiHost + "/api/find_device";
 
         const int timeout = 3; //3s
 

@@ -3,6 +3,8 @@ using ZALRELIN.Device.Interop;
 
 namespace ZALRELIN.Device.Connection
 {
+    using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
+
     /// <summary>
     /// USB link that always uses the IO connection mode, with offline repair, eject and speed-based
     /// transfer rates.

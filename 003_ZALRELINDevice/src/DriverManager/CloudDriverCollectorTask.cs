@@ -8,6 +8,8 @@ using ZALRELIN.Net;
 
 namespace ZALRELIN.Device.DriverManager
 {
+    using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
+
     /// <summary>
     /// Uploads drivers for each match id of a bus device at most once per bus instance, remembered
     /// in a file under the app data folder.

@@ -13,6 +13,8 @@ using ZALRELIN.Common;
 
 namespace ZALRELIN.Device.DriverManager
 {
+    using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
+
     /// <summary>
     /// Extracts the installed driver of one device, zips it and uploads it, unless the service
     /// refuses it or already has the same INF signature.
@@ -32,8 +34,8 @@ namespace ZALRELIN.Device.DriverManager
 
         string zipFilePath = null;
 
-        public static readonly string uploadDriverQueryHostUrl = "http://cloud-api.example/mgcloud/front/index.php?r=site/frequpload";
-        public static readonly string uploadPostDriverFileHostUrl = "http://cloud-api.example/mgcloud/front/index.php?r=site/fpostupload";
+        public static string uploadDriverQueryHostUrl => "http://" + BaseConfig.Instance.Servers.CloudApiHost + "/mgcloud/front/index.php?r=site/frequpload";
+        public static string uploadPostDriverFileHostUrl => "http://" + BaseConfig.Instance.Servers.CloudApiHost + "/mgcloud/front/index.php?r=site/fpostupload";
 
         Dictionary<string, object> existDriversignDic = new Dictionary<string, object>();
 

@@ -16,6 +16,12 @@ namespace ZALRELIN.Device.Interop
 
         string SerialNumber { get; }
 
+        string Manufacturer { get; }
+
+        string Product { get; }
+
+        USBConnectionSpeed Speed { get; }
+
         int IdVendor { get; }
 
         int IdProduct { get; }

@@ -1,4 +1,4 @@
-namespace ZALRELIN.Device.Interop
+namespace ZALRELIN.Device
 {
     /// <summary>
     /// Whether a device is connected at its port.
