@@ -1,12 +1,11 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Timers;
 
 using ZALRELIN.Common;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Android.ADB;
-using ZALRELIN.Device.Android.AAPT;
-using ZALRELIN.Device.Android.DataDecorator;
 
 namespace ZALRELIN.Device.Android
 {

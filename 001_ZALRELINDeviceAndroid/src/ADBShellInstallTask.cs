@@ -118,6 +118,8 @@ namespace ZALRELIN.Device.Android
                         ret = this.transport.ReadAndDump(new NewLineHandler(this.OnNewOutputLine));
                         
                         this.OnStepChanged(0.8);
+                        // Only a success line in the output makes the task succeed.
+                        ret = false;
 
                         var sb = new StringBuilder();
                         // Output is lowercased here, so the uppercase prefix checks below rely on

@@ -23,6 +23,7 @@ namespace ZALRELIN.Configuration
             WorkingDirectory = Add("WorkingDirectory", new WorkingDirectorySection());
             Converter = Add("Converter", new ConverterSection());
             Servers = Add("Servers", new ServersSection());
+            Adb = Add("Adb", new AdbSection());
 
             if (!File.Exists(fileName))
                 return;
@@ -83,6 +84,8 @@ namespace ZALRELIN.Configuration
         public ConverterSection Converter { get; private set; }
 
         public ServersSection Servers { get; private set; }
+
+        public AdbSection Adb { get; private set; }
 
         /// <summary>
         /// The named section; one the file lacks is empty, so every read gives its default.
@@ -232,6 +235,35 @@ namespace ZALRELIN.Configuration
             public string OutputDir
             {
                 get { return ReadValue("OutputDir", Path.Combine(MyAppDataPath, "Converted")); }
+            }
+        }
+
+        /// <summary>
+        /// The adb and fastboot programs run, and the adb server on 127.0.0.1 that the program talks to.
+        /// </summary>
+        public class AdbSection : Section
+        {
+            public string AdbPath
+            {
+                get { return ReadValue("AdbPath", "adb"); }
+            }
+
+            public string FastbootPath
+            {
+                get { return ReadValue("FastbootPath", "fastboot"); }
+            }
+
+            public int ServerPort
+            {
+                get { return int.Parse(ReadValue("ServerPort", "5037")); }
+            }
+
+            /// <summary>
+            /// How often, in milliseconds, the device manager asks adb which phones it has.
+            /// </summary>
+            public int PollInterval
+            {
+                get { return int.Parse(ReadValue("PollInterval", "3000")); }
             }
         }
 

@@ -441,6 +441,17 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
+        /// Waits for completion (-1: no limit); how the task ended, or null when it has not ended in
+        /// time.
+        /// </summary>
+        public AsyncTaskCompletedEventArgs WaitResult(int milliseconds)
+        {
+            if (!doneEvent.WaitOne(milliseconds))
+                return null;
+            return new AsyncTaskCompletedEventArgs(this, userState, success, ErrorCode, ErrorText, Result);
+        }
+
+        /// <summary>
         /// Sleeps, waking early when the task is cancelled.
         /// </summary>
         public void Sleep(int milliseconds)
