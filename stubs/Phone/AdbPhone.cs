@@ -158,20 +158,16 @@ namespace Phone
                 {
                     string reboot;
                     s.Write(AdbShell.Run(this, service.Substring(6), out reboot));
-                    s.Close();
                     if (reboot != null)
                         Reboot(reboot);
+                    s.Close();
                 };
             }
             if (service == "sync:")
                 return s => AdbSync.Run(this, s);
             if (service.StartsWith("reboot:"))
             {
-                return s =>
-                {
-                    s.Close();
-                    Reboot(service.Substring(7));
-                };
+                return s => Reboot(service.Substring(7));
             }
             int port;
             if (service.StartsWith("tcp:") && int.TryParse(service.Substring(4), out port))

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Servers;
 using Xunit;
@@ -22,6 +23,8 @@ namespace ZALRELIN.Device.Tests
 
         public ConnectionFixture()
         {
+            // The USB layer reads the system's devices once the watch has begun, as at the program's start.
+            ZALRELIN.Device.Interop.DeviceHelper.RegisterDevicesNotify(new HandleRef(null, StandInPhone.App.Handle), null, null);
             Root = Path.Combine(Path.GetTempPath(), "zalrelin-conn-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(Root, "server", "drivers"));
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

@@ -12,6 +12,8 @@ namespace ZALRELIN.Device.Tests
     // The namespace ZALRELIN.DeviceHelper would hide the class from here.
     using DeviceHelper = ZALRELIN.Device.Interop.DeviceHelper;
 
+    // The USB watch keeps one notification for the process, which DeviceManager's tests take too.
+    [Collection("Phone")]
     public class UsbNotifierTests
     {
         readonly BlockingCollection<Tuple<IEnumDevNodeInfo, bool>> events = new BlockingCollection<Tuple<IEnumDevNodeInfo, bool>>();

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Android.Hardware.Usb;
+using Phone;
+using Xunit;
+using ZALRELIN.Device.Android;
+
+namespace ZALRELIN.Device.Tests
+{
+    [Collection("Phone")]
+    public class DeviceManagerTests : IDisposable
+    {
+        private readonly AdbFixture fixture;
+        private readonly BlockingCollection<Tuple<bool, IDeviceConnection>> events = new BlockingCollection<Tuple<bool, IDeviceConnection>>();
+        private readonly UnsupportDeviceEventHandler inserted, removed;
+
+        public DeviceManagerTests(AdbFixture fixture)
+        {
+            this.fixture = fixture;
+            inserted = c => events.Add(Tuple.Create(true, c));
+            removed = c => events.Add(Tuple.Create(false, c));
+            DeviceManager.UnsupportDeviceInserted += inserted;
+            DeviceManager.UnsupportDeviceRemoved += removed;
+            Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
+        }
+
+        public void Dispose()
+        {
+            DeviceManager.Stop();
+            DeviceManager.UnsupportDeviceInserted -= inserted;
+            DeviceManager.UnsupportDeviceRemoved -= removed;
+        }
+
+        /// <summary>
+        /// The next event (arrived, or left) of a connection that match takes; others are passed over.
+        /// </summary>
+        private IDeviceConnection Next(bool arrived, Predicate<IDeviceConnection> match)
+        {
+            Tuple<bool, IDeviceConnection> e;
+            while (events.TryTake(out e, 15000))
+            {
+                if (e.Item1 == arrived && match(e.Item2))
+                    return e.Item2;
+            }
+            throw new TimeoutException("no such event");
+        }
+
+        [Fact]
+        public void AUsbPhoneGetsItsAdbConnectionOnceAdbHasItAndLeavesWhenUnplugged()
+        {
+            AdbPhone phone = fixture.NewPhone(1 << 20, 1 << 20);
+            UsbDevice usb = StandInPhone.AndroidPhone("/dev/bus/usb/004/002", phone.Serial);
+            StandInPhone.Usb.Attach(usb);
+            try
+            {
+                USBADBConnection connection = (USBADBConnection)Next(true, c => c is USBADBConnection);
+                Assert.Equal(phone.Serial, connection.DeviceInfo.PSN);
+                Assert.Contains(connection, DeviceManager.Connections);
+                Assert.NotEqual(DeviceConnectionStatus.Connected, connection.Status);
+
+                // The phone shows up in adb: the connection waiting for it becomes ready.
+                string result;
+                Assert.True(AdbHelper.Execute(null, "connect " + phone.Serial, string.Empty, out result));
+                Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.Connected, 15000));
+                Assert.Equal("Pixel 3", connection.DeviceInfo.Model);
+
+                StandInPhone.Usb.Detach(usb);
+                Assert.Same(connection, Next(false, c => c is USBADBConnection));
+                Assert.DoesNotContain(connection, DeviceManager.Connections);
+            }
+            finally
+            {
+                if (StandInPhone.Usb.DeviceList.ContainsKey(usb.DeviceName))
+                    StandInPhone.Usb.Detach(usb);
+                AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out string result);
+            }
+        }
+
+        [Fact]
+        public void APhoneAdbListsOverTcpIsFoundAndLostWhenNoLongerListed()
+        {
+            AdbPhone phone = fixture.NewPhone(1 << 20, 1 << 20);
+            string result;
+            Assert.True(AdbHelper.Execute(null, "connect " + phone.Serial, string.Empty, out result));
+            IDeviceConnection connection = Next(true, c => c.DeviceInfo.PSN == phone.Serial);
+            Assert.IsType<WirelessADBConnection>(connection);
+            Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.Connected, 15000));
+
+            Assert.True(AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out result));
+            Assert.Same(connection, Next(false, c => c.DeviceInfo.PSN == phone.Serial));
+            Assert.DoesNotContain(connection, DeviceManager.Connections);
+        }
+    }
+}
