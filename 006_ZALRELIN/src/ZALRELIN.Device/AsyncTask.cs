@@ -480,6 +480,11 @@ namespace ZALRELIN.Device
             return task != null && Track(new IAsyncTask[] { task }, Timeout.Infinite, weight, true);
         }
 
+        public bool WaitTaskDone(IAsyncTask task)
+        {
+            return WaitTaskDone(task, Timeout.Infinite);
+        }
+
         /// <summary>
         /// Waits for another task, giving up when this one is cancelled; true when it succeeded.
         /// </summary>

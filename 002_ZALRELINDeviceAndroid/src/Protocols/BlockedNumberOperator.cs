@@ -1,0 +1,18 @@
+using ZALRELIN.Device.Android.Protocols.Packets;
+
+namespace ZALRELIN.Device.Android.Protocols
+{
+    /// <summary>
+    /// Requests on the phone's blocked numbers.
+    /// </summary>
+    public static class BlockedNumberOperator
+    {
+        /// <summary>
+        /// Loads them in pages of pageSize; each page goes to responseHandler, then to pageCompleted.
+        /// </summary>
+        public static IAsyncTask LoadBlockedNumbers(Session session, int pageSize, IQResponseEventHandler responseHandler, SyncPageReadHandler pageCompleted, SyncCompletedHandler completed, object userState)
+        {
+            return session.SendIQPacket(new IQPacket(IQPacketType.get, new IQQuery("blockednumber", pageSize)), responseHandler, pageCompleted, completed, userState);
+        }
+    }
+}
