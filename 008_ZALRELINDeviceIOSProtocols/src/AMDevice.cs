@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using ZALRELIN.Serialization;
 using ZALRELIN.Common;
-using ZALRELIN.Device.IOS.Common;
 
 namespace ZALRELIN.Device.IOS.Protocols
 {

@@ -35,14 +35,14 @@ namespace ZALRELIN.Device.IOS.Protocols {
 				if (mgr.Start()) {
 					// Step events are raised only when the phone OS major version is 13 or above.
 					if (device.Info.ProductVersion.Major >= 13) {
-						base.OnStepChanged("DoPassword", AppleBackupErrorCode.DeviceIsLocked, TaskCompletedStatus.Success);
+						base.OnStepChanged("DoPassword", BackupErrorCode.DeviceIsLocked, TaskCompletedStatus.Success);
 					}
 					if (mgr.StartChangePassword(oldPassword, newPassword)) {
 						bSuccess = MessageLoop(mgr);
 					}
 					// Reported whether or not the password change succeeded.
 					if (device.Info.ProductVersion.Major >= 13) {
-						base.OnStepChanged("DoPasswordComplete", AppleBackupErrorCode.Unknown, TaskCompletedStatus.Success);
+						base.OnStepChanged("DoPasswordComplete", BackupErrorCode.Unknown, TaskCompletedStatus.Success);
 					}
 				}
 		    }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.IO;
 using System.Reflection;
-using ZALRELIN.Device.IOS.Protocols.Backup;
 using ZALRELIN.Device.IOS.Protocols;
 using ZALRELIN.Tasks;
 using ZALRELIN.Common;

@@ -4,7 +4,6 @@ namespace ZALRELIN.Device.IOS.Protocols
     using System.IO;
     using ZALRELIN.Common;
     using ZALRELIN.Serialization;
-    using ZALRELIN.Common.Security;
 
     /// <summary>
     /// Runs a device backup through BackupThirdTask and reports its outcome as named steps.

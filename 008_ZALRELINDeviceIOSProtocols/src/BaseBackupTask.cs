@@ -5,9 +5,6 @@ using System.Collections;
 using System.ComponentModel;
 using ZALRELIN.Common;
 using ZALRELIN.Serialization;
-using ZALRELIN.Device.IOS.Interop;
-using ZALRELIN.Device.IOS.Helpers;
-using ZALRELIN.Device.IOS.Tasks;
 using System.Text;
 
 namespace ZALRELIN.Device.IOS.Protocols
@@ -832,7 +829,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                 }
                 if (service.SendPacket(Encoding.UTF8.GetBytes(oriFilePath)))
                 {
-                    var fileArgs = new BackupFileEventArgs(UnixPath.GetFileName(filePath), fileName, filePath, filePath, BackupFileType.Unknown);
+                    var fileArgs = new BackupFileEventArgs(UnixPath.GetFileName(filePath), fileName, filePath, filePath, BackupFileType.Unknown, null);
 
                     if (IsInsideBackupFolder(filePath) && this.CheckRestoreFile(fileArgs))
                     {
@@ -1071,7 +1068,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             // root rather than a snapshot subfolder.
             outFileName = outFileName.Replace("Snapshot\\", "").Replace("Snapshot/", "");
 
-            var fileArgs = new BackupFileEventArgs(UnixPath.GetFileName(outFileName), fileName, outFileName, outFileName, BackupFileType.Unknown);
+            var fileArgs = new BackupFileEventArgs(UnixPath.GetFileName(outFileName), fileName, outFileName, outFileName, BackupFileType.Unknown, null);
             if (IsInsideBackupFolder(outFileName) && this.CheckBackupFile(fileArgs) && !string.IsNullOrEmpty(fileArgs.OutFileName))
             {
                 // When a handler's redirected name would exceed the maximum path length on a real

@@ -191,6 +191,7 @@ namespace ZALRELIN.Device.IOS.Protocols {
 
     [Obfuscation(Exclude = false)]
     public enum MbdbFileType : byte {
+        Error = 0,
         File = 1,
         Folder = 2,
         Symlink = 4,
@@ -213,7 +214,8 @@ namespace ZALRELIN.Device.IOS.Protocols {
         CompleteUnlessOpen,
         AccessAfterFirstUserAuth,
         Normal,
-        Recovery
+        Recovery,
+        AfterFirstUnlock = AccessAfterFirstUserAuth
     }
 
     [Obfuscation(Exclude = false)]

@@ -5,5 +5,10 @@ namespace ZALRELIN.Device
     /// </summary>
     public interface IFileInfo : IFileSystemInfo, IFileSystemInfoLength
     {
+        /// <summary>
+        /// Writes this file's content into destFile; an existing destFile is replaced only when
+        /// overwrite is true.
+        /// </summary>
+        void CopyTo(IMutableFileInfo destFile, bool overwrite);
     }
 }

@@ -49,5 +49,13 @@ namespace ZALRELIN.Common
                 return false;
             }
         }
+
+        /// <summary>
+        /// Sets the creation time of the file the stream is open on.
+        /// </summary>
+        public static void SetCreationTime(this FileStream stream, DateTime time)
+        {
+            File.SetCreationTime(stream.Name, time);
+        }
     }
 }

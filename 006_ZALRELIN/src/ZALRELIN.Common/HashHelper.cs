@@ -17,5 +17,16 @@ namespace ZALRELIN.Common
                 return lowerCase ? hex.ToLowerInvariant() : hex;
             }
         }
+
+        /// <summary>
+        /// The SHA-1 of the provided file's content.
+        /// </summary>
+        public static byte[] ComputeSHA1(this ZALRELIN.Device.IFileProvider file)
+        {
+            using (Stream stream = file.OpenRead())
+            {
+                return SHA1.HashData(stream);
+            }
+        }
     }
 }

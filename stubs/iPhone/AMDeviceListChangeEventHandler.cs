@@ -1,0 +1,5 @@
+// Part of the usbmuxd stand-in (DeviceListener).
+namespace ZALRELIN.Device.IOS.Protocols
+{
+    public delegate void AMDeviceListChangeEventHandler(AMDeviceListChangeEventArgs e);
+}
