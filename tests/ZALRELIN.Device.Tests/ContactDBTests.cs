@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.Tests
         /// (local store) with two numbers, an e-mail, an address, a birthday, the group Family
         /// and a thumbnail; Bob in an Exchange store whose account is described as "Work Mail".
         /// </summary>
-        static ContactManager CreateBackup(TestDb db)
+        internal static ContactManager CreateBackup(TestDb db)
         {
             BackupFileInfo backup = new BackupFileInfo(db.Folder);
             string folder = db.Folder + "/";

@@ -21,7 +21,7 @@ namespace ZALRELIN.Device.Tests
         /// in ZASSET and names the album join by the Asset entity, iOS 13 in ZGENERICASSET by its
         /// super entity.
         /// </summary>
-        static string CreatePhotos(TestDb db, int major)
+        internal static string CreatePhotos(TestDb db, int major)
         {
             string asset = major >= 14 ? "ZASSET" : "ZGENERICASSET";
             return db.Create("Photos.sqlite",

@@ -9,10 +9,19 @@ namespace ZALRELIN.Device.Tests
     /// </summary>
     public sealed class TestDb : IDisposable
     {
-        public readonly string Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zdb-" + Guid.NewGuid().ToString("N"));
+        public readonly string Folder;
 
         public TestDb()
+            : this(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zdb-" + Guid.NewGuid().ToString("N")))
         {
+        }
+
+        /// <summary>
+        /// Builds the files in folder, made when missing.
+        /// </summary>
+        public TestDb(string folder)
+        {
+            Folder = folder;
             Directory.CreateDirectory(Folder);
         }
 
