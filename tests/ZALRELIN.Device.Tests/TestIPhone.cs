@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Tests
 {
     /// <summary>
     /// A stand-in iPhone's folder built for one test (see stubs/iPhone/StandInIPhone.cs): its
-    /// lockdown values, Photos.sqlite in its Media tree, and a backup holding its address book and
+    /// lockdown values, Photos.sqlite and a photo in its Media tree, and a backup holding its address book and
     /// a camera roll photo, with the Manifest.db that lists them. Dispose unplugs it and removes
     /// what the computer kept of it.
     /// </summary>
@@ -27,6 +27,7 @@ namespace ZALRELIN.Device.Tests
             BaseConfig.Instance.GetSection("iPhone").values["LockdownFolder"] = Path.Combine(Host, "Lockdown");
             BaseConfig.Instance.WorkingDirectory.values["iOSCachePath"] = Path.Combine(Host, "Cache");
             BaseConfig.Instance.WorkingDirectory.values["DefaultIOSRestoreFolder"] = Path.Combine(Host, "Restore");
+            BaseConfig.Instance.WorkingDirectory.values["DefaultIOSBackupFolder"] = Path.Combine(Host, "Backup");
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Host, true);
         }
 
@@ -45,6 +46,7 @@ namespace ZALRELIN.Device.Tests
             Directory.CreateDirectory(Phone);
             lockdown.Save(Path.Combine(Phone, "Lockdown.plist"), NSPropertyListFormat.Xml);
             PhotoDBTests.CreatePhotos(new TestDb(Path.Combine(Phone, "Media", "PhotoData")), new Version(version).Major);
+            File.WriteAllText(new TestDb(Path.Combine(Phone, "Media", "DCIM", "100APPLE")).Path("IMG_0001.HEIC"), "heic");
             if (withBackup)
             {
                 TestDb backup = new TestDb(BackupFolder);
@@ -102,7 +104,7 @@ namespace ZALRELIN.Device.Tests
         {
             DeviceListener.Detach(Udid);
             File.Delete(Path.Combine(Host, "Lockdown", Udid + ".plist"));
-            foreach (string folder in new[] { "Cache", "Restore" })
+            foreach (string folder in new[] { "Cache", "Restore", "Backup" })
             {
                 if (Directory.Exists(Path.Combine(Host, folder, Udid)))
                 {

@@ -1,0 +1,51 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.IOS.Protocols;
+
+namespace ZALRELIN.Device.Tests
+{
+    public class IOSDeviceTests
+    {
+        static void Load(IMobileReadSync resource)
+        {
+            IAsyncTask task = resource.Load(null, null);
+            Assert.True(task.WaitDone(10000));
+            Assert.True(task.IsSuccessCompleted);
+        }
+
+        [Fact]
+        public void ContactsComeFromTheBackupAndPhotosFromTheCameraRoll()
+        {
+            using (TestIPhone phone = new TestIPhone())
+            using (AMDevice handle = phone.Open())
+            {
+                handle.Pair();
+                IOSDevice device = new IOSDevice(new IOSDeviceConnection(handle));
+                Assert.True(device.Connection.IsOnline);
+                Assert.Equal(MobilePlatformID.iOS, device.DeviceInfo.OSPlatform);
+                Assert.Equal("F2LX0000", device.DeviceInfo.SerialNumber);
+                Assert.True(new FullBackupTask(handle, device.BackupFolder, default(AppleBackupOptions), null, null).Start(true));
+
+                Load(device.ContactManager);
+                Assert.Equal(new[] { "Ann Lee", "Bob" }, device.ContactManager.Contacts.Select(c => c.FullName).OrderBy(n => n));
+                Assert.Equal("Ann Lee", device.ContactManager.Contacts.FindByNumber("+1 555 0199").FullName);
+                Assert.Equal("Family", device.ContactManager.Groups.Single().Name);
+                Assert.Equal(new[] { "Local", "Work Mail" }, device.ContactManager.Accounts.Select(a => a.Name));
+
+                Load(device.PhotoManager);
+                Assert.Equal(3, device.PhotoManager.PhotoCount);
+                IPhotoFolder camera = device.PhotoManager.Folders.CameraFolder;
+                Assert.Equal(2, camera.Items.Count);
+                IIOSPhoto live = (IIOSPhoto)camera.Items.Find("PHOTO-1");
+                Assert.True(live.IsLivePhoto);
+                using (Stream stream = live.Open(IOSPhotoFileType.Original, FileStreamAccess.Read, FileOptions.None))
+                {
+                    Assert.Equal("heic", new StreamReader(stream).ReadToEnd());
+                }
+                Assert.False(live.GetFile(IOSPhotoFileType.Live).Exists);
+            }
+        }
+    }
+}
