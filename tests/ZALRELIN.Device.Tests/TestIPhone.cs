@@ -28,7 +28,13 @@ namespace ZALRELIN.Device.Tests
             BaseConfig.Instance.WorkingDirectory.values["iOSCachePath"] = Path.Combine(Host, "Cache");
             BaseConfig.Instance.WorkingDirectory.values["DefaultIOSRestoreFolder"] = Path.Combine(Host, "Restore");
             BaseConfig.Instance.WorkingDirectory.values["DefaultIOSBackupFolder"] = Path.Combine(Host, "Backup");
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Host, true);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+            {
+                if (Directory.Exists(Host))
+                {
+                    Directory.Delete(Host, true);
+                }
+            };
         }
 
         public TestIPhone(string version = "15.7.1", bool withBackup = true)
