@@ -8,9 +8,9 @@ using ZALRELIN.Device.IOS.Protocols;
 namespace ZALRELIN.Device.IOS
 {
     /// <summary>
-    /// An iPhone: its photos come from its camera roll over AFC; its contacts and Safari history
-    /// and bookmarks from its backup, made by BackupTask into BackupFolder. It offers no other
-    /// data; those managers are null.
+    /// An iPhone: its photos come from its camera roll over AFC; its contacts, notes, Safari
+    /// history and bookmarks from its backup, made by BackupTask into BackupFolder. It offers no
+    /// other data; those managers are null.
     /// </summary>
     public class IOSDevice : IMobileDevice, IAFCDevice
     {
@@ -20,6 +20,7 @@ namespace ZALRELIN.Device.IOS
         private IOSPhotoManager photoManager;
         private BrowserHistoryManager historyManager;
         private IOSBookmarkManager bookmarkManager;
+        private IOSNotesManager notesManager;
 
         public IOSDevice(IOSDeviceConnection connection)
         {
@@ -69,7 +70,8 @@ namespace ZALRELIN.Device.IOS
 
         public DeviceCapacitabilities Capacitabilities
         {
-            get { return DeviceCapacitabilities.Contact | DeviceCapacitabilities.Photo | DeviceCapacitabilities.BrowserHistory | DeviceCapacitabilities.BrowserMark; }
+            get { return DeviceCapacitabilities.Contact | DeviceCapacitabilities.Photo | DeviceCapacitabilities.Notes
+                    | DeviceCapacitabilities.BrowserHistory | DeviceCapacitabilities.BrowserMark; }
         }
 
         public IDeviceInfo DeviceInfo
@@ -98,6 +100,11 @@ namespace ZALRELIN.Device.IOS
                 iCloudBackupAndSyncDevice view = this.GetBackupView("HomeDomain/Library/Safari/History.db");
                 return this.historyManager ?? (this.historyManager = new BrowserHistoryManager(view));
             }
+        }
+
+        public INotesManager NotesManager
+        {
+            get { return this.notesManager ?? (this.notesManager = new IOSNotesManager(this)); }
         }
 
         public IBrowserMarkManager BrowserMarkManager
@@ -152,7 +159,6 @@ namespace ZALRELIN.Device.IOS
         public ICallManager CallManager { get { return null; } }
         public ICalendarManager CalendarManager { get { return null; } }
         public IAlarmClockManager AlarmManager { get { return null; } }
-        public INotesManager NotesManager { get { return null; } }
         public IRingtoneManager RingtoneManager { get { return null; } }
         public IRecordingManager RecordingManager { get { return null; } }
         public IVoicemailManager VoicemailManager { get { return null; } }

@@ -16,9 +16,10 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
-        public void ContactsComeFromTheBackupAndPhotosFromTheCameraRoll()
+        public void ContactsAndNotesComeFromTheBackupAndPhotosFromTheCameraRoll()
         {
-            using (TestIPhone phone = new TestIPhone())
+            // The test's note store has the columns of iOS 14.
+            using (TestIPhone phone = new TestIPhone("14.8"))
             using (AMDevice handle = phone.Open())
             {
                 handle.Pair();
@@ -33,6 +34,9 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal("Ann Lee", device.ContactManager.Contacts.FindByNumber("+1 555 0199").FullName);
                 Assert.Equal("Family", device.ContactManager.Groups.Single().Name);
                 Assert.Equal(new[] { "Local", "Work Mail" }, device.ContactManager.Accounts.Select(a => a.Name));
+
+                Load(device.NotesManager);
+                Assert.Equal("Groceries\nmilk", device.NotesManager.Folders.Single().Items.Cast<INoteItem>().Single().Content);
 
                 Load(device.PhotoManager);
                 Assert.Equal(3, device.PhotoManager.PhotoCount);

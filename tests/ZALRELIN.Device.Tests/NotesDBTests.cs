@@ -89,7 +89,7 @@ namespace ZALRELIN.Device.Tests
         /// deleted folder (3); note 4 in Notes, whose body ends in an attachment (5) with its
         /// media file (6) and preview (7).
         /// </summary>
-        static string CreateStore(TestDb db)
+        internal static string CreateStore(TestDb db)
         {
             string objects = "insert into ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZIDENTIFIER, ZNAME, ZOWNER, ZTITLE2, ZSORTORDER, ZMARKEDFORDELETION, " +
                 "ZACCOUNT4, ZACCOUNTNAMEFORACCOUNTLISTSORTING, ZNOTEDATA, ZTITLE1, ZSNIPPET, ZFOLDER, ZCLOUDSTATE, ZCREATIONDATE1, ZMODIFICATIONDATE1, " +
@@ -130,7 +130,7 @@ namespace ZALRELIN.Device.Tests
                 "create table Z_11NOTES (Z_11FOLDERS integer, Z_13NOTES integer)");
         }
 
-        static void AddBody(string path, int id, string text)
+        internal static void AddBody(string path, int id, string text)
         {
             using (ZALRELIN.Common.Data.SqliteHelper helper = new ZALRELIN.Common.Data.SqliteHelper(path))
             {
