@@ -8,6 +8,8 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.Connection;
 using ZALRELIN.Device.Interop;
+using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.IOS.Protocols;
 
 namespace ZALRELIN.Device
 {
@@ -16,7 +18,8 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Where the program starts. Start watches for phones: USB through DeviceHelper (a phone showing
     /// its adb interface gets a USBADBConnection), and the phones adb lists by host:port, asked every
-    /// [Adb] PollInterval milliseconds (a WirelessADBConnection). Each new connection gets its device
+    /// [Adb] PollInterval milliseconds (a WirelessADBConnection), and the iPhones usbmuxd lists
+    /// (DeviceListener; an IOSDeviceConnection and its IOSDevice). Each new connection gets its device
     /// where one can be made (CreateDevice) and is begun connecting; one without a device is announced
     /// as unsupported. A phone that goes (unplugged, no longer listed) is lost: its connection is
     /// removed and announced, its device removed and disposed. Everything is static; an instance is
@@ -98,6 +101,9 @@ namespace ZALRELIN.Device
                 started = true;
             }
             bool watching = DeviceHelper.RegisterDevicesNotify(context, OnUsbChanged, null);
+            DeviceListener.Attached += OnIPhoneAttached;
+            DeviceListener.Detached += OnIPhoneDetached;
+            DeviceListener.Start();
             poll = new Timer(Poll, null, 0, Timeout.Infinite);
             return watching;
         }
@@ -114,6 +120,8 @@ namespace ZALRELIN.Device
                 started = false;
             }
             DeviceHelper.StopDevicesNotify();
+            DeviceListener.Attached -= OnIPhoneAttached;
+            DeviceListener.Detached -= OnIPhoneDetached;
             poll.Dispose();
             foreach (IDeviceConnection connection in Connections)
                 Remove(connection);
@@ -125,7 +133,24 @@ namespace ZALRELIN.Device
         /// </summary>
         private static IMobileDevice CreateDevice(IDeviceConnection connection)
         {
+            IOSDeviceConnection iPhone = connection as IOSDeviceConnection;
+            if (iPhone != null)
+                return new IOSDevice(iPhone);
             return null;
+        }
+
+        /// <summary>
+        /// An iPhone usbmuxd lists gets an IOSDeviceConnection over its AMDevice.
+        /// </summary>
+        private static void OnIPhoneAttached(AMDeviceListChangeEventArgs e)
+        {
+            if (started && Find(c => c is IIOSDeviceConnection && c.DeviceInfo.Id == e.Id.PSN) == null)
+                Add(new IOSDeviceConnection(new AMDevice(e.Id.PSN)));
+        }
+
+        private static void OnIPhoneDetached(AMDeviceListChangeEventArgs e)
+        {
+            Lose(c => c is IIOSDeviceConnection && c.DeviceInfo.Id == e.Id.PSN);
         }
 
         private static void OnUsbChanged(IEnumDevNodeInfo info, bool isArrival)

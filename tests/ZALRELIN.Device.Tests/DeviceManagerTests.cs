@@ -6,6 +6,8 @@ using Android.Hardware.Usb;
 using Phone;
 using Xunit;
 using ZALRELIN.Device.Android;
+using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.IOS.Protocols;
 
 namespace ZALRELIN.Device.Tests
 {
@@ -75,6 +77,38 @@ namespace ZALRELIN.Device.Tests
                 if (StandInPhone.Usb.DeviceList.ContainsKey(usb.DeviceName))
                     StandInPhone.Usb.Detach(usb);
                 AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out string result);
+            }
+        }
+
+        [Fact]
+        public void AnIPhoneUsbmuxdListsArrivesAsAPairedIOSDeviceAndLeavesWhenUnplugged()
+        {
+            BlockingCollection<Tuple<bool, IMobileDevice>> devices = new BlockingCollection<Tuple<bool, IMobileDevice>>();
+            DeviceListChangedEventHandler inserted = d => devices.Add(Tuple.Create(true, d)), removed = d => devices.Add(Tuple.Create(false, d));
+            DeviceManager.DeviceInserted += inserted;
+            DeviceManager.DeviceRemoved += removed;
+            try
+            {
+                using (TestIPhone phone = new TestIPhone())
+                {
+                    DeviceListener.Attach(phone.Phone);
+                    Tuple<bool, IMobileDevice> e;
+                    Assert.True(devices.TryTake(out e, 15000) && e.Item1);
+                    IOSDevice device = Assert.IsType<IOSDevice>(e.Item2);
+                    Assert.Same(device, DeviceManager.CurrentDevice);
+                    Assert.True(SpinWait.SpinUntil(() => device.Connection.Status == DeviceConnectionStatus.FinalConnect, 15000));
+                    Assert.True(((IIOSDeviceConnection)device.Connection).BaseDevice.HavePairedRecord());
+
+                    DeviceListener.Detach(phone.Udid);
+                    Assert.True(devices.TryTake(out e, 15000) && !e.Item1);
+                    Assert.Same(device, e.Item2);
+                    Assert.Empty(DeviceManager.Devices);
+                }
+            }
+            finally
+            {
+                DeviceManager.DeviceInserted -= inserted;
+                DeviceManager.DeviceRemoved -= removed;
             }
         }
 
