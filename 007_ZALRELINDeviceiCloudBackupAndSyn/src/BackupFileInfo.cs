@@ -21,6 +21,18 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
             get { return filePath; }
         }
 
+        /// <summary>
+        /// The device that reads this backup; it sets itself here when it is made.
+        /// </summary>
+        public iCloudBackupAndSyncDevice Device { get; internal set; }
+
+        /// <summary>
+        /// Whether the iCloud data chosen for download has come down into the backup's folders.
+        /// </summary>
+        public bool IsSyncLoaded { get; set; }
+
+        public iCloudBackupDownloadState DownloadState { get; set; }
+
         public string ContactDBFullPath
         {
             get { return GetFullPath("HomeDomain/Library/AddressBook/AddressBook.sqlitedb"); }

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 
 using ZALRELIN.Common;
-using ZALRELIN.MobileDevice;
 
 
 namespace ZALRELIN.Device.iCloudBackupAndSync

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZALRELIN.Common;
-using ZALRELIN.Device.Backup;
 using System.Data.SQLite;
 using ZALRELIN.Common.Data;
 using System.Diagnostics;

@@ -73,7 +73,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
             }
         }
 
-        public void iCloudApiToDeviceDimInfoCallBack(int reqType, int count, double totalSize, int error, long restTime)
+        public void iCloudApiToDeviceDimInfoCallBack(int reqType, int count, long totalSize, int error, long restTime)
         {
             System.Diagnostics.Trace.WriteLine(string.Format("<GetiCloudDataInfoTask> iCloudApiToDeviceDimInfo:{0},{1},{2},{3},{4}", reqType, count, totalSize, error, restTime));
             downloadProcessInfo.DownloadDateType = GetContentTypes(reqType);
@@ -87,7 +87,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
             }
         }
         static object lockobj = new object();
-        public void iCloudApiToDeviceProgressLocal(int reqType, int iCurCount, double iCurSize, int restTime)
+        public void iCloudApiToDeviceProgressLocal(int reqType, int iCurCount, long iCurSize, int restTime)
         {
             // The lock object is static, so it is shared by every instance.
             lock (lockobj)
@@ -141,7 +141,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
             }
         }
 
-        public void iCloudApiToDeviceInfoLocal(int reqType, int minTime, int totalSize)
+        public void iCloudApiToDeviceInfoLocal(int reqType, int minTime, long totalSize)
         {
 
         }
@@ -367,16 +367,16 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
         }
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void iCloudApiToDeviceDimInfo(int reqType, int count, double totalSize, int error, long restTime);
+        public delegate void iCloudApiToDeviceDimInfo(int reqType, int count, long totalSize, int error, long restTime);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void iCloudApiToDeviceError(int reqType, int erro);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void iCloudApiToDeviceInfo(int reqType, int minTime, int totalSize);
+        public delegate void iCloudApiToDeviceInfo(int reqType, int minTime, long totalSize);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void iCloudApiToDeviceProgress(int reqType, int iCurCount, double iCurSize, int restTime);
+        public delegate void iCloudApiToDeviceProgress(int reqType, int iCurCount, long iCurSize, int restTime);
 
         [DllImport("iCloudSyncApi", CharSet = CharSet.Auto, CallingConvention = CallingConvention.Cdecl)]
         public static extern int GetiCloudDataInfo(int type, iCloudApiToDeviceDimInfo dataInfoCallBack);

@@ -3,7 +3,6 @@
 using ZALRELIN.Common;
 using System;
 using System.Collections.Generic;
-using ZALRELIN.Device.Core;
 using System.IO;
 using System.Diagnostics;
 using System.Runtime.InteropServices;

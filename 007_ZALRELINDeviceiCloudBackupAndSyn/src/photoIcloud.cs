@@ -1,7 +1,6 @@
 using System.Reflection;
 
 using ZALRELIN.Common;
-using ZALRELIN.MobileDevice;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

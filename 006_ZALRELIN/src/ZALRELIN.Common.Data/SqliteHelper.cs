@@ -13,8 +13,9 @@ namespace ZALRELIN.Common.Data
     /// <summary>
     /// One SQLite file behind one connection. The connection opens on the first statement, so a
     /// path that does not exist yet is not created by constructing the helper. Rows are mapped to
-    /// records by column name: each column fills the public field of the same name, letter case
-    /// ignored; columns without a field are skipped and NULL leaves the field as it was.
+    /// records by column name: each column fills the public field (or, without one, the writable
+    /// property) of the same name, letter case ignored; other columns are skipped and NULL leaves
+    /// the member as it was.
     /// </summary>
     public class SqliteHelper : IDisposable
     {
@@ -314,10 +315,16 @@ namespace ZALRELIN.Common.Data
             using (SQLiteDataReader reader = ExecuteReader(sql, parameters))
             {
                 FieldInfo[] columns = new FieldInfo[reader.FieldCount];
+                PropertyInfo[] properties = new PropertyInfo[reader.FieldCount];
                 for (int i = 0; i < columns.Length; i++)
                 {
                     string name = reader.GetName(i);
                     columns[i] = Array.Find(fields, f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+                    if (columns[i] == null)
+                    {
+                        properties[i] = Array.Find(typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance),
+                            p => p.CanWrite && string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+                    }
                 }
                 while (rows.Count < maxRows && reader.Read())
                 {
@@ -325,9 +332,17 @@ namespace ZALRELIN.Common.Data
                     for (int i = 0; i < columns.Length; i++)
                     {
                         object value = reader.GetValue(i);
-                        if (columns[i] != null && value != null && !(value is DBNull))
+                        if (value == null || value is DBNull)
+                        {
+                            continue;
+                        }
+                        if (columns[i] != null)
                         {
                             columns[i].SetValue(row, ToFieldType(value, columns[i].FieldType));
+                        }
+                        else if (properties[i] != null)
+                        {
+                            properties[i].SetValue(row, ToFieldType(value, properties[i].PropertyType));
                         }
                     }
                     rows.Add((T)row);

@@ -271,6 +271,33 @@ namespace ZALRELIN.Configuration
             {
                 get { return ReadValue("ConnectApiHost", "connect-api.example"); }
             }
+
+            /// <summary>
+            /// The iCloud sign-in service (and its codes by SMS): a URL root, scheme and host, as
+            /// the iCloud services are reached over https.
+            /// </summary>
+            public string iCloudLoginUrl
+            {
+                get { return ReadValue("iCloudLoginUrl", "https://idmsa.example"); }
+            }
+
+            /// <summary>
+            /// The iCloud account service: account login and logout, trusted devices and
+            /// verification codes; a URL root. The account's data services are named in its
+            /// answer to the login.
+            /// </summary>
+            public string iCloudSetupUrl
+            {
+                get { return ReadValue("iCloudSetupUrl", "https://setup.example"); }
+            }
+
+            /// <summary>
+            /// The settings file of the iCloud requests (its requestParms); a full URL.
+            /// </summary>
+            public string iCloudConfigUrl
+            {
+                get { return ReadValue("iCloudConfigUrl", "https://config.example/DataBase2013/icloudservicesettings.json"); }
+            }
         }
     }
 }

@@ -628,9 +628,17 @@ namespace ZALRELIN.Device
         /// </summary>
         protected void OnProgress(double percent)
         {
+            OnProgress(percent, userState);
+        }
+
+        /// <summary>
+        /// Reports progress with state as the event's user state.
+        /// </summary>
+        protected void OnProgress(double percent, object state)
+        {
             lock (progressGate)
             {
-                CancelableProgressChangedEventArgs e = new CancelableProgressChangedEventArgs(percent, WorkingTime, EstimatingRemainingTime(), userState);
+                CancelableProgressChangedEventArgs e = new CancelableProgressChangedEventArgs(percent, WorkingTime, EstimatingRemainingTime(), state);
                 e.ProgressIncrement = percent - lastPercent;
                 OnProgress(e);
             }

@@ -83,7 +83,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloud
                     break;
                 }
 
-                uesDevice.AsyncTask.ThreadSleep(uInterval);
+                AsyncTask.ThreadSleep(uInterval);
             }
         }
 

@@ -1,7 +1,7 @@
 #pragma warning disable 1591, 0612, 3021
 #region Designer generated code
 
-using pb = global::Google.ProtoBuf;
+using pb = global::ProtoBuf;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

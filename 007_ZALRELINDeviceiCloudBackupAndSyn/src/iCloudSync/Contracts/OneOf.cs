@@ -1,0 +1,15 @@
+using pb = global::ProtoBuf;
+
+namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync.Contracts
+{
+    /// <summary>
+    /// A OneOf value of a synced Document; its fields are kept as extension data.
+    /// </summary>
+    [global::System.Serializable, pb::ProtoContract(Name = @"OneOf")]
+    public class OneOf : pb::IExtensible
+    {
+        private pb::IExtension extensionObject;
+        pb::IExtension pb::IExtensible.GetExtensionObject(bool createIfMissing)
+            { return pb::Extensible.GetExtensionObject(ref extensionObject, createIfMissing); }
+    }
+}
