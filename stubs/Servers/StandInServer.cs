@@ -5,7 +5,7 @@
 //                                        hardware id, OS code, INF signature, file name
 //   devices.json                         the device catalogue, added to by device reports
 //   reports.txt                          every report received, one a line: path, then its form
-// Any other GET serves the file at that path in the folder.
+// Any other GET serves the file at that path in the folder. The iCloud services are ICloudService's.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -25,10 +25,12 @@ namespace Servers
         private static readonly object fileLock = new object();
         private readonly HttpListener listener = new HttpListener();
         private readonly string root;
+        private readonly ICloudService icloud;
 
         public StandInServer(string root, int port)
         {
             this.root = root;
+            icloud = new ICloudService(root);
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
@@ -69,6 +71,8 @@ namespace Servers
         private void Answer(HttpListenerContext context)
         {
             HttpListenerResponse response = context.Response;
+            if (icloud.Answer(context))
+                return;
             try
             {
                 byte[] upload;
