@@ -118,7 +118,7 @@ static char *read_file(const char *path)
 
 static int make_dirs(const char *path)
 {
-    char buffer[4096];
+    char buffer[16384];
     char *p;
     snprintf(buffer, sizeof buffer, "%s", path);
     for (p = buffer + 1; *p; p++) {
@@ -168,7 +168,7 @@ static int compare_names(const void *a, const void *b)
 /* The regular files of the account's folder of a kind, sorted by name; their count. */
 static int list_files(const char *kind, char ***names, int64_t *total)
 {
-    char folder[4096], path[8192];
+    char folder[8192], path[16384];
     struct dirent *entry;
     struct stat info;
     int count = 0;
@@ -265,7 +265,7 @@ static int add_row(sqlite3 *db, const char *kind, const char *name, const char *
 static int download(const struct job *job)
 {
     const char *kind = kind_name(job->type);
-    char sync[4096], media[4096], source[8192], target[8192];
+    char sync[8192], media[12288], source[16384], target[16384];
     char **names;
     int64_t total, done = 0;
     int count, i, copied = 0, result = 0;
