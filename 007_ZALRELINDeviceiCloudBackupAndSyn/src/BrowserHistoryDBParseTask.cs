@@ -45,6 +45,10 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
 
         private bool LoadBrowserHistories(IBrowserHistoryDB db)
         {
+            foreach (BaseBrowserHistoryRecord record in db.GetItems())
+            {
+                owner.Histories.ListAdd(new BrowserHistory(owner, record));
+            }
             return true;
         }
     }

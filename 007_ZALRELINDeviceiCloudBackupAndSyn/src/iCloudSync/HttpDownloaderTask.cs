@@ -9,9 +9,12 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync
     /// Downloads a photo's original, or a note's attachment, from its download URL into a folder,
     /// under its file name (numbered when the folder already holds one of that name). A
     /// downloaded photo becomes a local file; the download fails on a failing HTTP status.
+    /// Downloads run side by side but report their completion one at a time, as the handlers
+    /// (PhotoDownloadManager's) count and list them unguarded.
     /// </summary>
     internal class HttpDownloaderTask : AsyncTask
     {
+        private static readonly object completedLock = new object();
         private readonly Photo photo;
         private readonly NoteAttachment attachment;
         private readonly string folder;
@@ -28,6 +31,14 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync
         {
             this.attachment = attachment;
             this.folder = folder;
+        }
+
+        protected override void OnCompleted(SyncCompletedEventArgs e)
+        {
+            lock (completedLock)
+            {
+                base.OnCompleted(e);
+            }
         }
 
         public Photo DownloadPhoto

@@ -140,6 +140,8 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync
             // Both counters cover only the current batch, which is what IsAllFail reads.
             this.uSuccessCount = 0;
             this.taskCount = 0;
+            // 清空数组
+            preSaveDBinfoDict.Clear();
             if (this.downloadPhotos.Count > 0)
             {
                 //异步回调事件 
@@ -191,8 +193,6 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync
                         ++this.taskCount;
                     }
                 }
-                // 清空数组
-                preSaveDBinfoDict.Clear();
                 // The buffer is emptied so the next DownloadPhoto call starts a new batch.
                 downloadPhotos.Clear();
             }
