@@ -76,6 +76,24 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void CodeBySmsVerifiesAndItsTrustTokenSparesTheNextCode()
+        {
+            using (ICloudAccount account = new ICloudAccount(server, JObject.Parse("{code:'112233', phoneNumber:'+46701234567'}")))
+            using (iCloudSyncClient client = SignIn(account))
+            {
+                Assert.True(client.Requires2sa);
+                Assert.False(ICloudAccount.Run(client.ValidateVerificationCode("112233", null)));
+                Assert.True(ICloudAccount.Run(client.SendVerificationCodeBySms(null)));
+                Assert.True(ICloudAccount.Run(client.ResendVerificationCode(null)));
+                Assert.True(ICloudAccount.Run(client.ValidateVerificationCode("112233", null)));
+
+                JObject renewed = Result<JObject>(client.RefreshToken());
+                Assert.False((bool)renewed["hsaChallengeRequired"]);
+                Assert.True(ICloudAccount.Run(client.LoadContacts(account.Device.ContactManager)));
+            }
+        }
+
+        [Fact]
         public void WrongPasswordIsRefused()
         {
             using (ICloudAccount account = new ICloudAccount(server))
