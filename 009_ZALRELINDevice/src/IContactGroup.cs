@@ -21,6 +21,8 @@ namespace ZALRELIN.Device
 
     public interface IContactGroupList : IMobileListSync, ICollection<IContactGroup>, IDataItemList
     {
+        object SyncRoot { get; }
+
         IContactGroup Add();
         IContactGroup Add(string name);
         void RemoveAt(int index);

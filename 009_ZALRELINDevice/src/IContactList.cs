@@ -5,8 +5,10 @@ namespace ZALRELIN.Device
     /// <summary>
     /// Contact collection with list-level sync and change tracking.
     /// </summary>
-    public interface IContactList : IMobileListSync, ICollection<IContact>, IDataItemList
+    public interface IContactList : IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, ICollection<IContact>, IDataItemList
     {
+        object SyncRoot { get; }
+
         IContact Add();
         IContact Add(string givenName, string middleName, string familyName);
         void RemoveAt(int index);

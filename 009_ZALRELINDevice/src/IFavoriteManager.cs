@@ -12,7 +12,7 @@ namespace ZALRELIN.Device
         object CoverMediaId { set; get; }
         IFavoriteItems Items { get; }
     }
-    public interface IFavoriteFolders : IMobileListSync, ICollection, IDataItemList
+    public interface IFavoriteFolders : IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, ICollection, IDataItemList
     {
         /// <summary>
         /// When no subClass is given, the first overload leaves the subclass to the implementation.

@@ -666,7 +666,7 @@ namespace ZALRELIN.Device
 
     #region Video
 
-    public interface IVideoFolderList : System.Collections.ICollection, System.Collections.IEnumerable, IDataItemList
+    public interface IVideoFolderList : System.Collections.ICollection, System.Collections.IEnumerable, IDataItemList, System.Collections.Generic.IEnumerable<IVideoFolder>
     {
         IVideoFolder Add(string path, MediaFolderCategory category);
 
@@ -688,7 +688,7 @@ namespace ZALRELIN.Device
         IVideoList Items { get; }
     }
 
-    public interface IVideoList : System.Collections.ICollection, System.Collections.IEnumerable, IDataItemList
+    public interface IVideoList : System.Collections.ICollection, System.Collections.IEnumerable, IDataItemList, System.Collections.Generic.IEnumerable<IVideo>
     {
         IVideo Add(string destFileName);
 

@@ -42,7 +42,18 @@ namespace ZALRELIN.Device
         BurstCover = 0x40,
         Raw = 0x80,
         IsBurstHandled = 0x100,
+        /// <summary>
+        /// The original file is on the device, not only in iCloud.
+        /// </summary>
+        ExistenceOriginal = 0x200,
 
+        /// <summary>
+        /// GalleryAvailable and HasAdjustments: the edited file is there; BurstPhotoCover: the
+        /// shot that stands for its burst.
+        /// </summary>
+        GalleryAvailable = Adjustment,
+        HasAdjustments = Adjustment,
+        BurstPhotoCover = BurstCover,
         Adjusted = Adjustment,
         LivePhoto = Live,
         Heic = HEIF,

@@ -47,9 +47,26 @@ namespace ZALRELIN.Device
         Delete = 0x400,
         Update = 0x800,
         /// <summary>
-        /// Add and Remove are other names of Insert and Delete.
+        /// The media are files in folders the device's file system shows (an Android phone).
+        /// </summary>
+        FileSystem = 0x1000,
+        /// <summary>
+        /// The device keeps a camera folder of its own that takes the camera's items.
+        /// </summary>
+        CameraFolder = 0x2000,
+        /// <summary>
+        /// Media folders have paths the items are put under.
+        /// </summary>
+        Path = 0x4000,
+        /// <summary>
+        /// Add and Remove are other names of Insert and Delete; Favorite of FavoriteFolder;
+        /// Thumbnailing of CanSetThumbnail; NotSupportCopy of DenyNotSupported (a file of an
+        /// extension the device does not support is not copied).
         /// </summary>
         Add = Insert,
         Remove = Delete,
+        Favorite = FavoriteFolder,
+        Thumbnailing = CanSetThumbnail,
+        NotSupportCopy = DenyNotSupported,
     }
 }

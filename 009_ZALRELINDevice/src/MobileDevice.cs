@@ -965,7 +965,7 @@ namespace ZALRELIN.Device
 		bool Snooze { get; set; }
 		string UID { get; set; }
 	}
-	public interface IAlarmClockList : ICollection, IMobileListSync, IDataItemList
+	public interface IAlarmClockList : ICollection, IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, IDataItemList
 	{
 		IAlarmClock Add(string label, int hour, int minutes, AlarmRepeats repeats, bool snooze, bool vibrate);
 		/// <summary>
@@ -1073,7 +1073,7 @@ namespace ZALRELIN.Device
 	{
 		IAppDocumentList Apps { get; }
 	}
-	public interface IAppItemList : ICollection, IMobileListSync, IDataItemList
+	public interface IAppItemList : ICollection, IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, IDataItemList
 	{
 		IDeviceAppItem Add(string fileName);
 		bool IsInstalled(IFileProvider source);
@@ -1193,7 +1193,7 @@ namespace ZALRELIN.Device
 		string Number { get; }
 		string UnCanonNumber { get; }
 	}
-	public interface IBlockedCallList : ICollection, IMobileListSync, IDataItemList
+	public interface IBlockedCallList : ICollection, IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, IDataItemList
 	{
 		IBlockedCallItem Add(string number, string unCanonNumber);
 		/// <summary>
@@ -1221,7 +1221,7 @@ namespace ZALRELIN.Device
 		int Position { get; set; }
 		bool Read { get; set; }
 	}
-	public interface IBookmarkList : ICollection, IMobileListSync, IDataItemList, IEnumerable<IBookmark>
+	public interface IBookmarkList : ICollection, IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, IDataItemList, IEnumerable<IBookmark>
 	{
 		IBookmark Add(string title, string url, int parentId, BookmarkType type);
 		void RemoveAt(int index);
@@ -1244,7 +1244,7 @@ namespace ZALRELIN.Device
 		int VisitCount { get; set; }
 		bool LoadSuccessful { get; set; }
 	}
-	public interface IBrowserHistoryList : ICollection, IMobileListSync, IDataItemList, IEnumerable<IBrowserHistory>
+	public interface IBrowserHistoryList : ICollection, IMobileListSync, IMobileSync, IMobileReadSync, IMobileWriteSync, IDataItemList, IEnumerable<IBrowserHistory>
 	{
 		IBrowserHistory Add(string title, string url, DateTime visitTime);
 

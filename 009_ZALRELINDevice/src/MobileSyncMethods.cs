@@ -21,11 +21,17 @@ namespace ZALRELIN.Device
         Sqlite = 0x1000,
         SyncWithTask = 0x2000,
         SyncWithCompletedHandler = 0x4000,
+        /// <summary>
+        /// Several items can be read (written) at once, each on its own thread.
+        /// </summary>
+        ParallelRead = 0x8000,
+        ParallelWrite = 0x10000,
 
         Load = Read,
         WriteBack = Write,
         SupportSave = Write,
         SyncPaging = Paged,
         LoadAndSave = Read | Write,
+        ReadAndWrite = Read | Write,
     }
 }

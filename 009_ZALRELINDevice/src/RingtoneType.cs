@@ -24,6 +24,7 @@ namespace ZALRELIN.Device
         NotifyRingtone = 0x00000040,
         [System.Reflection.Obfuscation]
         CallRingtone = Call,
+        PhoneRingtone = Call,
         [System.Reflection.Obfuscation]
         AlarmRingtone = Alarm,
     }

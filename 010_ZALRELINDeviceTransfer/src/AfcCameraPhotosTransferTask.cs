@@ -1,5 +1,4 @@
 using System.Collections;
-using ZALRELIN.Primitives;
 using WUL.Localization;
 
 namespace ZALRELIN.Device.Transfer

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using ZALRELIN.Common;
-using ZALRELIN.Primitives;
 using WUL.Localization;
 
 namespace ZALRELIN.Device.Transfer

@@ -121,7 +121,7 @@ namespace ZALRELIN.Device.Transfer
 											// Edited photos are pulled from their adjusted version
 											// and saved with the "adjust_" prefix; without an
 											// adjustment path the original is used.
-											if ((iIOSPhoto.PhotoState & PhotoState.HasAdjustments) == PhotoState.HasAdjustments)
+											if ((iIOSPhoto.PhotoState & IOSPhotoStates.HasAdjustments) == IOSPhotoStates.HasAdjustments)
 											{
 												if (!string.IsNullOrEmpty(iIOSPhoto.AdjustmentPath))
 												{

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 
 using WUL.Localization;
-using WUL.Utilities;
-using WUL.VirtualFS;
 
 namespace ZALRELIN.Device.Transfer
 {

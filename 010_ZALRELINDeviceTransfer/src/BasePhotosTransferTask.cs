@@ -7,7 +7,6 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Common;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Android;
-using ZALRELIN.Device.BackupRestore;
 
 using ZALRELIN.Device.Transfer;
 
@@ -103,14 +102,14 @@ namespace ZALRELIN.Device.Transfer
             string androidPhotoRootPath = IStorageSpaceInfosHelper.GetMaxAvailableStorageRootPath(destDevice.StorageInfos);
             string iosPhotoRootPath = sourceDevice.StorageInfos.Card.RootPath;
 
-            bool fromAndroid = (((IMediaCapacitability)sourceMgr).Capacitabilities & MediaCapacitabilities.FileSystem)
-                == MediaCapacitabilities.FileSystem;
-            bool toAndroid = (((IMediaCapacitability)destMgr).Capacitabilities & MediaCapacitabilities.FileSystem)
-                == MediaCapacitabilities.FileSystem;
-            bool cameraFolderSupport = (((IMediaCapacitability)destMgr).Capacitabilities & MediaCapacitabilities.CameraFolder)
-                == MediaCapacitabilities.CameraFolder;
-            bool hasFavorite = (((IMediaCapacitability)destDevice.PhotoManager).Capacitabilities & MediaCapacitabilities.Favorite)
-                == MediaCapacitabilities.Favorite;
+            bool fromAndroid = (((IMediaCapacitability)sourceMgr).Capacitabilities & MediaCapacitability.FileSystem)
+                == MediaCapacitability.FileSystem;
+            bool toAndroid = (((IMediaCapacitability)destMgr).Capacitabilities & MediaCapacitability.FileSystem)
+                == MediaCapacitability.FileSystem;
+            bool cameraFolderSupport = (((IMediaCapacitability)destMgr).Capacitabilities & MediaCapacitability.CameraFolder)
+                == MediaCapacitability.CameraFolder;
+            bool hasFavorite = (((IMediaCapacitability)destDevice.PhotoManager).Capacitabilities & MediaCapacitability.Favorite)
+                == MediaCapacitability.Favorite;
 
             if (!hasFavorite)
             {
@@ -259,8 +258,8 @@ namespace ZALRELIN.Device.Transfer
                         transferArgs.isTransferToHuawei = isTransferToHuawei;
 
                         bool isParallelTransfer = !inTransaction && ParallelTransfer
-                            && ((((IMobileSync)sourceMgr).SupportSyncMethods & SyncMethods.ParallelRead) == SyncMethods.ParallelRead)
-                            && ((((IMobileSync)destMgr).SupportSyncMethods & SyncMethods.ParallelWrite) == SyncMethods.ParallelWrite);
+                            && ((((IMobileSync)sourceMgr).SupportSyncMethods & MobileSyncMethods.ParallelRead) == MobileSyncMethods.ParallelRead)
+                            && ((((IMobileSync)destMgr).SupportSyncMethods & MobileSyncMethods.ParallelWrite) == MobileSyncMethods.ParallelWrite);
                         if (isParallelTransfer)
                         {
                             List<IPhoto> photoList = new List<IPhoto>();
@@ -306,7 +305,7 @@ namespace ZALRELIN.Device.Transfer
 
                 if (!isFromComputer && !IsCancelled && !this.inTransaction)
                 {
-                    if ((destMgr.SupportSyncMethods & Device.SyncMethods.ReadAndWrite) == Device.SyncMethods.Write)
+                    if ((destMgr.SupportSyncMethods & Device.MobileSyncMethods.ReadAndWrite) == Device.MobileSyncMethods.Write)
                     {
                         this.curTask = IMobileSyncHelper.Save((IMobileWriteSync)destMgr);
                         if (curTask != null)
@@ -346,8 +345,8 @@ namespace ZALRELIN.Device.Transfer
             IPhotoManager sourceMngr = sourceDevice.PhotoManager;
             IPhotoManager destMngr = destDevice.PhotoManager;
             bool fromFavorite = sourceMngr.FavoriteFolders != null;
-            bool toCamera = (((IMediaCapacitability)sourceMngr).Capacitabilities & MediaCapacitabilities.FileSystem)
-                == MediaCapacitabilities.FileSystem;
+            bool toCamera = (((IMediaCapacitability)sourceMngr).Capacitabilities & MediaCapacitability.FileSystem)
+                == MediaCapacitability.FileSystem;
 
             if (fromFavorite)
             {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using WUL.Localization;
 
 using ZALRELIN.Common;
-using ZALRELIN.Device.Miscellaneous;
 namespace ZALRELIN.Device.Transfer
 {
     /// <summary>

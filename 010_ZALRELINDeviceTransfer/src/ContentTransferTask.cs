@@ -233,7 +233,7 @@ namespace ZALRELIN.Device.Transfer
 			{
 				// Load ways switched off through DisableLoadWays are masked out before each
 				// request.
-				loadWay &= ~disableLoadWays;
+				loadWay &= ~(MobileResLoadWay)disableLoadWays;
 
 				if (loadKind == SyncLoadKind.ForceRefresh)
 				{
@@ -405,7 +405,7 @@ namespace ZALRELIN.Device.Transfer
 			IAsyncTask task = null;
 			if (readSync != null)
 			{
-				loadWay &= ~disableLoadWays;
+				loadWay &= ~(MobileResLoadWay)disableLoadWays;
 
 				if (loadKind == SyncLoadKind.ForceRefresh)
 				{
@@ -763,7 +763,7 @@ namespace ZALRELIN.Device.Transfer
 				{
 					readSync = SourceContentManager as IMobileReadSync;
 				}
-				f = readSync != null && (readSync.SyncSupports & SyncSupports.Load) == SyncSupports.Load;
+				f = readSync != null && (readSync.SyncSupports & MobileSyncSupports.Load) == MobileSyncSupports.Load;
 			}
 			return f;
 		}
@@ -778,14 +778,14 @@ namespace ZALRELIN.Device.Transfer
 			if (destDevice != null && DeviceConnectionHelper.IsCompatible(destDevice, itemCapacitab))
 			{
 				canPaste = true;
-				IMobileReadSync writeSync = DestWriteSync;
+				IMobileSync writeSync = DestWriteSync;
 				if (writeSync == null)
 				{
 					writeSync = DestContentManager as IMobileReadSync;
 				}
 				if (writeSync != null)
 				{
-					canPaste = ((writeSync.SyncSupports & SyncSupports.Save) == SyncSupports.Save);
+					canPaste = ((writeSync.SyncSupports & MobileSyncSupports.Save) == MobileSyncSupports.Save);
 				}
 			}
 			return canPaste;

@@ -7,14 +7,9 @@ using System.Collections;
 using System.ComponentModel;
 using System.Collections.Generic;
 using WUL.Localization;
-using Utilities;
 using ZALRELIN.Configuration;
 using ZALRELIN.Common;
 using ZALRELIN.Conversion;
-using ZALRELIN.Multimedia;
-using ZALRELIN.VirtualFS;
-using ZALRELIN.DeviceConnection;
-using ZALRELIN.IOSConnection;
 using ZALRELIN.Device.Android;
 namespace ZALRELIN.Device.Transfer
 {
@@ -58,7 +53,7 @@ namespace ZALRELIN.Device.Transfer
                     // An iOS photo whose original exists decides by the original's extension. If
                     // that is not HEIC, needConvert becomes false, no conversion runs and
                     // convertedFileName stays null, so the original is uploaded unchanged.
-                    if (photo != null && photo.PhotoState.IsSet(IOSPhotoState.ExistenceOriginal))
+                    if (photo != null && photo.PhotoState.IsSet(IOSPhotoStates.ExistenceOriginal))
                     {
                         var file = photo.GetFile(IOSPhotoFileType.Original);
                         needConvert = Conversion.HEIF.IsHEICFileExtension(file.GetFileExtension());
@@ -249,7 +244,7 @@ namespace ZALRELIN.Device.Transfer
         {
             var result = true;
             var cap = DestContentManager as IMediaCapacitability;
-            if (TransferThumbnail && cap != null && cap.Capacitabilities.IsSet(MediaCapacitabilities.Thumbnailing))
+            if (TransferThumbnail && cap != null && cap.Capacitabilities.IsSet(MediaCapacitability.Thumbnailing))
             {
                 try
                 {
@@ -306,7 +301,7 @@ namespace ZALRELIN.Device.Transfer
             // connection, the pending destination changes are rejected before reporting failure.
             if(!connectLocalClient && !CheckDeviceConnect())     
             {
-                destMedia.RejectChanges();             
+                ((IDataItem)destMedia).RejectChanges();
                 FireCompleted(false);
                 return false;
             }
@@ -325,7 +320,7 @@ namespace ZALRELIN.Device.Transfer
                 Stopwatch watch = new Stopwatch();
                 watch.Reset();
                 watch.Start();
-                TransferMediaThumbnail(sourceMedia, destMedia, inTransaction);
+                TransferMediaThumbnail(sourceMedia as IThumbnailMedia, destMedia as IThumbnailMedia, inTransaction);
                 watch.Stop();
                 // EncodeParams exposes this value, so it is stored before conversion starts.
                 this.encodeParams = encodeParams;

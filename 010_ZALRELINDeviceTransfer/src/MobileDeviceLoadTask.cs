@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ZALRELIN.Common;
-using ZALRELIN.Util;
 
 
 namespace ZALRELIN.Device.Transfer

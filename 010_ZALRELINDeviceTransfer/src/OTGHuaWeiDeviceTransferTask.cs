@@ -8,9 +8,6 @@ using ZALRELIN.Configuration;
 using ZALRELIN.Device;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.IOS;
-using ZALRELIN.Model;
-using ZALRELIN.WUL;
-using ZALRELIN.WUL.StreamSync;
 
 namespace ZALRELIN.Device.Transfer {
     /// <summary>

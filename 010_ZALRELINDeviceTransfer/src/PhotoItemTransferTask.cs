@@ -40,7 +40,7 @@ namespace ZALRELIN.Device.Transfer
                 string ext = sourcePhoto.Extension;
                 // An edited iPhone photo is judged by the extension of its edited file, since that
                 // is the file that gets copied.
-                if (photo != null && (photo.PhotoState & IOSPhotoState.GalleryAvailable) == IOSPhotoState.GalleryAvailable)
+                if (photo != null && (photo.PhotoState & IOSPhotoStates.GalleryAvailable) == IOSPhotoStates.GalleryAvailable)
                 {
                     IFileProvider fileProvider = photo.GetFile(IOSPhotoFileType.AlterImageAndVideo);
                     if (fileProvider != null)
@@ -133,8 +133,8 @@ namespace ZALRELIN.Device.Transfer
             if (iosSourcePhoto != null)
             {
                 burstID = iosSourcePhoto.BurstId;
-                isCoverFile = (iosSourcePhoto.PhotoState & IOSPhotoState.BurstPhotoCover) == IOSPhotoState.BurstPhotoCover;
-                if ((iosSourcePhoto.PhotoState & IOSPhotoState.GalleryAvailable) == IOSPhotoState.GalleryAvailable)
+                isCoverFile = (iosSourcePhoto.PhotoState & IOSPhotoStates.BurstPhotoCover) == IOSPhotoStates.BurstPhotoCover;
+                if ((iosSourcePhoto.PhotoState & IOSPhotoStates.GalleryAvailable) == IOSPhotoStates.GalleryAvailable)
                 {
                     IFileProvider fileProvider = iosSourcePhoto.GetFile(IOSPhotoFileType.AlterImageAndVideo);
                     if (fileProvider != null)
@@ -186,8 +186,8 @@ namespace ZALRELIN.Device.Transfer
                     }
                     destFileName = UnixPath.ChangeExtension(destFileName, formatExt);
                 }
-                else if ((this.destDevice.PhotoManager.Capacitabilities & MediaCapacitabilities.NotSupportCopy) 
-                    == MediaCapacitabilities.NotSupportCopy)
+                else if ((this.destDevice.PhotoManager.Capacitabilities & MediaCapacitability.NotSupportCopy) 
+                    == MediaCapacitability.NotSupportCopy)
                 {
                     //(目标容量不支持的文件格式，并且不要求需要转换)
                     this.ErrorText = ML.GetText("INF_PhoneTransferMain_NotSupportCopy", "data not Support");

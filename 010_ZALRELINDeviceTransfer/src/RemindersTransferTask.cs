@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using WUL.Localization;
-using WUL.VirtualFS;
 
 using ZALRELIN.Common;
-using ZALRELIN.Device.Miscellaneous;
 
 namespace ZALRELIN.Device.Transfer
 {

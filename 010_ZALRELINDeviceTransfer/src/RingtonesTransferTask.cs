@@ -3,10 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Diagnostics;
 using ZALRELIN.Common;
-using ZALRELIN.Device.FM.MusicReferences;
-using ZALRELIN.Composite;
-using ZALRELIN.Device.RingtoneManager;
-using Brain.Util.AudioHelper;
 using System.Collections.Generic;
 namespace ZALRELIN.Device.Transfer
 {
@@ -84,12 +80,12 @@ namespace ZALRELIN.Device.Transfer
                         var tmpPath = ringtone.Path.Replace("/storage/emulated/0", "/sdcard");
                         var strId = Convert.ToString(ringtone.Id);
                         Loger.Trace("<RingtonesTransferTask> SettingRingtone Type:"+ringtone.Type+",tmpPath: " + tmpPath +",strId:" + strId);
-                        if ((ringtone.Type & MediaState.PhoneRingtone) == MediaState.PhoneRingtone)
+                        if ((ringtone.Type & RingtoneType.PhoneRingtone) == RingtoneType.PhoneRingtone)
                         {
                             destDevice.Settings.SoundSetting.CallRingtone = tmpPath;
                             doSetting = true;
                         }
-                        if ((ringtone.Type & MediaState.Alarm) == MediaState.Alarm)
+                        if ((ringtone.Type & RingtoneType.Alarm) == RingtoneType.Alarm)
                         {
                             destDevice.Settings.SoundSetting.NotifyRingtone = tmpPath;
                             doSetting = true;
@@ -225,9 +221,9 @@ namespace ZALRELIN.Device.Transfer
                 destExtension = System.IO.UnixPath.GetExtensionWithoutDot(srcRingtone.Path);
             }
 
-            var src_Path = sourceRingtoneManager.Capacitabilities & MediaCapacitabilities.Path;
-            var dest_Path = destRingtoneManager.Capacitabilities & MediaCapacitabilities.Path;
-            if (!((src_Path & dest_Path) == MediaCapacitabilities.Path))
+            var src_Path = sourceRingtoneManager.Capacitabilities & MediaCapacitability.Path;
+            var dest_Path = destRingtoneManager.Capacitabilities & MediaCapacitability.Path;
+            if (!((src_Path & dest_Path) == MediaCapacitability.Path))
             {
                 destFileName = srcRingtone.Title + "." + destExtension;
             }

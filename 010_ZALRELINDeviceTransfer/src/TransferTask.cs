@@ -1,11 +1,7 @@
 using System;
 using ZALRELIN.Device;
-using ZALRELIN.Device.RingtoneManager;
 using System.IO;
 using System.Security.Cryptography;
-using ZALRELIN.Transfer.DataTypes;
-using ZALRELIN.Composite;
-using ZALRELIN.Transfer;
 
 namespace ZALRELIN.Device.Transfer
 {

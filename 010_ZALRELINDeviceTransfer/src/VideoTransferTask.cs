@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 using ZALRELIN.Common;
-using ZALRELIN.Composite;
 using Microsoft.Win32;
-using ZALRELIN.Device.WMV.VIDEO;
 
 namespace ZALRELIN.Device.Transfer
 {
@@ -49,8 +47,8 @@ namespace ZALRELIN.Device.Transfer
 
             string destFileName = System.IO.PathUtils.ReplaceFileNameInvalidChars(path, '_');
 
-            bool destSupportPath = ((destDevice.VideoManager.Capacitabilities & MediaCapacitabilities.Path) == MediaCapacitabilities.Path);
-            bool sourceSupportPath = ((sourceDevice.VideoManager.Capacitabilities & MediaCapacitabilities.Path) == MediaCapacitabilities.Path);
+            bool destSupportPath = ((destDevice.VideoManager.Capacitabilities & MediaCapacitability.Path) == MediaCapacitability.Path);
+            bool sourceSupportPath = ((sourceDevice.VideoManager.Capacitabilities & MediaCapacitability.Path) == MediaCapacitability.Path);
             if (!(sourceSupportPath && destSupportPath))
             {
                 destFileName = System.IO.UnixPath.CombineExtension(System.IO.PathUtils.ReplaceFileNameInvalidChars(srcVideo.Title, '_'), videoExtension);

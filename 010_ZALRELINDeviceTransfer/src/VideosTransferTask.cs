@@ -6,9 +6,6 @@ using System.Security.Cryptography;
 using System.Diagnostics;
 using System.Linq;
 using ZALRELIN.Common;
-using ZALRELIN.Device.RingtoneManager;
-using ZALRELIN.Transfer.DataTypes;
-using ZALRELIN.Composite;
 
 
 namespace ZALRELIN.Device.Transfer
@@ -113,8 +110,8 @@ namespace ZALRELIN.Device.Transfer
             IVideoManager destVideoManager = this.destDevice.VideoManager;
             string destRootPath = destDevice.StorageInfos.GetMaxAvailableStorageRootPath();
             string sourceRootPath = this.sourceDevice.StorageInfos.Card.RootPath;
-            bool sourceSupportsPath = ((sourceVideoManager.Capacitabilities & MediaCapacitabilities.Path) == MediaCapacitabilities.Path);
-            bool destSupportsPath = ((destVideoManager.Capacitabilities & MediaCapacitabilities.Path) == MediaCapacitabilities.Path);
+            bool sourceSupportsPath = ((sourceVideoManager.Capacitabilities & MediaCapacitability.Path) == MediaCapacitability.Path);
+            bool destSupportsPath = ((destVideoManager.Capacitabilities & MediaCapacitability.Path) == MediaCapacitability.Path);
 
             IVideoFolder destDefVideoFolder = null;
             IVideoFolder destDefVideoScreenFolder = null;

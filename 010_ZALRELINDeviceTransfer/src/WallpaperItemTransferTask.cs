@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using WUL.Localization;
-using WUL.Utilities;
 
-using ZALRELIN.Device.Settings;
-using WUL.VirtualFS;
 
 namespace ZALRELIN.Device.Transfer
 {

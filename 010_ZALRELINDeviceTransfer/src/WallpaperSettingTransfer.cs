@@ -1,12 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using ZALRELIN.Device.Media;
-using ZALRELIN.Device.Settings;
 
 using WUL.Localization;
-using WUL.Threading;
-using WUL.VirtualFS;
 
 using ZALRELIN.Common;
 

@@ -6,7 +6,7 @@ namespace ZALRELIN.Conversion
     /// <summary>
     /// HEIF/HEIC images (the iPhone's photo format), told apart by file name.
     /// </summary>
-    public static class HEIF
+    public static partial class HEIF
     {
         public static bool IsHEICFile(string fileName)
         {

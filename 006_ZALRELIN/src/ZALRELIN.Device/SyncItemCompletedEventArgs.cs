@@ -14,6 +14,14 @@ namespace ZALRELIN.Device
             Action = action;
         }
 
+        /// <summary>
+        /// The end of an item's work done by a task of its own: the task is the item.
+        /// </summary>
+        public SyncItemCompletedEventArgs(IAsyncTask task, object userState, SyncResult result, int errorCode, string errorText)
+            : this(userState, task, result, errorCode, errorText, SyncItemAction.None)
+        {
+        }
+
         public object Item { get; private set; }
 
         public SyncItemAction Action { get; private set; }

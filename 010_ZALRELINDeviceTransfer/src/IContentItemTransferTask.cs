@@ -1,0 +1,16 @@
+namespace ZALRELIN.Device.Transfer
+{
+    /// <summary>
+    /// The task that moves one item of a content task.
+    /// </summary>
+    public interface IContentItemTransferTask : IMobileTransferTask
+    {
+        object SourceItem { get; }
+
+        object DestItem { get; }
+
+        long ContentSize { get; }
+
+        long ProcessedSize { get; }
+    }
+}

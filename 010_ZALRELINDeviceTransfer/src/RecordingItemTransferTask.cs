@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+
+namespace ZALRELIN.Device.Transfer
+{
+    /// <summary>
+    /// Moves one recording into the destination's recordings, converted when the destination does
+    /// not play its format and ConvertOnDemand is set.
+    /// </summary>
+    public class RecordingItemTransferTask : PlayableMediaItemTransferTask
+    {
+        public RecordingItemTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice, IRecordingMedia sourceItem, TransferOptions options)
+            : base(sourceDevice, destDevice, sourceItem, TransferContentType.Recordings, options)
+        {
+        }
+
+        public bool Transfer(bool inTransaction, Dictionary<string, IPlayableMedia> skipDuplicateDict, ref int duplicatedCount)
+        {
+            StartWorking();
+            IPlayableMedia source = this.SourceMedia;
+            IRecordingManager destManager = destDevice.RecordingManager;
+            if (source.Size == 0)
+            {
+                this.ErrorText = WUL.Localization.ML.GetText("INF_Transfer_Error_File", "Recording.Size == 0 Error file!");
+                this.Step = ContentItemTransferStep.Failure;
+                FireCompleted(false);
+                return false;
+            }
+
+            string extension = string.IsNullOrEmpty(source.Extension) ? System.IO.UnixPath.GetExtensionWithoutDot(source.Path) : source.Extension;
+            string destFileName = System.IO.PathUtils.ReplaceFileNameInvalidChars(source.FileName, '_');
+            bool needConvert = !destManager.IsSupportFileExtension(extension);
+            if (needConvert)
+            {
+                if (this.ConvertOnDemand)
+                {
+                    destFileName = System.IO.UnixPath.ChangeExtension(destFileName, destManager.EncodeParams.FormatExt);
+                }
+                else if (destManager.IsDenyNotSupported())
+                {
+                    this.ErrorText = WUL.Localization.ML.GetText("INF_PhoneTransferMain_NotSupportCopy", "data not Support");
+                    this.Step = ContentItemTransferStep.Failure;
+                    FireCompleted(false);
+                    return false;
+                }
+                else
+                {
+                    needConvert = false;
+                }
+            }
+
+            if (skipDuplicateDict != null && skipDuplicateDict.ContainsKey(MakeSkipDuplicateKey(destDevice, string.Empty, destFileName, source.Size, needConvert)))
+            {
+                duplicatedCount++;
+                FireCompleted(true);
+                return true;
+            }
+
+            IRecordingMedia recording = destManager.Recordings.Add(destFileName);
+            this.DestMedia = recording;
+            return recording != null && TransferMedia(source, recording, source.FileName, destFileName, destManager.EncodeParams, needConvert, inTransaction);
+        }
+
+        public override IMobileResManager SourceContentManager
+        {
+            get { return sourceDevice.RecordingManager; }
+        }
+
+        public override IMobileResManager DestContentManager
+        {
+            get { return destDevice.RecordingManager; }
+        }
+    }
+}
