@@ -29,16 +29,6 @@ namespace ZALRELIN.Device.Transfer
             get { return sourceItem; }
         }
 
-        public object DestItem
-        {
-            get { return destItem; }
-        }
-
-        public TransferContentType ContentType
-        {
-            get { return contentType; }
-        }
-
         public virtual long ContentSize
         {
             get { return 0; }

@@ -5,12 +5,6 @@ namespace ZALRELIN.Device.Transfer
     /// </summary>
     public interface IContentItemTransferTask : IMobileTransferTask
     {
-        object SourceItem { get; }
-
-        object DestItem { get; }
-
         long ContentSize { get; }
-
-        long ProcessedSize { get; }
     }
 }

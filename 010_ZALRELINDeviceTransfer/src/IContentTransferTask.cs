@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.ComponentModel;
 
 namespace ZALRELIN.Device.Transfer
 {
@@ -14,8 +12,6 @@ namespace ZALRELIN.Device.Transfer
 
         IMobileResManager SourceContentManager { get; }
 
-        IMobileResManager DestContentManager { get; }
-
         bool CanContinue { get; }
 
         bool HasLoaded { get; }
@@ -24,9 +20,9 @@ namespace ZALRELIN.Device.Transfer
 
         long ContentSize { get; }
 
-        int TransferCount { get; set; }
+        int TransferCount { get; }
 
-        long TransferSize { get; set; }
+        long TransferSize { get; }
 
         int ProcessedCount { get; }
 
@@ -37,8 +33,6 @@ namespace ZALRELIN.Device.Transfer
         long SucceededSize { get; }
 
         int DuplicatedCount { get; }
-
-        ICollection TransferItems { get; set; }
 
         bool CanLoad();
 
@@ -68,11 +62,5 @@ namespace ZALRELIN.Device.Transfer
         void EstimatingInit();
 
         TimeSpan EstimatingRemainingTime();
-
-        event ProgressChangedEventHandler LoadProgressChanged;
-
-        event SyncCompletedHandler LoadCompleted;
-
-        event SyncCompletedHandler ItemCompleted;
     }
 }

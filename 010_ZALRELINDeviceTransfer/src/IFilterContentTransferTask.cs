@@ -5,6 +5,5 @@ namespace ZALRELIN.Device.Transfer
     /// </summary>
     public interface IFilterContentTransferTask : IContentTransferTask
     {
-        int FilterContentCount { get; }
     }
 }

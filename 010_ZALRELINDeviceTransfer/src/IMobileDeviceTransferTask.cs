@@ -1,6 +1,3 @@
-using System;
-using System.ComponentModel;
-
 namespace ZALRELIN.Device.Transfer
 {
     /// <summary>
@@ -8,20 +5,5 @@ namespace ZALRELIN.Device.Transfer
     /// </summary>
     public interface IMobileDeviceTransferTask : IMobileTransferTask
     {
-        TransferContentType TaskContents { get; }
-
-        int TotalTransferCount { get; }
-
-        long TotalTransferSize { get; }
-
-        int TotalSucceededCount { get; }
-
-        long TotalSucceededSize { get; }
-
-        int TotalDuplicatedCount { get; }
-
-        IAsyncTask ClearCacheFiles(ExpectTaskState expectState, TransferClearCacheFilesOptions options, SyncCompletedHandler completed, object userState);
-
-        event ProgressChangedEventHandler LoadProgressChanged;
     }
 }

@@ -8,7 +8,5 @@ namespace ZALRELIN.Device.Transfer
         IMobileDevice SourceDevice { get; }
 
         IMobileDevice DestDevice { get; set; }
-
-        TransferOptions Options { get; set; }
     }
 }
