@@ -46,6 +46,11 @@ namespace ZALRELIN.Device.IOS
                 return task;
             }
 
+            public IAsyncTask Save(SyncCompletedHandler completed, object userState)
+            {
+                throw new NotSupportedException("An iPhone's bookmarks are only read.");
+            }
+
             private bool OnLoad(AsyncTask task, object state)
             {
                 this.syncState = SyncState.Loading;

@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.IOS
     internal class IOSContactManager : IContactManager
     {
         private readonly IOSDevice device;
-        private readonly ContactList contacts = new ContactList();
+        private readonly ContactList contacts;
         private readonly ContactGroupList groups = new ContactGroupList();
         private readonly ContactAccountList accounts = new ContactAccountList();
         private SyncState syncState = SyncState.Initial;
@@ -20,6 +20,7 @@ namespace ZALRELIN.Device.IOS
         public IOSContactManager(IOSDevice device)
         {
             this.device = device;
+            this.contacts = new ContactList(this);
             this.accounts.Owner = this;
         }
 
@@ -70,8 +71,32 @@ namespace ZALRELIN.Device.IOS
             return success;
         }
 
+        /// <summary>
+        /// The contacts load with their manager.
+        /// </summary>
         internal class ContactList : DataItemList<Contact, IContact>, IContactList
         {
+            private readonly IOSContactManager owner;
+
+            public ContactList(IOSContactManager owner)
+            {
+                this.owner = owner;
+            }
+
+            public MobileSyncMethods SupportSyncMethods { get { return MobileSyncMethods.Read; } }
+            public SyncState SyncState { get { return this.owner.SyncState; } }
+            public MobileSyncSupports SyncSupports { get { return MobileSyncSupports.Load; } }
+
+            public IAsyncTask Load(SyncCompletedHandler completed, object userState)
+            {
+                return this.owner.Load(completed, userState);
+            }
+
+            public IAsyncTask Save(SyncCompletedHandler completed, object userState)
+            {
+                return this.Save(completed, null, userState);
+            }
+
             public IContact Add()
             {
                 throw new NotSupportedException("An iPhone's contacts are only read.");
