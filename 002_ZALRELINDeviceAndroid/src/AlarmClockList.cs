@@ -102,6 +102,7 @@ namespace ZALRELIN.Device.Android
                         // Loaded alarms always get AlarmRepeats.Default, and the packet's vibrate
                         // flag is passed in the snooze position with vibrate set to false.
                         AlarmClockItem ac = new AlarmClockItem(this.owner, item.title, item.hour, item.minutes, AlarmRepeats.Default, item.vibrate, false);
+                        ac.Id = item.id;
                         this.ListAdd(ac);
                         // Accepting changes right away keeps loaded items out of GetChanges, so a
                         // later save does not echo them back.

@@ -1,25 +1,12 @@
 using System;
 using System.IO;
 using ZALRELIN.Common;
-using ZALRELIN.Device.UsbDevices;
-using ZALRELIN.Device.CDMA;
-using ZALRELIN.Device.Inst.GSMInst;
-using ZALRELIN.Device.Inst.CDMAInst;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.Android.Protocols;
 using ZALRELIN.Device.Android.Protocols.Packets;
 using ZALRELIN.Configuration;
-using ZALRELIN.Device.Android.Protocols.FileSystem;
-using ZALRELIN.Device.Inst;
-using ZALRELIN.Device.Android.Helper;
-using ZALRELIN.Device.Android.Protocols.Utility;
 using System.Drawing;
-using ZALRELIN.Device.Device.Android;
-using ZALRELIN.Device.Localization;
 using ZALRELIN.Device.Android.Protocols.TelephonyPhonebook;
-using ZALRELIN.Device.Android.Protocols.Provider;
-using ZALRELIN.ADBTools;
-using ZALRELIN.WpdPack.Utils;
 using ZALRELIN.Device;
 
 namespace ZALRELIN.Device.Android

@@ -5,7 +5,7 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// Android平台的文件系统资源基类
     /// </summary>
-    abstract class AndroidFileSystemInfo : BaseDeviceFileSystemInfo, IMobileItemSync
+    abstract class AndroidFileSystemInfo : BaseDeviceFileSystemInfo, IMobileItemSync, IDeviceFileSystemInfo
     {
         /// <summary>
         /// 所有者
@@ -69,7 +69,7 @@ namespace ZALRELIN.Device.Android
                 base.LastWriteTime = fi.LastWriteTime;
                 base.FileType = fi.IsFolder ? FileSystemType.Folder : FileSystemType.File;
                 // Read-only is set whenever the Write attribute flag is absent.
-                base.IsReadOnly = !((fi.FileAttributes & FileAttributes.Write) == FileAttributes.Write);
+                base.IsReadOnly = !((fi.FileAttributes & FileAttribute.Write) == FileAttribute.Write);
                 AndroidFileInfo2 afi = this as AndroidFileInfo2;
                 if (afi != null)
                 {

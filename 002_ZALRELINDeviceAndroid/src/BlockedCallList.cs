@@ -1,6 +1,7 @@
 using ZALRELIN.Device.Base;
 using ZALRELIN.Device.Android.Protocols;
 using ZALRELIN.Device.Android.Protocols.Packets;
+using System.IO;
 
 
 namespace ZALRELIN.Device.Android
@@ -87,9 +88,9 @@ namespace ZALRELIN.Device.Android
                 {
                     foreach (BlockedNumberItem node in response.items)
                     {
-                        // Loaded entries keep only the two numbers. The phone id in the node is
-                        // not copied, so they keep the default Id.
+                        // Loaded entries keep the two numbers and the phone's id.
                         BlockedCallItem item = new BlockedCallItem(node.originalnumber, node.enumber);
+                        item.Id = node.id;
                         this.ListAdd(item);
                         item.AcceptChanges();
                     }

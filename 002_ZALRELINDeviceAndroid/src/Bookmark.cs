@@ -101,6 +101,7 @@ namespace ZALRELIN.Device.Android
         {
             if (e.State == IQResponseType.response)
             {
+                AcceptChanges();
             }
         }
         #endregion

@@ -211,8 +211,8 @@ namespace ZALRELIN.Device.Android
         }
 
         /// <summary>
-        /// Loaded bookmarks get parent 0 and type Google, since the response items carry only title
-        /// and url.
+        /// Loaded bookmarks get parent 0 and type Google, since the response items carry only id,
+        /// title and url.
         /// </summary>
         private void OnLoad(object sender, IQResponseEventArgs e)
         {
@@ -226,6 +226,7 @@ namespace ZALRELIN.Device.Android
                     foreach (BookmarkItem item in response.items) //store
                     {
                         Bookmark m = new Bookmark(this.owner, item.title, item.url, 0, BookmarkType.Google);
+                        m.Id = item.id;
                         this.ListAdd(m);
                         m.AcceptChanges();
                     }

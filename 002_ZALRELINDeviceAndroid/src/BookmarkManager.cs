@@ -85,7 +85,7 @@ namespace ZALRELIN.Device.Android
                 case PurposeOfPrepareSave.Save:
                     if (this.bookmarks.SyncState == SyncState.Loaded)
                         return new DummyAsyncTask(true, completed, userState);
-                    Common.Loger.WriteLine("Android bookmarks loading", Common.LogLevel.Trace | Common.LogLevel.Detail);
+                    ZALRELIN.Common.Loger.WriteLine("Android bookmarks loading", ZALRELIN.Common.LogLevel.Trace | ZALRELIN.Common.LogLevel.Detail);
                     return this.bookmarks.Load(completed, userState);
                 // Selecting the entire device empties the local list before saving.
                 case PurposeOfPrepareSave.SelectEntireDevice:

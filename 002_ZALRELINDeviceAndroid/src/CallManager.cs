@@ -138,7 +138,7 @@ namespace ZALRELIN.Device.Android
                     }
                     else
                     {
-                        Common.Loger.WriteLine("Android calllog loading", Common.LogLevel.All);
+                        ZALRELIN.Common.Loger.WriteLine("Android calllog loading", ZALRELIN.Common.LogLevel.All);
                         return this.Load(completed, userState);
                     }
                 // SaveAll first wipes the phone's call history, so the save that follows rebuilds

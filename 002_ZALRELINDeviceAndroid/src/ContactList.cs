@@ -198,7 +198,7 @@ namespace ZALRELIN.Device.Android
                 DeviceHelper.AndroidHelper.LocalContactManager.Instance != null)
             {
                 MultiAsyncTask task = new MultiAsyncTask(
-                OnSaveContacts, callback, userState);
+                OnSaveContacts, userState);
 
                 // Only contacts reported by GetChanges are written; with no changes the task holds
                 // no subtasks.

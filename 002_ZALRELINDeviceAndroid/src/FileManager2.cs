@@ -341,6 +341,11 @@ namespace ZALRELIN.Device.Android
             get { return MobileSyncSupports.AsyncLoad; }
         }
 
+        public MobileSyncMethods SupportSyncMethods
+        {
+            get { return MobileSyncMethods.Read | MobileSyncMethods.SyncWithTask; }
+        }
+
         #endregion
     }
 

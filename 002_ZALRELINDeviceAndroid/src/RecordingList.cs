@@ -1,5 +1,6 @@
 using ZALRELIN.Common;
 using ZALRELIN.Device.Android.Serialization;
+using System.IO;
 
 
 

@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.Android
 	/// Lists voice recordings from known folders on the phone's storage and keeps their metadata in
 	/// a plist file there.
 	/// </summary>
-	class RecordingManager : ReadWriteSync, IRecordingManager
+	class RecordingManager : ReadWriteSync, IRecordingManager, IMobilePrepareSaveSync
 	{
 		const string RecordingsListFileName = "Recordings.list";
 

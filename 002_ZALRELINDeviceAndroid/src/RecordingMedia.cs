@@ -1,5 +1,4 @@
 using ZALRELIN.Device.Android.Serialization;
-using ZALRELIN.Device.Android.Conversion;
 
 
 namespace ZALRELIN.Device.Android

@@ -1,7 +1,7 @@
 using ZALRELIN.Device.Android.Serialization;
 using ZALRELIN.Device;
-using ZALRELIN.Resources;
 using ZALRELIN.Common;
+using System.IO;
 
 namespace ZALRELIN.Device.Android
 {

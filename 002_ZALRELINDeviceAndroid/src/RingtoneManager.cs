@@ -3,10 +3,8 @@ using ZALRELIN.Device.Android.Serialization;
 using ZALRELIN.Device;
 using System.IO;
 using System.Diagnostics;
-using ZALRELIN.Resources;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
-using ZALRELIN.Device.Android.Database;
 
 namespace ZALRELIN.Device.Android
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using ZALRELIN.Common;
 using ZALRELIN.Device.Android.Protocols;
 using ZALRELIN.Device.Android.Protocols.Packets;
-using ZALRELIN.Device.Android.Conversion;
 
 
 namespace ZALRELIN.Device.Android
@@ -67,8 +66,8 @@ namespace ZALRELIN.Device.Android
 					}
 					else
 					{
-						// Only reached when the cast above failed, so saveTask is null here.
-						ExecuteTask(saveTask, 0);
+						// A task that is not a data item's (a removal) is run by itself.
+						ExecuteTask(task, 0);
 					}
 				}
 

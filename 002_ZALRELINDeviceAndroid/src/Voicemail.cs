@@ -1,7 +1,6 @@
 using System;
 using ZALRELIN.Device.Android.Serialization;
 using ZALRELIN.Device;
-using ZALRELIN.Device.MediaInfo;
 using ZALRELIN.Device.Android.Protocols.Packets;
 
 namespace ZALRELIN.Device.Android

@@ -2,6 +2,7 @@ using System;
 using ZALRELIN.Device.Android.Serialization;
 using ZALRELIN.Device;
 using ZALRELIN.Common;
+using System.IO;
 //电话留言
 namespace ZALRELIN.Device.Android
 {

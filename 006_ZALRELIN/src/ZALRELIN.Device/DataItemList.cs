@@ -10,7 +10,7 @@ namespace ZALRELIN.Device
     /// phone are accepted after ListAdd. Remove and Clear mark items Deleted, and deleted items
     /// stay in the list until their change is accepted.
     /// </summary>
-    public class DataItemList<T, TI> : IList<TI>, ICollection, IDataItemList, IDataItemListInternal
+    public class DataItemList<T, TI> : IList<TI>, ICollection, IDataItemList, IDataItemListInternal, DataItemListInternal
         where T : class, TI
         where TI : class
     {
@@ -62,6 +62,11 @@ namespace ZALRELIN.Device
         /// Rises by one each time the list has been loaded again.
         /// </summary>
         public int Version
+        {
+            get { return version; }
+        }
+
+        int DataItemListInternal.SyncVersion
         {
             get { return version; }
         }
@@ -168,6 +173,27 @@ namespace ZALRELIN.Device
         public T[] GetChanges()
         {
             return items.FindAll(item => ((IDataItem)item).Modified).ToArray();
+        }
+
+        /// <summary>
+        /// The items a save of the item that owns this list sends, by the owner's state: all of
+        /// them for an added owner, the changed ones for a modified owner, none otherwise.
+        /// </summary>
+        public T[] GetSubChanges(DataItemState ownerState)
+        {
+            if (ownerState == DataItemState.Added)
+            {
+                return items.ToArray();
+            }
+            return ownerState == DataItemState.Modified ? GetChanges() : new T[0];
+        }
+
+        /// <summary>
+        /// The records of the items, in list order, as R.
+        /// </summary>
+        public R[] GetRecords<R>()
+        {
+            return items.ConvertAll(item => (R)((IDataItem)item).Record).ToArray();
         }
 
         public void AcceptChanges()

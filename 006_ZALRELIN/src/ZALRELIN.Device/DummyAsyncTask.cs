@@ -15,6 +15,17 @@ namespace ZALRELIN.Device
         {
         }
 
+        /// <summary>
+        /// The end of an item's save that had nothing to send; completed gets it as an item's end.
+        /// </summary>
+        public DummyAsyncTask(bool success, SyncItemCompletedHandler completed, object userState)
+            : base(null, userState)
+        {
+            if (completed != null)
+                Completed += delegate(object sender, SyncCompletedEventArgs e) { completed(sender, new SyncItemCompletedEventArgs(e, SyncItemAction.None)); };
+            FireCompleted(success);
+        }
+
         public DummyAsyncTask(bool success, string errorText, SyncCompletedHandler completed, object userState)
             : base(completed, userState)
         {

@@ -14,6 +14,14 @@ namespace ZALRELIN.Device
             Action = action;
         }
 
+        /// <summary>
+        /// The end of an item's task, told by how the task ended; the item is not known to e.
+        /// </summary>
+        public SyncItemCompletedEventArgs(SyncCompletedEventArgs e, SyncItemAction action)
+            : this(e.UserState, null, e.Result, e.ErrorCode, e.ErrorText, action)
+        {
+        }
+
         public object Item { get; private set; }
 
         public SyncItemAction Action { get; private set; }

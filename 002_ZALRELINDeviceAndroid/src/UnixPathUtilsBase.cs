@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+
+namespace ZALRELIN.Device.Android
+{
+    /// <summary>
+    /// The paths of a phone's file system: '/'-separated and case-sensitive (UnixPath).
+    /// </summary>
+    class UnixPathUtilsBase : IFileSystemPathUtils, IDevicePath
+    {
+        public static readonly UnixPathUtilsBase Instance = new UnixPathUtilsBase();
+
+        public int MaxPathLength
+        {
+            get { return 4096; }
+        }
+
+        public char DirectorySeparatorChar
+        {
+            get { return '/'; }
+        }
+
+        public string Combine(string path1, string path2)
+        {
+            return UnixPath.Combine(path1, path2);
+        }
+
+        public string GetFileName(string path)
+        {
+            return UnixPath.GetFileName(path);
+        }
+
+        public string GetDirectoryName(string path)
+        {
+            return UnixPath.GetDirectoryName(path);
+        }
+
+        public string GetSubDirectoryName(string parentName, string path)
+        {
+            string parent = parentName.TrimEnd('/');
+            if (PathEqual(parent, path))
+                return string.Empty;
+            return path.StartsWith(parent + "/", StringComparison.Ordinal) ? path.Substring(parent.Length + 1).TrimEnd('/') : null;
+        }
+
+        /// <summary>
+        /// Equal but for a '/' at the end.
+        /// </summary>
+        public bool PathEqual(string path1, string path2)
+        {
+            return string.Equals(Trim(path1), Trim(path2), StringComparison.Ordinal);
+        }
+
+        private static string Trim(string path)
+        {
+            return path == null || path == "/" ? path : path.TrimEnd('/');
+        }
+    }
+}
