@@ -88,6 +88,8 @@ namespace ZALRELIN.Device
 
         /// <summary>
         /// Starts watching; context is the recipient of USB notices (on Android, the app's context).
+        /// On Android the phone the program runs on is a device too: its app is reached at
+        /// 127.0.0.1 on the app's port, and its own contacts store serves its contacts.
         /// </summary>
         public static bool Start(HandleRef context)
         {
@@ -98,6 +100,8 @@ namespace ZALRELIN.Device
                 started = true;
             }
             bool watching = DeviceHelper.RegisterDevicesNotify(context, OnUsbChanged, null);
+            if (OSUtils.IsAndroid)
+                Add(new AndroidWiFiConnection("127.0.0.1", global::Android.OS.Build.Manufacturer, global::Android.OS.Build.Model, string.Empty, DaemonConfig.Current.ListenPort));
             poll = new Timer(Poll, null, 0, Timeout.Infinite);
             return watching;
         }
@@ -120,11 +124,14 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
-        /// The device opened over a connection: where the Android device (over an
-        /// IAndroidDeviceConnection) and the iOS device are made once they exist. Until then none.
+        /// The device opened over a connection: the Android device over an IAndroidDeviceConnection;
+        /// the iOS device is made here once it exists. Others get none.
         /// </summary>
         private static IMobileDevice CreateDevice(IDeviceConnection connection)
         {
+            IAndroidDeviceConnection android = connection as IAndroidDeviceConnection;
+            if (android != null)
+                return new AndroidDevice(android);
             return null;
         }
 

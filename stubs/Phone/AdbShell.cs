@@ -1,6 +1,6 @@
 // Part of the stand-in phone (AdbPhone): the phone's shell for "shell:COMMAND". The line is split as
 // sh does (quotes, backslashes, a '*' in a name matches files); the commands are getprop [NAME],
-// df PATH..., mkdir [-p], ls, rm [-r] [-f], pm install [-r] [-d] [-s|-f] [-g] APK, pm uninstall [-k],
+// df PATH..., mkdir [-p], ls, rm [-r] [-f], rmdir, mv, cp [-r], pm install [-r] [-d] [-s|-f] [-g] APK, pm uninstall [-k],
 // dumpsys package NAME and reboot [MODE]. Output lines end in CR LF, as through the phone's terminal.
 // An APK is a zip holding AndroidManifest.xml as text: <manifest package="..." android:versionCode="3"
 // android:versionName="1.2">; "pm install" copies it under /data/app (with -s, under
@@ -42,6 +42,13 @@ namespace Phone
                         break;
                     case "rm":
                         Rm(phone, args, output);
+                        break;
+                    case "rmdir":
+                        Rmdir(phone, args, output);
+                        break;
+                    case "mv":
+                    case "cp":
+                        Move(phone, args, output);
                         break;
                     case "pm":
                         output.AppendLine(args.Count > 1 && args[1] == "install" ? Install(phone, args) : args.Count > 2 && args[1] == "uninstall" ? Uninstall(phone, args) : "Error: unknown command");
@@ -214,6 +221,59 @@ namespace Phone
                 else if (!flags.Contains("f"))
                     output.AppendFormat("rm: {0}: No such file or directory\n", path);
             }
+        }
+
+        private static void Rmdir(AdbPhone phone, List<string> args, StringBuilder output)
+        {
+            foreach (string path in args.Skip(1))
+            {
+                string local = phone.Local(path);
+                if (!Directory.Exists(local))
+                    output.AppendFormat("rmdir: '{0}': No such file or directory\n", path);
+                else if (Directory.EnumerateFileSystemEntries(local).Any())
+                    output.AppendFormat("rmdir: '{0}': Directory not empty\n", path);
+                else
+                    Directory.Delete(local);
+            }
+        }
+
+        /// <summary>
+        /// mv SOURCE DEST, or cp [-r] SOURCE DEST: into DEST when it is a folder.
+        /// </summary>
+        private static void Move(AdbPhone phone, List<string> args, StringBuilder output)
+        {
+            List<string> paths = args.Skip(1).Where(a => !a.StartsWith("-")).ToList();
+            if (paths.Count != 2)
+            {
+                output.AppendFormat("usage: {0} SOURCE DEST\n", args[0]);
+                return;
+            }
+            string source = phone.Local(paths[0]), dest = phone.Local(paths[1]);
+            if (Directory.Exists(dest))
+                dest = Path.Combine(dest, Path.GetFileName(source));
+            if (!File.Exists(source) && !Directory.Exists(source))
+                output.AppendFormat("{0}: {1}: No such file or directory\n", args[0], paths[0]);
+            else if (!Directory.Exists(Path.GetDirectoryName(dest)))
+                output.AppendFormat("{0}: {1}: No such file or directory\n", args[0], paths[1]);
+            else if (args[0] == "mv" && File.Exists(source))
+                File.Move(source, dest, true);
+            else if (args[0] == "mv")
+                Directory.Move(source, dest);
+            else if (File.Exists(source))
+                File.Copy(source, dest, true);
+            else if (args.Contains("-r"))
+                Copy(source, dest);
+            else
+                output.AppendFormat("cp: {0}: is a directory\n", paths[0]);
+        }
+
+        private static void Copy(string source, string dest)
+        {
+            Directory.CreateDirectory(dest);
+            foreach (string file in Directory.GetFiles(source))
+                File.Copy(file, Path.Combine(dest, Path.GetFileName(file)), true);
+            foreach (string folder in Directory.GetDirectories(source))
+                Copy(folder, Path.Combine(dest, Path.GetFileName(folder)));
         }
 
         private static string Install(AdbPhone phone, List<string> args)

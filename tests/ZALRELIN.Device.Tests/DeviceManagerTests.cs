@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Android.Hardware.Usb;
@@ -14,23 +15,23 @@ namespace ZALRELIN.Device.Tests
     {
         private readonly AdbFixture fixture;
         private readonly BlockingCollection<Tuple<bool, IDeviceConnection>> events = new BlockingCollection<Tuple<bool, IDeviceConnection>>();
-        private readonly UnsupportDeviceEventHandler inserted, removed;
+        private readonly DeviceListChangedEventHandler inserted, removed;
 
         public DeviceManagerTests(AdbFixture fixture)
         {
             this.fixture = fixture;
-            inserted = c => events.Add(Tuple.Create(true, c));
-            removed = c => events.Add(Tuple.Create(false, c));
-            DeviceManager.UnsupportDeviceInserted += inserted;
-            DeviceManager.UnsupportDeviceRemoved += removed;
+            inserted = d => events.Add(Tuple.Create(true, d.Connection));
+            removed = d => events.Add(Tuple.Create(false, d.Connection));
+            DeviceManager.DeviceInserted += inserted;
+            DeviceManager.DeviceRemoved += removed;
             Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
         }
 
         public void Dispose()
         {
             DeviceManager.Stop();
-            DeviceManager.UnsupportDeviceInserted -= inserted;
-            DeviceManager.UnsupportDeviceRemoved -= removed;
+            DeviceManager.DeviceInserted -= inserted;
+            DeviceManager.DeviceRemoved -= removed;
         }
 
         /// <summary>
@@ -58,6 +59,7 @@ namespace ZALRELIN.Device.Tests
                 USBADBConnection connection = (USBADBConnection)Next(true, c => c is USBADBConnection);
                 Assert.Equal(phone.Serial, connection.DeviceInfo.PSN);
                 Assert.Contains(connection, DeviceManager.Connections);
+                Assert.IsType<AndroidDevice>(DeviceManager.Devices.Cast<IMobileDevice>().Single(d => d.Connection == connection));
                 Assert.NotEqual(DeviceConnectionStatus.Connected, connection.Status);
 
                 // The phone shows up in adb: the connection waiting for it becomes ready.

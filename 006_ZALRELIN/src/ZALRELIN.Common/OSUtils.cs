@@ -9,12 +9,10 @@ namespace ZALRELIN.Common
     public static class OSUtils
     {
         /// <summary>
-        /// True when the program runs on an Android phone (the OTG host case).
+        /// True when the program runs on an Android phone (the OTG host case). A program that plays
+        /// the phone's part elsewhere (its tests) sets it.
         /// </summary>
-        public static bool IsAndroid
-        {
-            get { return OperatingSystem.IsAndroid(); }
-        }
+        public static bool IsAndroid { get; set; } = OperatingSystem.IsAndroid();
 
         public static OSPlatform OSType
         {

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Phone;
+using Xunit;
+using ZALRELIN.Common;
+using ZALRELIN.Configuration;
+using ZALRELIN.Device.Android;
+using ZALRELIN.DeviceHelper.AndroidHelper;
+
+namespace ZALRELIN.Device.Tests
+{
+    /// <summary>
+    /// Tests that play the program running on the phone itself (OSUtils.IsAndroid), which no other
+    /// test may see; they run alone. DeviceManager asks adb too, so they have their adb server.
+    /// </summary>
+    [CollectionDefinition("On the phone", DisableParallelization = true)]
+    public class OnThePhoneCollection : ICollectionFixture<AdbFixture>
+    {
+    }
+
+    /// <summary>
+    /// Local mode: on Android, DeviceManager opens the phone the program runs on, over its app at
+    /// 127.0.0.1; its contacts are those of the phone's own store (LocalContactManager).
+    /// </summary>
+    [Collection("On the phone")]
+    public class LocalModeTests
+    {
+        [Fact]
+        public void ContactsOfThePhonesOwnStoreLoadAndSave()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
+            AppServer app = new AppServer(folder, 0);
+            app.Start();
+            BaseConfig.Section daemon = BaseConfig.Instance.GetSection("Daemon");
+            string port;
+            daemon.values.TryGetValue("ListenPort", out port);
+            daemon.values["ListenPort"] = app.Port.ToString();
+            AndroidDevice device = null;
+            DeviceListChangedEventHandler inserted = delegate(IMobileDevice d)
+            {
+                if (((IAndroidDeviceConnection)d.Connection).IsLocalConnection)
+                    device = (AndroidDevice)d;
+            };
+            DeviceManager.DeviceInserted += inserted;
+            OSUtils.IsAndroid = true;
+            try
+            {
+                Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
+                Assert.True(SpinWait.SpinUntil(() => device != null && device.Connection.Status == DeviceConnectionStatus.FinalConnect, 20000));
+                Assert.True(device.Connection.IsLocalConnection);
+                Assert.Equal("127.0.0.1", device.Connection.DeviceInfo.Address);
+
+                string name = "Local" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                TRawContact raw = new TRawContact();
+                raw.names = new TPersonName { givenName = name, familyName = "One" };
+                raw.numbers = raw.addItem(raw.numbers, new TypeItem { type = "2", value = "300" });
+                Assert.Equal(1, LocalContactManager.Instance.insert(raw));
+
+                ContactList contacts = device.ContactManager.Contacts;
+                Assert.True(contacts.Load(null, null).WaitDone(20000));
+                IContact one = contacts.Single(c => c.GivenName == name);
+                Assert.Equal("300", one.PhoneNumbers.Single().Value);
+
+                one.FamilyName = "Uno";
+                one.SetModified();
+                contacts.Add(name, null, "Two").PhoneNumbers.Add("2", "301");
+                Assert.True(contacts.Save(null, null).WaitDone(20000));
+
+                TRawContact[] stored = LocalContactManager.Instance.query(false).Where(c => c.names != null && c.names.givenName == name).ToArray();
+                Assert.Equal(new[] { "Two", "Uno" }, stored.Select(c => c.names.familyName).OrderBy(n => n));
+                Assert.Equal("301", stored.Single(c => c.names.familyName == "Two").numbers.Single().value);
+
+                Assert.True(contacts.Load(null, null).WaitDone(20000));
+                contacts.Single(c => c.GivenName == name && c.FamilyName == "Two").Delete();
+                Assert.True(contacts.Save(null, null).WaitDone(20000));
+                Assert.Equal(new[] { "Uno" }, LocalContactManager.Instance.query(false).Where(c => c.names != null && c.names.givenName == name).Select(c => c.names.familyName));
+            }
+            finally
+            {
+                OSUtils.IsAndroid = false;
+                DeviceManager.Stop();
+                DeviceManager.DeviceInserted -= inserted;
+                if (port != null)
+                    daemon.values["ListenPort"] = port;
+                else
+                    daemon.values.Remove("ListenPort");
+                app.Stop();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
