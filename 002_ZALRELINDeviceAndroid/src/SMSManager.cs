@@ -7,8 +7,8 @@ namespace ZALRELIN.Device.Android
 {
     /// <summary>
     /// The phone's messages, by thread and all together. A load reads every thread and message
-    /// (get on ns "sms"); a save of either list writes what changed in both: new and changed
-    /// threads and messages in one batch (SaveSmsTask), deleted ones each by itself.
+    /// (get on ns "sms"); a save of either list writes what changed in both (SaveSmsTask): the
+    /// changed threads and messages in one batch, new and deleted ones each by itself.
     /// </summary>
     internal class SMSManager : ISmsManager
     {
@@ -141,18 +141,26 @@ namespace ZALRELIN.Device.Android
         }
 
         /// <summary>
-        /// The save of a deleted thread or message: a remove by its id, not part of the batch.
-        /// When the phone answered, the deletion is accepted and itemCompleted gets the outcome.
+        /// The save of a new or deleted thread or message: an add or a remove of its own, not part
+        /// of the batch. When the phone answered, taken gets the answer (an add's has the phone's
+        /// id), the change is accepted, and itemCompleted gets the outcome.
         /// </summary>
-        internal IQQueryTask GetRemoveTask(IDataItem item, IQQuery query, SyncItemCompletedHandler itemCompleted, object userState)
+        internal IQQueryTask GetSingleTask(IDataItem item, IQQuery query, Action<SmsBatchResponse> taken, SyncItemCompletedHandler itemCompleted, object userState)
         {
             return new IQQueryTask(new IQPacket(IQPacketType.set, query), delegate(object sender, IQResponseEventArgs e)
             {
                 bool ok = e.State == IQResponseType.response;
                 if (ok)
+                {
+                    if (taken != null)
+                        taken(e.GetResponse<SmsBatchResponse>());
                     item.AcceptChanges();
+                }
                 if (itemCompleted != null)
-                    itemCompleted(item, new SyncItemCompletedEventArgs(userState, item, ok ? SyncResult.Success : SyncResult.Fail, e.ErrorCode, e.ErrorText, SyncItemAction.Remove));
+                {
+                    itemCompleted(item, new SyncItemCompletedEventArgs(userState, item, ok ? SyncResult.Success : SyncResult.Fail, e.ErrorCode, e.ErrorText,
+                        query.action == MediaAction.add ? SyncItemAction.Add : SyncItemAction.Remove));
+                }
             }, null, null, userState) { Session = device.Session };
         }
     }

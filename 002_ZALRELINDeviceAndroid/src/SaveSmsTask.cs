@@ -66,7 +66,7 @@ namespace ZALRELIN.Device.Android
 					}
 					else
 					{
-						// A task that is not a data item's (a removal) is run by itself.
+						// A task that is not a data item's (an add or a removal) is run by itself.
 						ExecuteTask(task, 0);
 					}
 				}

@@ -34,11 +34,11 @@ namespace ZALRELIN.Device.Android
         }
 
         /// <summary>
-        /// Not deleted: it goes to the phone in the batch of a save.
+        /// On the phone already (not new): a change of it goes in the batch of a save.
         /// </summary>
         public bool ItemExists
         {
-            get { return ItemState != DataItemState.Deleted; }
+            get { return ItemState != DataItemState.Added; }
         }
 
         public string[] Numbers
@@ -168,10 +168,16 @@ namespace ZALRELIN.Device.Android
             switch (ItemState)
             {
                 case DataItemState.Deleted:
-                    return owner.GetRemoveTask(this, new SmsThreadUpdateQuery(MediaAction.remove, node), completed, userState);
+                    return owner.GetSingleTask(this, new SmsThreadUpdateQuery(MediaAction.remove, node), null, completed, userState);
                 case DataItemState.Added:
-                    node.state = DataUpdateState.Add;
-                    return new DataItemIQQueryTask(this, new IQPacket(IQPacketType.set, new SmsThreadUpdateQuery(MediaAction.add, node)), null, completed, userState);
+                    return owner.GetSingleTask(this, new SmsThreadUpdateQuery(MediaAction.add, node), delegate(SmsBatchResponse answer)
+                    {
+                        foreach (SmsThreadNode added in answer.thread ?? new SmsThreadNode[0])
+                        {
+                            if (added.oldid == Id)
+                                RemapId(added.oldid, added.id);
+                        }
+                    }, completed, userState);
                 case DataItemState.Modified:
                     return new DataItemIQQueryTask(this, new IQPacket(IQPacketType.set, new SmsThreadUpdateQuery(MediaAction.update, node)), null, completed, userState);
             }

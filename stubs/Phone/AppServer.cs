@@ -255,10 +255,9 @@ namespace Phone
                     result.Add(Scan((string)query.Attribute("path")));
                     return;
                 case "sms":
-                    // Each thread or sms element is saved in its own kind; in a batch each one's
-                    // state says whether it is added, removed or updated.
+                    // Each thread or sms element is saved in its own kind; a batch updates them.
                     foreach (XElement record in query.Elements().ToList())
-                        result.Add(Named(Save(record.Name.LocalName, action == "batch" ? BatchAction(record) : action, record, false), record.Name.LocalName));
+                        result.Add(Named(Save(record.Name.LocalName, action == "batch" ? "update" : action, record, false), record.Name.LocalName));
                     return;
             }
             CheckKind(ns);
@@ -424,12 +423,6 @@ namespace Phone
                 }
                 return new XElement(media);
             }
-        }
-
-        private static string BatchAction(XElement record)
-        {
-            string state = (string)record.Element("state");
-            return state == "Add" ? "add" : state == "Remove" ? "remove" : "update";
         }
 
         private static void CheckKind(string ns)
