@@ -81,7 +81,7 @@ namespace ZALRELIN.Device.Android
         {
             if (!isUri || !deviceFile.StartsWith("content:", StringComparison.OrdinalIgnoreCase))
                 return Open(deviceFile, mode, options);
-            ShellTask task = new ShellTask(Sn, "content read --uri " + deviceFile);
+            ShellTask task = new ShellTask(Sn, "content read --uri " + deviceFile, null, null);
             if (!task.Start(true))
                 throw new FileNotFoundException("Cannot read " + deviceFile + " on the phone", deviceFile);
             return new MemoryStream(task.Data);
@@ -99,7 +99,7 @@ namespace ZALRELIN.Device.Android
 
         public IAsyncTask MoveFile(string srcFileName, string destFileName, bool copy, SyncCompletedHandler completed, object userState)
         {
-            return Begin(new ShellTask(Sn, copy ? "cp -r" : "mv", srcFileName, destFileName) { CompletedHandler = completed, State = userState });
+            return Begin(new ShellTask(Sn, copy ? "cp -r" : "mv", completed, userState, srcFileName, destFileName));
         }
 
         public long FileSize(string path)
@@ -240,7 +240,7 @@ namespace ZALRELIN.Device.Android
 
         private bool Shell(string command, params string[] paths)
         {
-            return new ShellTask(Sn, command, paths).Start(true);
+            return new ShellTask(Sn, command, null, null, paths).Start(true);
         }
 
         private static IAsyncTask Begin(AsyncTask task)
@@ -388,29 +388,20 @@ namespace ZALRELIN.Device.Android
         }
 
         /// <summary>
-        /// A command of the phone's shell on the paths given; it succeeds when it prints nothing
-        /// (the commands used say only what went wrong). Data is what it printed.
+        /// A command of the phone's shell on the paths given. Data is what it printed: a content
+        /// read gives the content; the other commands print only what went wrong, so they
+        /// succeed when they print nothing.
         /// </summary>
         private class ShellTask : ADBTransportTask
         {
             private readonly string command;
 
-            public ShellTask(string deviceSn, string command, params string[] paths)
-                : base(deviceSn, null, null)
+            public ShellTask(string deviceSn, string command, SyncCompletedHandler completed, object userState, params string[] paths)
+                : base(deviceSn, completed, userState)
             {
                 this.command = command;
                 foreach (string path in paths)
                     this.command += " " + ShellPathEscape(path);
-            }
-
-            public SyncCompletedHandler CompletedHandler
-            {
-                set { Completed += value; }
-            }
-
-            public object State
-            {
-                set { userState = value; }
             }
 
             public byte[] Data { get; private set; }
@@ -426,8 +417,10 @@ namespace ZALRELIN.Device.Android
                     MemoryStream output = new MemoryStream();
                     transport.Stream.CopyTo(output);
                     Data = output.ToArray();
+                    if (command.StartsWith("content "))
+                        return true;
                     ErrorText = Encoding.UTF8.GetString(Data).Trim();
-                    return command.StartsWith("content ") || ErrorText.Length == 0;
+                    return ErrorText.Length == 0;
                 }
                 catch (IOException e)
                 {
