@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Android.Hardware.Usb;
@@ -16,23 +17,23 @@ namespace ZALRELIN.Device.Tests
     {
         private readonly AdbFixture fixture;
         private readonly BlockingCollection<Tuple<bool, IDeviceConnection>> events = new BlockingCollection<Tuple<bool, IDeviceConnection>>();
-        private readonly UnsupportDeviceEventHandler inserted, removed;
+        private readonly DeviceListChangedEventHandler inserted, removed;
 
         public DeviceManagerTests(AdbFixture fixture)
         {
             this.fixture = fixture;
-            inserted = c => events.Add(Tuple.Create(true, c));
-            removed = c => events.Add(Tuple.Create(false, c));
-            DeviceManager.UnsupportDeviceInserted += inserted;
-            DeviceManager.UnsupportDeviceRemoved += removed;
+            inserted = d => events.Add(Tuple.Create(true, d.Connection));
+            removed = d => events.Add(Tuple.Create(false, d.Connection));
+            DeviceManager.DeviceInserted += inserted;
+            DeviceManager.DeviceRemoved += removed;
             Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
         }
 
         public void Dispose()
         {
             DeviceManager.Stop();
-            DeviceManager.UnsupportDeviceInserted -= inserted;
-            DeviceManager.UnsupportDeviceRemoved -= removed;
+            DeviceManager.DeviceInserted -= inserted;
+            DeviceManager.DeviceRemoved -= removed;
         }
 
         /// <summary>
@@ -60,6 +61,7 @@ namespace ZALRELIN.Device.Tests
                 USBADBConnection connection = (USBADBConnection)Next(true, c => c is USBADBConnection);
                 Assert.Equal(phone.Serial, connection.DeviceInfo.PSN);
                 Assert.Contains(connection, DeviceManager.Connections);
+                Assert.IsType<AndroidDevice>(DeviceManager.Devices.Cast<IMobileDevice>().Single(d => d.Connection == connection));
                 Assert.NotEqual(DeviceConnectionStatus.Connected, connection.Status);
 
                 // The phone shows up in adb: the connection waiting for it becomes ready.
@@ -83,8 +85,10 @@ namespace ZALRELIN.Device.Tests
         [Fact]
         public void AnIPhoneUsbmuxdListsArrivesAsAPairedIOSDeviceAndLeavesWhenUnplugged()
         {
+            // Only the iPhone's events: adb phones of other tests come and go too.
             BlockingCollection<Tuple<bool, IMobileDevice>> devices = new BlockingCollection<Tuple<bool, IMobileDevice>>();
-            DeviceListChangedEventHandler inserted = d => devices.Add(Tuple.Create(true, d)), removed = d => devices.Add(Tuple.Create(false, d));
+            DeviceListChangedEventHandler inserted = d => { if (d is IOSDevice) devices.Add(Tuple.Create(true, d)); };
+            DeviceListChangedEventHandler removed = d => { if (d is IOSDevice) devices.Add(Tuple.Create(false, d)); };
             DeviceManager.DeviceInserted += inserted;
             DeviceManager.DeviceRemoved += removed;
             try
@@ -95,14 +99,13 @@ namespace ZALRELIN.Device.Tests
                     Tuple<bool, IMobileDevice> e;
                     Assert.True(devices.TryTake(out e, 15000) && e.Item1);
                     IOSDevice device = Assert.IsType<IOSDevice>(e.Item2);
-                    Assert.Same(device, DeviceManager.CurrentDevice);
                     Assert.True(SpinWait.SpinUntil(() => device.Connection.Status == DeviceConnectionStatus.FinalConnect, 15000));
                     Assert.True(((IIOSDeviceConnection)device.Connection).BaseDevice.HavePairedRecord());
 
                     DeviceListener.Detach(phone.Udid);
                     Assert.True(devices.TryTake(out e, 15000) && !e.Item1);
                     Assert.Same(device, e.Item2);
-                    Assert.Empty(DeviceManager.Devices);
+                    Assert.DoesNotContain(device, DeviceManager.Devices);
                 }
             }
             finally

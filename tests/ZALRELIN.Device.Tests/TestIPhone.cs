@@ -110,7 +110,11 @@ namespace ZALRELIN.Device.Tests
         public void Dispose()
         {
             DeviceListener.Detach(Udid);
-            File.Delete(Path.Combine(Host, "Lockdown", Udid + ".plist"));
+            string record = Path.Combine(Host, "Lockdown", Udid + ".plist");
+            if (File.Exists(record))
+            {
+                File.Delete(record);
+            }
             foreach (string folder in new[] { "Cache", "Restore", "Backup" })
             {
                 if (Directory.Exists(Path.Combine(Host, folder, Udid)))
