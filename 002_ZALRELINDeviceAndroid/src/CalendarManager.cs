@@ -10,7 +10,7 @@ namespace ZALRELIN.Device.Android
     /// Calendar manager that combines the calendar list and the event list into one sync unit with
     /// its own state.
     /// </summary>
-    internal class CalendarManager : ICalendarManager
+    internal class CalendarManager : ICalendarManager, IMobilePrepareSaveSync
     {
         private AndroidDevice device;
         private CalendarEventList eventList;

@@ -11,7 +11,7 @@ namespace ZALRELIN.Device.Android
     /// Android call module: owns the call history list and the blocked-number list, and turns
     /// device "calllog" messages into incoming-call events.
     /// </summary>
-    internal class CallManager : ICallManager
+    internal class CallManager : ICallManager, IMobilePrepareSaveSync
     {
         const CallCapacitabilities capacitabilities = CallCapacitabilities.callLog
             | CallCapacitabilities.block;

@@ -3,18 +3,26 @@ using System;
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// The phone's music and its playlists. The app on the phone serves no music library, so
-    /// they cannot be read or written here: what needs them throws NotSupportedException.
+    /// The phone's music and its playlists. The app on the phone serves no music library, so the
+    /// music cannot be read or written here: what needs it throws NotSupportedException. The
+    /// playlists of its media store it serves (the voicemails keep one).
     /// </summary>
     class MusicManager : IMusicManager
     {
         private static readonly string[] supportFileExtensions = { "mp3", "aac", "ogg", "m4a", "flac", "wav" };
 
         private readonly AndroidDevice device;
+        private readonly PlaylistList playlists;
 
         public MusicManager(AndroidDevice device)
         {
             this.device = device;
+            playlists = new PlaylistList(this);
+        }
+
+        public AndroidDevice Device
+        {
+            get { return device; }
         }
 
         public IAudioList Musics
@@ -24,7 +32,7 @@ namespace ZALRELIN.Device.Android
 
         public IPlaylists Playlists
         {
-            get { throw new NotSupportedException(); }
+            get { return playlists; }
         }
 
         public IAudioCategoryList Artists

@@ -9,7 +9,7 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// Keeps reminders in a calendar of their own, created on first use.
     /// </summary>
-    class ReminderManager : IReminderManager
+    class ReminderManager : IReminderManager, IMobilePrepareSaveSync
     {
         internal const string reminderCalendarName = "Reminders";
 

@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// Owns the voicemail list; saving and loading are done by VoicemailList.
     /// </summary>
-    class VoicemailManager : IVoicemailManager
+    class VoicemailManager : IVoicemailManager, IMobilePrepareSaveSync
     {
         private AndroidDevice device;
 

@@ -30,7 +30,7 @@ namespace Phone
         private static readonly string[] Kinds =
         {
             "contact", "group", "account", "calllog", "blockednumber", "bookmark", "alarm",
-            "calendar", "event", "soundsetting", "wallpapersetting",
+            "calendar", "event", "soundsetting", "wallpapersetting", "playlist",
         };
 
         private readonly AppStore store;

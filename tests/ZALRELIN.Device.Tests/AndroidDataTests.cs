@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+using ZALRELIN.Device.Android;
+
+namespace ZALRELIN.Device.Tests
+{
+    /// <summary>
+    /// The Android device's other data, each from DeviceManager's AndroidDevice on the stand-in
+    /// phone: calls, calendar, reminders, alarms, bookmarks, the media lists, the screenshot.
+    /// </summary>
+    [Collection("Phone")]
+    public class AndroidDataTests
+    {
+        private const int Timeout = 20000;
+
+        private readonly AdbFixture fixture;
+
+        public AndroidDataTests(AdbFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private static XElement Record(params object[] fields)
+        {
+            return new XElement("item", fields);
+        }
+
+        [Fact]
+        public void CallLogAndBlockedNumbersLoadSaveAndClear()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("calllog", Record(new XElement("number", "111"), new XElement("time", 1000), new XElement("duration", 5000), new XElement("type", "IncomingCall")),
+                    Record(new XElement("number", "222"), new XElement("type", "IncomingMissed")));
+                phone.Seed("blockednumber", Record(new XElement("originalnumber", "999"), new XElement("enumber", "999")));
+                Assert.True(phone.WaitConnected());
+                ICallManager calls = phone.Device.CallManager;
+
+                Assert.True(calls.CallLog.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { "111", "222" }, calls.CallLog.Cast<ICallItem>().Select(c => c.Number));
+                Assert.Equal(CallType.Incomming, calls.CallLog.Find(1).CallType);
+                calls.CallLog.Add("333", DateTime.Now, TimeSpan.FromSeconds(3), CallType.Outgoing);
+                ((IDataItem)calls.CallLog.Find(2)).Delete();
+                Assert.True(calls.CallLog.Save(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { "111", "333" }, phone.Records("calllog").Select(c => (string)c.Element("number")));
+
+                Assert.True(calls.BlockedList.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("999", calls.BlockedList.Find(1).Number);
+                calls.BlockedList.Add("888", "888");
+                Assert.True(calls.BlockedList.Save(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { "999", "888" }, phone.Records("blockednumber").Select(c => (string)c.Element("originalnumber")));
+
+                Assert.True(((IMobilePrepareSaveSync)calls).PrepareSave(PurposeOfPrepareSave.ClearingDestAll, null, null).WaitDone(Timeout));
+                Assert.Empty(phone.Records("calllog"));
+                Assert.Empty(calls.CallLog);
+            }
+        }
+
+        [Fact]
+        public void IncomingCallIsAnnouncedAndHungUp()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                Assert.True(phone.WaitConnected());
+                ICallManager calls = phone.Device.CallManager;
+                BlockingCollection<CallInEventArgs> events = new BlockingCollection<CallInEventArgs>();
+                calls.CallInNotification += (s, e) => events.Add(e);
+                phone.App.PushCallIn("555", "Ann");
+                CallInEventArgs e1;
+                Assert.True(events.TryTake(out e1, Timeout));
+                Assert.Equal(CallAction.CallIn, e1.CallAction);
+                Assert.Equal("555", e1.Number);
+                Assert.Equal("Ann", e1.Name);
+                Assert.True(calls.Hangup(null).WaitDone(Timeout));
+                Assert.True(events.TryTake(out e1, Timeout));
+                Assert.Equal(CallAction.Hangup, e1.CallAction);
+                Assert.Equal("555", (string)phone.Records("calllog").Single().Element("number"));
+            }
+        }
+
+        [Fact]
+        public void CalendarRemindersAndAlarmsLoadAndSave()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("calendar", Record(new XElement("calendarname", "Work"), new XElement("accountname", "me"), new XElement("accounttype", "LOCAL")));
+                phone.Seed("event", Record(new XElement("calendarid", 1), new XElement("title", "Meeting"), new XElement("dtstart", 1000), new XElement("dtend", 2000)));
+                phone.Seed("alarm", Record(new XElement("title", "Wake"), new XElement("hour", 7), new XElement("minutes", 30)));
+                Assert.True(phone.WaitConnected());
+                CalendarManager calendar = phone.Device.CalendarManager;
+
+                Assert.True(calendar.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("Work", calendar.Calendars.Find(1).Title);
+                Assert.Equal("Meeting", calendar.Events.Find(1).Title);
+                ICalendarEvent lunch = calendar.Events.Add();
+                lunch.Title = "Lunch";
+                lunch.CalendarId = 1;
+                lunch.StartTime = new DateTime(2024, 1, 2, 12, 0, 0);
+                lunch.EndTime = lunch.StartTime.AddHours(1);
+                Assert.True(calendar.Save(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { "Meeting", "Lunch" }, phone.Records("event").Select(e => (string)e.Element("title")));
+
+                IReminderList reminders = phone.Device.ReminderManager.Reminders;
+                Assert.True(reminders.Load(null, null).WaitDone(Timeout));
+                Assert.Empty(reminders);
+                reminders.Add("Call Bob", new DateTime(2024, 1, 3, 9, 0, 0));
+                Assert.True(reminders.Save(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { "Work", "Reminders" }, phone.Records("calendar").Select(c => (string)c.Element("calendarname")));
+                XElement stored = phone.Records("event").Last();
+                Assert.Equal("Call Bob", (string)stored.Element("title"));
+                Assert.Equal((string)phone.Records("calendar").Last().Element("id"), (string)stored.Element("calendarid"));
+                Assert.True(reminders.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("Call Bob", reminders.Cast<IReminder>().Single().Title);
+
+                IAlarmClockList alarms = phone.Device.AlarmManager.Alarms;
+                Assert.True(alarms.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("Wake", alarms.Find(1).Label);
+                alarms.Add("Nap", 14, 0, AlarmRepeats.Default, false, true);
+                Assert.True(alarms.Save(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { "Wake", "Nap" }, phone.Records("alarm").Select(a => (string)a.Element("title")));
+            }
+        }
+
+        [Fact]
+        public void RingtonesAndSoundSettingsLoadAndSave()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                File.WriteAllText(phone.Local("/sdcard/ring.ogg"), "ring");
+                phone.Seed("soundsetting", Record(new XElement("ringervol", 5), new XElement("callringtone", "/sdcard/ring.ogg")));
+                Assert.True(phone.WaitConnected());
+                IRingtoneManager ringtones = phone.Device.RingtoneManager;
+
+                Assert.True(ringtones.Load(null, null).WaitDone(Timeout));
+                IRingtone call = ringtones.Ringtones.Cast<IRingtone>().Single();
+                Assert.Equal(RingtoneType.CallRingtone, call.Type);
+                Assert.Equal("ring", File.ReadAllText(call.Path));
+                ringtones.Ringtones.Add("bell.mp3");
+                Assert.True(ringtones.Save(null, null).WaitDone(Timeout));
+                Assert.True(ringtones.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(new[] { call.Path, "/sdcard/itransfer/Ringtones/bell.mp3" }, ringtones.Ringtones.Cast<IRingtone>().Select(r => r.Path));
+
+                ISoundSetting sound = phone.Device.Settings.SoundSetting;
+                Assert.Equal(5, sound.RingerVolume);
+                sound.RingerVolume = 7;
+                Assert.True(sound.Save(null, null).WaitDone(Timeout));
+                Assert.Equal("7", (string)phone.Records("soundsetting").Single().Element("ringervol"));
+            }
+        }
+
+        [Fact]
+        public void WallpapersRecordingsAndVoicemailsLoadAndSave()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                Directory.CreateDirectory(phone.Local("/sdcard/Sounds"));
+                File.WriteAllText(phone.Local("/sdcard/Sounds/memo.m4a"), "memo");
+                Assert.True(phone.WaitConnected());
+                AndroidDevice device = phone.Device;
+
+                IWallpaperSetting wallpapers = device.Settings.WallpapaperSetting;
+                Assert.True(wallpapers.Load(null, null).WaitDone(Timeout));
+                wallpapers.Items.Add("sea.jpg", WallpaperType.HomeScreen);
+                Assert.True(wallpapers.Save(null, null).WaitDone(Timeout));
+                Assert.Equal("/sdcard/Wallpapers/sea.jpg", (string)phone.Records("wallpapersetting").Single().Element("homescreenwallpaper"));
+                Assert.True(wallpapers.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(WallpaperType.HomeScreen, wallpapers.Items.Cast<IWallpaper>().Single().Type);
+
+                IRecordingManager recordings = device.RecordingManager;
+                Assert.True(recordings.Load(null, null).WaitDone(Timeout));
+                IRecordingMedia memo = recordings.Recordings.Cast<IRecordingMedia>().Single();
+                Assert.Equal("/sdcard/Sounds/memo.m4a", memo.Path);
+                memo.Title = "Memo one";
+                Assert.True(recordings.Save(null, null).WaitDone(Timeout));
+                Assert.True(recordings.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("Memo one", recordings.Recordings.Cast<IRecordingMedia>().Single().Title);
+
+                IVoicemailList voicemails = device.VoicemailManager.Voicemails;
+                Assert.True(voicemails.Load(null, null).WaitDone(Timeout));
+                IVoicemail left = voicemails.Add("v1.amr", "555", DateTime.Now, 4, VoicemailState.Unreaded);
+                string local = Path.Combine(fixture.Root, Guid.NewGuid().ToString("N") + ".amr");
+                File.WriteAllText(local, "hello");
+                Assert.True(left.Put(new LocalFile(local), null, null).WaitDone(Timeout));
+                Assert.True(voicemails.Save(null, null).WaitDone(Timeout));
+                Assert.Equal("hello", File.ReadAllText(phone.Local("/sdcard/itransfer/Voicemails/v1.amr")));
+                XElement playlist = phone.Records("playlist").Single();
+                Assert.Equal("Voicemails", (string)playlist.Element("name"));
+                Assert.Equal(left.Id.ToString(), (string)playlist.Element("members").Element("audioid"));
+                Assert.Equal(left.Id.ToString(), (string)phone.Records("media").Single(m => (string)m.Element("path") == left.Path).Element("id"));
+                Assert.True(voicemails.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("555", voicemails.Cast<IVoicemail>().Single().Number);
+            }
+        }
+    }
+}
