@@ -148,7 +148,8 @@ namespace ZALRELIN.Device.Android
             // file manager when missing.
             String path1 = System.IO.Path.GetDirectoryName(path);
             if (!owner.Device.FileManager.Exists(path1)) owner.Device.FileManager.CreateDirectory(path1);
-            xmlDocument.Save(path);
+            using (Stream stream = owner.Device.FileManager.Open(path, FileStreamAccess.CreateNew, FileOptions.None))
+                xmlDocument.Save(stream);
             return true;
         }
 

@@ -4,8 +4,9 @@
 //   { "properties": { "ro.product.model": "Pixel", ... },
 //     "packages": { "com.example.app": { "versionCode": 3, "versionName": "1.2", "path": "/data/app/..." } },
 //     "storage": { "/data": 8000000000 } }          capacity in bytes of a mount; others take the host disk's
-// Services: shell:COMMAND (AdbShell), sync: (AdbSync), tcp:PORT (a stream to 127.0.0.1 at the port that
-// Ports maps PORT to, or PORT itself: the phone's app daemon), reboot:[recovery|bootloader].
+// Services: shell:COMMAND (AdbShell), sync: (AdbSync), framebuffer: (AdbFramebuffer, from screen.raw there),
+// tcp:PORT (a stream to 127.0.0.1 at the port that Ports maps PORT to, or PORT itself: the phone's app
+// daemon), reboot:[recovery|bootloader].
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -165,6 +166,8 @@ namespace Phone
             }
             if (service == "sync:")
                 return s => AdbSync.Run(this, s);
+            if (service == "framebuffer:")
+                return s => AdbFramebuffer.Run(this, s);
             if (service.StartsWith("reboot:"))
             {
                 return s => Reboot(service.Substring(7));

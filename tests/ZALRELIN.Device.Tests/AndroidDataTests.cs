@@ -2,9 +2,12 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Xunit;
+using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
+using ZALRELIN.Device.Android.Protocols.TelephonyPhonebook;
 
 namespace ZALRELIN.Device.Tests
 {
@@ -22,6 +25,8 @@ namespace ZALRELIN.Device.Tests
         public AndroidDataTests(AdbFixture fixture)
         {
             this.fixture = fixture;
+            // The phone's current tones are copied here as the ringtones load.
+            BaseConfig.Instance.WorkingDirectory.values["FileCachePath"] = Path.Combine(fixture.Root, "FileCache");
         }
 
         private static XElement Record(params object[] fields)
@@ -53,6 +58,9 @@ namespace ZALRELIN.Device.Tests
                 calls.BlockedList.Add("888", "888");
                 Assert.True(calls.BlockedList.Save(null, null).WaitDone(Timeout));
                 Assert.Equal(new[] { "999", "888" }, phone.Records("blockednumber").Select(c => (string)c.Element("originalnumber")));
+                // Its copy in the transfer folder is written beside the save.
+                string copy = phone.Local("/sdcard/itransfer/BlockedNumbers.list");
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(copy) && File.ReadAllText(copy).Contains("888"), Timeout));
 
                 Assert.True(((IMobilePrepareSaveSync)calls).PrepareSave(PurposeOfPrepareSave.ClearingDestAll, null, null).WaitDone(Timeout));
                 Assert.Empty(phone.Records("calllog"));
@@ -96,21 +104,27 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(calendar.Load(null, null).WaitDone(Timeout));
                 Assert.Equal("Work", calendar.Calendars.Find(1).Title);
                 Assert.Equal("Meeting", calendar.Events.Find(1).Title);
+                ICalendar home = calendar.Calendars.Add();
+                home.Title = "Home";
                 ICalendarEvent lunch = calendar.Events.Add();
                 lunch.Title = "Lunch";
-                lunch.CalendarId = 1;
+                lunch.CalendarId = home.Id;
                 lunch.StartTime = new DateTime(2024, 1, 2, 12, 0, 0);
                 lunch.EndTime = lunch.StartTime.AddHours(1);
                 Assert.True(calendar.Save(null, null).WaitDone(Timeout));
                 Assert.Equal(new[] { "Meeting", "Lunch" }, phone.Records("event").Select(e => (string)e.Element("title")));
+                // The event of the new calendar goes with the id the phone gave the calendar.
+                XElement stored = phone.Records("calendar")[1];
+                Assert.Equal("Home", (string)stored.Element("calendarname"));
+                Assert.Equal((string)stored.Element("id"), (string)phone.Records("event").Last().Element("calendarid"));
 
                 IReminderList reminders = phone.Device.ReminderManager.Reminders;
                 Assert.True(reminders.Load(null, null).WaitDone(Timeout));
                 Assert.Empty(reminders);
                 reminders.Add("Call Bob", new DateTime(2024, 1, 3, 9, 0, 0));
                 Assert.True(reminders.Save(null, null).WaitDone(Timeout));
-                Assert.Equal(new[] { "Work", "Reminders" }, phone.Records("calendar").Select(c => (string)c.Element("calendarname")));
-                XElement stored = phone.Records("event").Last();
+                Assert.Equal(new[] { "Work", "Home", "Reminders" }, phone.Records("calendar").Select(c => (string)c.Element("calendarname")));
+                stored = phone.Records("event").Last();
                 Assert.Equal("Call Bob", (string)stored.Element("title"));
                 Assert.Equal((string)phone.Records("calendar").Last().Element("id"), (string)stored.Element("calendarid"));
                 Assert.True(reminders.Load(null, null).WaitDone(Timeout));
@@ -138,6 +152,7 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(ringtones.Load(null, null).WaitDone(Timeout));
                 IRingtone call = ringtones.Ringtones.Cast<IRingtone>().Single();
                 Assert.Equal(RingtoneType.CallRingtone, call.Type);
+                Assert.Equal(Path.Combine(fixture.Root, "FileCache", "ring.ogg.m4r"), call.Path);
                 Assert.Equal("ring", File.ReadAllText(call.Path));
                 ringtones.Ringtones.Add("bell.mp3");
                 Assert.True(ringtones.Save(null, null).WaitDone(Timeout));
@@ -193,6 +208,97 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(left.Id.ToString(), (string)phone.Records("media").Single(m => (string)m.Element("path") == left.Path).Element("id"));
                 Assert.True(voicemails.Load(null, null).WaitDone(Timeout));
                 Assert.Equal("555", voicemails.Cast<IVoicemail>().Single().Number);
+            }
+        }
+
+        [Fact]
+        public void BookmarksLoadFromTheAppAndSaveAsTheTransferFoldersList()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("bookmark", Record(new XElement("title", "News"), new XElement("url", "http://news.example")));
+                Assert.True(phone.WaitConnected());
+                IBookmarkList bookmarks = phone.Device.BrowserMarkManager.Bookmarks;
+
+                Assert.True(bookmarks.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("http://news.example", bookmarks.Find(1).Url);
+                bookmarks.Add("Mail", "http://mail.example", 0, BookmarkType.Google);
+                Assert.True(bookmarks.Save(null, null).WaitDone(Timeout));
+                XElement[] nodes = XElement.Load(phone.Local("/sdcard/itransfer/Bookmark.xml")).Elements("node").ToArray();
+                Assert.Equal(new[] { "News", "Mail" }, nodes.Select(n => (string)n.Element("title")));
+                Assert.Equal("http://mail.example", (string)nodes[1].Element("url"));
+            }
+        }
+
+        [Fact]
+        public void ScreenshotReadsTheFramebufferThroughTheAdbServer()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                // A 3 x 2 screen as screencap writes it: RGBA_8888 pixels after width, height, format, color space.
+                byte[] screen = new byte[16 + 3 * 2 * 4];
+                Buffer.BlockCopy(new uint[] { 3, 2, 1, 0 }, 0, screen, 0, 16);
+                for (int i = 0; i < 6; i++)
+                    Buffer.BlockCopy(new byte[] { (byte)(0x10 * i), 0x20, 0x30, 0xFF }, 0, screen, 16 + 4 * i, 4);
+                File.WriteAllBytes(Path.Combine(phone.Adb.Root, "screen.raw"), screen);
+                Assert.True(phone.WaitConnected());
+                AndroidDevice device = phone.Device;
+
+                int width, height;
+                int[] pixels = new Screenshot(device.DeviceInfo.PSN).ReadFrame(out width, out height);
+                Assert.Equal(new[] { 3, 2 }, new[] { width, height });
+                Assert.Equal(Enumerable.Range(0, 6).Select(i => unchecked((int)0xFF002030) | (0x10 * i) << 16), pixels);
+                if (OperatingSystem.IsWindows())
+                {
+                    // System.Drawing runs on Windows only; there the landscape capture turns upright.
+                    using (System.Drawing.Bitmap shot = device.GetScreenshot())
+                        Assert.Equal(new[] { 2, 3 }, new[] { shot.Width, shot.Height });
+                }
+            }
+        }
+
+        [Fact]
+        public void ClearingTheCallLogOverALostSessionKeepsItAndAHangupWithoutACallFails()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("calllog", Record(new XElement("number", "111"), new XElement("type", "IncomingCall")));
+                Assert.True(phone.WaitConnected());
+                ICallManager calls = phone.Device.CallManager;
+                Assert.False(calls.Hangup(null).WaitDone(Timeout));
+                Assert.Single(phone.Records("calllog"));
+
+                Assert.True(calls.CallLog.Load(null, null).WaitDone(Timeout));
+                phone.App.Stop();
+                Assert.False(((IMobilePrepareSaveSync)calls).PrepareSave(PurposeOfPrepareSave.ClearingDestAll, null, null).WaitDone(Timeout));
+                Assert.Equal("111", calls.CallLog.Cast<ICallItem>().Single().Number);
+                Assert.Equal(SyncState.Error, calls.CallLog.SyncState);
+            }
+        }
+
+        [Fact]
+        public void MediaGoneFromThePhoneIsLeftOutOfItsList()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                Directory.CreateDirectory(phone.Local("/sdcard/Sounds"));
+                File.WriteAllText(phone.Local("/sdcard/Sounds/memo.m4a"), "memo");
+                File.WriteAllText(phone.Local("/sdcard/Sounds/empty.mp3"), string.Empty);
+                phone.Seed("soundsetting", Record(new XElement("callringtone", "/sdcard/gone.ogg")));
+                Assert.True(phone.WaitConnected());
+
+                IRecordingManager recordings = phone.Device.RecordingManager;
+                Assert.True(recordings.Load(null, null).WaitDone(Timeout));
+                Assert.Equal("/sdcard/Sounds/memo.m4a", recordings.Recordings.Cast<IRecordingMedia>().Single().Path);
+                Assert.True(recordings.Save(null, null).WaitDone(Timeout));
+                File.Delete(phone.Local("/sdcard/Sounds/memo.m4a"));
+                Assert.True(recordings.Load(null, null).WaitDone(Timeout));
+                Assert.Empty(recordings.Recordings);
+
+                IRingtoneManager ringtones = phone.Device.RingtoneManager;
+                Assert.True(ringtones.Load(null, null).WaitDone(Timeout));
+                Assert.Empty(ringtones.Ringtones);
+                Assert.Equal("/sdcard/gone.ogg", phone.Device.Settings.SoundSetting.CallRingtone);
             }
         }
     }

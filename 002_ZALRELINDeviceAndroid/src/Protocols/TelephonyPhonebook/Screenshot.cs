@@ -6,12 +6,13 @@ using System.IO;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
+using ZALRELIN.Configuration;
 
 namespace ZALRELIN.Device.Android.Protocols.TelephonyPhonebook
 {
     /// <summary>
     /// A picture of the phone's screen, read through adb's framebuffer service: the adb server on
-    /// 127.0.0.1 (port ANDROID_ADB_SERVER_PORT, else 5037) is asked for host:transport:serial and
+    /// 127.0.0.1 at the settings' [Adb] ServerPort is asked for host:transport:serial and
     /// framebuffer:, which answers a header of little-endian 32-bit values (version; bits per
     /// pixel; the color space in version 2; size; width; height; offset and length of red, blue,
     /// green and alpha) and then the pixels.
@@ -27,8 +28,21 @@ namespace ZALRELIN.Device.Android.Protocols.TelephonyPhonebook
 
         public Bitmap GetScreenshot()
         {
-            string port = Environment.GetEnvironmentVariable("ANDROID_ADB_SERVER_PORT");
-            using (TcpClient client = new TcpClient("127.0.0.1", string.IsNullOrEmpty(port) ? 5037 : int.Parse(port)))
+            int width, height;
+            int[] argb = ReadFrame(out width, out height);
+            Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            Marshal.Copy(argb, 0, bits.Scan0, argb.Length);
+            bitmap.UnlockBits(bits);
+            return bitmap;
+        }
+
+        /// <summary>
+        /// The screen as it is now: its pixels as 32-bit ARGB, row by row.
+        /// </summary>
+        public int[] ReadFrame(out int width, out int height)
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", BaseConfig.Instance.Adb.ServerPort))
             using (NetworkStream stream = client.GetStream())
             {
                 Request(stream, "host:transport:" + serial);
@@ -41,8 +55,8 @@ namespace ZALRELIN.Device.Android.Protocols.TelephonyPhonebook
                     head[i] = ReadUInt(stream);
                 int at = version == 2 ? 2 : 1;
                 int bytes = (int)head[0] / 8;
-                int width = (int)head[at + 1];
-                int height = (int)head[at + 2];
+                width = (int)head[at + 1];
+                height = (int)head[at + 2];
                 byte[] data = new byte[head[at]];
                 stream.ReadExactly(data, 0, data.Length);
                 int[] argb = new int[width * height];
@@ -55,11 +69,7 @@ namespace ZALRELIN.Device.Android.Protocols.TelephonyPhonebook
                     argb[i] = (int)(alpha << 24 | Part(v, head[at + 3], head[at + 4]) << 16
                         | Part(v, head[at + 7], head[at + 8]) << 8 | Part(v, head[at + 5], head[at + 6]));
                 }
-                Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-                BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-                Marshal.Copy(argb, 0, bits.Scan0, argb.Length);
-                bitmap.UnlockBits(bits);
-                return bitmap;
+                return argb;
             }
         }
 
