@@ -6,9 +6,10 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// The phone's contacts with their groups and accounts, and the labels their properties use.
     /// A load reads the groups and accounts before the contacts, so that the groups' member counts
-    /// are made as the contacts come.
+    /// are made as the contacts come. The contacts of the phone's own store are saved in the file
+    /// manager's transaction when one is open (IMobileTransaction), in batches at its commit.
     /// </summary>
-    internal class ContactManager : IContactManager
+    internal class ContactManager : IContactManager, IMobileTransaction
     {
         private readonly AndroidDevice device;
         private readonly ContactList contacts;
@@ -111,6 +112,29 @@ namespace ZALRELIN.Device.Android
         public void AddTaskDelayCommit(AsyncTask task)
         {
             device.FileManager.AddTaskDelayCommit(task);
+        }
+
+        public int BatchCount
+        {
+            get { return device.FileManager.BatchCount; }
+        }
+
+        /// <summary>
+        /// Only the phone's own store queues its saves; the app's are sent one by one.
+        /// </summary>
+        public bool BeginTransaction()
+        {
+            return device.Connection.IsLocalConnection && device.FileManager.BeginTransaction();
+        }
+
+        public IAsyncTask Commit(int batchCount, SyncCompletedHandler completed, object userState)
+        {
+            return device.FileManager.Commit(batchCount, completed, userState);
+        }
+
+        public void Rollback()
+        {
+            device.FileManager.Rollback();
         }
 
         internal void Reset()

@@ -1,35 +1,39 @@
 using System;
+using System.Linq;
 
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// The phone's photos. The app on the phone serves no photo library, so they cannot be read or
-    /// written here: what needs them throws NotSupportedException.
+    /// The phone's photos: the files under DCIM and Pictures of its card, folder by folder, read
+    /// and written through the device's file manager. A photo is put on the phone by itself; there
+    /// is nothing left to save at the end, and no favourites.
     /// </summary>
     class PhotoManager : IPhotoManager
     {
         private static readonly string[] supportFileExtensions = { "jpg", "jpeg", "png", "gif", "bmp", "webp" };
 
         private readonly AndroidDevice device;
+        private readonly FolderList folders;
 
         public PhotoManager(AndroidDevice device)
         {
             this.device = device;
+            this.folders = new FolderList(device);
         }
 
         public IPhotoFolderList Folders
         {
-            get { throw new NotSupportedException(); }
+            get { return folders; }
         }
 
         public int PhotoCount
         {
-            get { throw new NotSupportedException(); }
+            get { return folders.Sum(f => f.Items.Count); }
         }
 
         public IFavoriteFolders FavoriteFolders
         {
-            get { throw new NotSupportedException(); }
+            get { return null; }
         }
 
         public string[] SupportFileExtensions
@@ -44,48 +48,56 @@ namespace ZALRELIN.Device.Android
 
         public MediaCapacitability Capacitabilities
         {
-            get { return MediaCapacitability.Insert | MediaCapacitability.Select | MediaCapacitability.Export | MediaCapacitability.Delete; }
+            get { return MediaCapacitability.Insert | MediaCapacitability.Select | MediaCapacitability.Export | MediaCapacitability.Delete | MediaCapacitability.FileSystem | MediaCapacitability.Path; }
         }
 
         public MobileSyncMethods SupportSyncMethods
         {
-            get { return MobileSyncMethods.None; }
+            get { return MobileSyncMethods.Read | MobileSyncMethods.Write; }
         }
 
         public SyncState SyncState
         {
-            get { return SyncState.Initial; }
+            get { return folders.SyncState; }
         }
 
         public MobileSyncSupports SyncSupports
         {
-            get { return MobileSyncSupports.None; }
+            get { return MobileSyncSupports.LoadAndSave; }
         }
 
         public IAsyncTask Load(SyncCompletedHandler completed, object userState)
         {
-            throw new NotSupportedException();
+            return folders.Load(completed, userState);
         }
 
         public IAsyncTask Save(SyncCompletedHandler completed, object userState)
         {
-            throw new NotSupportedException();
+            return new DummyAsyncTask(true, completed, userState);
         }
 
         public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
         {
-            throw new NotSupportedException();
+            return Save(allCompleted, userState);
         }
 
-        /// <summary>
-        /// Nothing is kept to reset.
-        /// </summary>
         internal void Reset()
         {
+            folders.ListClear();
+            folders.SyncState = SyncState.Initial;
         }
 
         internal void MarkDirty()
         {
+            folders.SyncState = SyncState.Dirty;
+        }
+
+        internal class FolderList : MediaFolderList<PhotoFolder, IPhotoFolder>, IPhotoFolderList
+        {
+            public FolderList(AndroidDevice device)
+                : base(device, new[] { "DCIM", "Pictures" }, supportFileExtensions, (path, category) => new PhotoFolder(device, path, category))
+            {
+            }
         }
     }
 }

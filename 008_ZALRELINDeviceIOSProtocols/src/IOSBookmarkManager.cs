@@ -7,7 +7,7 @@ namespace ZALRELIN.Device.IOS
     /// <summary>
     /// Safari's bookmarks on an iPhone, read from Bookmarks.db of its backup.
     /// </summary>
-    internal class IOSBookmarkManager : IBrowserMarkManager
+    internal class IOSBookmarkManager : IBrowserMarkManager, IMobileResLoadWay
     {
         private readonly BookmarkList bookmarks;
 
@@ -19,6 +19,11 @@ namespace ZALRELIN.Device.IOS
         public IBookmarkList Bookmarks
         {
             get { return this.bookmarks; }
+        }
+
+        public MobileResLoadWays LoadWays
+        {
+            get { return MobileResLoadWays.Backup; }
         }
 
         /// <summary>
@@ -54,6 +59,7 @@ namespace ZALRELIN.Device.IOS
             private bool OnLoad(AsyncTask task, object state)
             {
                 this.syncState = SyncState.Loading;
+                this.device.WaitBackup(task);
                 iCloudBackupAndSyncDevice view = this.device.GetBackupView(DBFile);
                 BookmarkManager read = new BookmarkManager(view);
                 string path = Path.Combine(view.BackupDirectoryInfo.FilePath, DBFile.Replace('/', Path.DirectorySeparatorChar));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZALRELIN.Device.iCloudBackupAndSync;
 using ZALRELIN.Device.iCloudBackupAndSync.Contacts;
+using ZALRELIN.Device.IOS.Contacts;
 
 namespace ZALRELIN.Device.IOS
 {
@@ -9,12 +10,13 @@ namespace ZALRELIN.Device.IOS
     /// An iPhone's contacts, groups and accounts, read from AddressBook.sqlitedb of its backup.
     /// The phone is only read: adding or saving is not supported.
     /// </summary>
-    internal class IOSContactManager : IContactManager
+    internal class IOSContactManager : IContactManager, IMobileResLoadWay
     {
         private readonly IOSDevice device;
         private readonly ContactList contacts;
         private readonly ContactGroupList groups = new ContactGroupList();
         private readonly ContactAccountList accounts = new ContactAccountList();
+        private readonly ZALRELIN.Device.Android.ContactManager.LabelList labels = new ZALRELIN.Device.Android.ContactManager.LabelList();
         private SyncState syncState = SyncState.Initial;
 
         public IOSContactManager(IOSDevice device)
@@ -22,16 +24,27 @@ namespace ZALRELIN.Device.IOS
             this.device = device;
             this.contacts = new ContactList(this);
             this.accounts.Owner = this;
+            // A label the address book names by its id ("3"), for each kind of property; other
+            // labels are the text itself.
+            foreach (PropertyLabelType type in Enum.GetValues(typeof(PropertyLabelType)))
+            {
+                foreach (PropertyLabelId id in Enum.GetValues(typeof(PropertyLabelId)))
+                {
+                    string name = PropertyLabelMapping.GetLabelName(id);
+                    this.labels.Add((int)id, name, name, type, PropertyLabelMapping.IsPreset(id) ? PropertyLabelKind.Standard : PropertyLabelKind.User);
+                }
+            }
         }
 
         public IContactList Contacts { get { return this.contacts; } }
         public IContactGroupList Groups { get { return this.groups; } }
         public IContactAccountList Accounts { get { return this.accounts; } }
-        public IContactPropertyLabelList Labels { get { return null; } }
+        public IContactPropertyLabelList Labels { get { return this.labels; } }
         public ContactCapacitabilities Capacitabibities { get { return ContactCapacitabilities.Groups; } }
         public MobileSyncMethods SupportSyncMethods { get { return MobileSyncMethods.Read; } }
         public SyncState SyncState { get { return this.syncState; } }
         public MobileSyncSupports SyncSupports { get { return MobileSyncSupports.Load; } }
+        public MobileResLoadWays LoadWays { get { return MobileResLoadWays.Backup; } }
 
         public IAsyncTask Load(SyncCompletedHandler completed, object userState)
         {
@@ -47,6 +60,7 @@ namespace ZALRELIN.Device.IOS
         private bool OnLoad(AsyncTask task, object state)
         {
             this.syncState = SyncState.Loading;
+            this.device.WaitBackup(task);
             ContactManager read = new ContactManager(this.device.GetBackupView(
                 "HomeDomain/Library/AddressBook/AddressBook.sqlitedb",
                 "HomeDomain/Library/AddressBook/AddressBookImages.sqlitedb",

@@ -9,10 +9,10 @@ namespace ZALRELIN.Device.IOS
 {
     /// <summary>
     /// An iPhone: its photos come from its camera roll over AFC; its contacts, notes, Safari
-    /// history and bookmarks from its backup, made by BackupTask into BackupFolder. It offers no
-    /// other data; those managers are null.
+    /// history and bookmarks from its backup, made by BackupTask into BackupFolder (in backup mode
+    /// when a transfer loads them). It offers no other data; those managers are null.
     /// </summary>
-    public class IOSDevice : IMobileDevice, IAFCDevice
+    public class IOSDevice : IMobileDevice, IAFCDevice, IMobileBackupMode
     {
         private readonly IOSDeviceConnection connection;
         private readonly IOSDeviceInfo info;
@@ -21,6 +21,8 @@ namespace ZALRELIN.Device.IOS
         private BrowserHistoryManager historyManager;
         private IOSBookmarkManager bookmarkManager;
         private IOSNotesManager notesManager;
+        private IOSBackupManager backupManager;
+        private IOSStorageInfos storageInfos;
 
         public IOSDevice(IOSDeviceConnection connection)
         {
@@ -61,6 +63,19 @@ namespace ZALRELIN.Device.IOS
                 }
             }
             return new iCloudBackupAndSyncDevice(new BackupFileInfo(folder), this.BaseDevice.Info.ProductVersion);
+        }
+
+        public IMobileBackupManager BackupManager
+        {
+            get { return this.backupManager ?? (this.backupManager = new IOSBackupManager(this)); }
+        }
+
+        /// <summary>
+        /// A load of the backup waits for the backup being made, when there is one.
+        /// </summary>
+        internal void WaitBackup(AsyncTask task)
+        {
+            ((IOSBackupManager)this.BackupManager).Wait(task);
         }
 
         public IDeviceConnection Connection
@@ -149,7 +164,7 @@ namespace ZALRELIN.Device.IOS
         public IDaemonManager DaemonManager { get { return null; } }
         public IDeviceSettings Settings { get { return null; } }
         public IDataStatistics Statistics { get { return null; } }
-        public IStorageSpaceInfos StorageInfos { get { return null; } }
+        public IStorageSpaceInfos StorageInfos { get { return this.storageInfos ?? (this.storageInfos = new IOSStorageInfos(this.BaseDevice)); } }
         public IFileManager FileManager { get { return null; } }
         public ISmsManager SmsManager { get { return null; } }
         public IMusicManager MusicManager { get { return null; } }

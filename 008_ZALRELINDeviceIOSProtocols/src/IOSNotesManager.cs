@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.IOS
     /// <summary>
     /// An iPhone's notes and their folders, read from NoteStore.sqlite of its backup; only read.
     /// </summary>
-    internal class IOSNotesManager : INotesManager
+    internal class IOSNotesManager : INotesManager, IMobileResLoadWay
     {
         private const string StoreFile = "AppDomainGroup-group.com.apple.notes/NoteStore.sqlite";
         private readonly FolderList folders;
@@ -22,6 +22,7 @@ namespace ZALRELIN.Device.IOS
         public MobileSyncMethods SupportSyncMethods { get { return this.folders.SupportSyncMethods; } }
         public SyncState SyncState { get { return this.folders.SyncState; } }
         public MobileSyncSupports SyncSupports { get { return this.folders.SyncSupports; } }
+        public MobileResLoadWays LoadWays { get { return MobileResLoadWays.Backup; } }
 
         public IAsyncTask Load(SyncCompletedHandler completed, object userState)
         {
@@ -61,6 +62,7 @@ namespace ZALRELIN.Device.IOS
             private bool OnLoad(AsyncTask task, object state)
             {
                 this.syncState = SyncState.Loading;
+                this.device.WaitBackup(task);
                 iCloudBackupAndSyncDevice view = this.device.GetBackupView(StoreFile, StoreFile + "-wal", StoreFile + "-shm");
                 string path = Path.Combine(view.BackupDirectoryInfo.FilePath, StoreFile.Replace('/', Path.DirectorySeparatorChar));
                 bool success = File.Exists(path);

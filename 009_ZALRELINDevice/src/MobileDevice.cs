@@ -376,11 +376,12 @@ namespace ZALRELIN.Device
 		Bookmark = 0,
 		[Obfuscation]
 		Folder = 1,
-		[Obfuscation]
-		Google = 2,
 		/// <summary>
-		/// Url is another name of Bookmark: an entry with an address, as opposed to a folder.
+		/// Google (a bookmark of the phone's browser) and Url are other names of Bookmark: an
+		/// entry with an address, as opposed to a folder.
 		/// </summary>
+		[Obfuscation]
+		Google = Bookmark,
 		[Obfuscation]
 		Url = Bookmark,
 	}

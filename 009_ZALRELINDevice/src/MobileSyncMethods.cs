@@ -29,7 +29,10 @@ namespace ZALRELIN.Device
 
         Load = Read,
         WriteBack = Write,
-        SupportSave = Write,
+        /// <summary>
+        /// A list that saves its items with a completed handler each (the contact lists) saves.
+        /// </summary>
+        SupportSave = SyncWithCompletedHandler,
         SyncPaging = Paged,
         LoadAndSave = Read | Write,
         ReadAndWrite = Read | Write,

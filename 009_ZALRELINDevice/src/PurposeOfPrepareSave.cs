@@ -12,16 +12,13 @@ namespace ZALRELIN.Device
         /// <summary>
         /// The three purposes a transfer asks for: a plain save, a save that first compares with
         /// the items already there (merge, skip duplicates), and a save that first empties the
-        /// destination.
+        /// destination. A plain save is the one the first names call Clear: nothing to prepare.
         /// </summary>
-        SavingContent = 5,
+        SavingContent = Clear,
         ComparingContentItem = 6,
         ClearingDestAll = 7,
         Cleanup = 8,
         ByTransfer = 9,
-        Save = 10,
-        Backup = 11,
-        EnterToolMode = 12,
 
         /// <summary>
         /// Other builds' names of the same purposes.
@@ -33,6 +30,9 @@ namespace ZALRELIN.Device
         Overwrite = ClearingDestAll,
         SaveAll = ClearingDestAll,
         SelectEntireDevice = ClearingDestAll,
-        Restore = RestoreSave,
+        Restore = SavingContent,
+        Save = ComparingContentItem,
+        Backup = ComparingContentItem,
+        EnterToolMode = ClearingDestAll,
     }
 }

@@ -87,6 +87,12 @@ namespace ZALRELIN.Device.Transfer
 
             ICalendarEventList destList = destDevice.CalendarManager.Events;
             bool singleSave = (destList.SupportSyncMethods & MobileSyncMethods.SingleSave) == MobileSyncMethods.SingleSave;
+            // The events go into the destination's calendars, which a plain save has not loaded.
+            ICalendarList calendars = destDevice.CalendarManager.Calendars;
+            if (calendars.SyncState != SyncState.Loaded)
+            {
+                res &= ExecuteTask(calendars.Load(null, null), 0);
+            }
 
             Transaction trans = BeginTransaction(destDevice.CalendarManager);
             try

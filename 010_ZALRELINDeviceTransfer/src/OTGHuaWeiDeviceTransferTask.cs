@@ -27,6 +27,10 @@ namespace ZALRELIN.Device.Transfer {
         public OTGHuaWeiDeviceTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice,
             TransferContentType contents, TransferOptions options, SyncCompletedHandler completed, System.Object userState)
             : base(sourceDevice, destDevice, options, completed, userState) {
+            // The content tasks are the caller's to add; a lost phone cancels the transfer.
+            this.contents = contents;
+            sourceDevice.Connection.Losted += OnConnectionLosted;
+            destDevice.Connection.Losted += OnConnectionLosted;
         }
         /// <summary>
         /// 回收资源

@@ -255,9 +255,21 @@ namespace Phone
                     result.Add(Scan((string)query.Attribute("path")));
                     return;
                 case "sms":
-                    // Each thread or sms element is saved in its own kind; a batch updates them.
+                    // Each thread or sms element is saved in its own kind; a batch updates them. A
+                    // message whose thread the phone does not know goes, as the phone files it, into
+                    // the thread of its address.
                     foreach (XElement record in query.Elements().ToList())
+                    {
+                        XElement threadId = record.Name == "sms" ? record.Element("threadid") : null;
+                        lock (store.Gate)
+                        {
+                            XElement threads = store.Load("thread");
+                            XElement own = threads.Elements("item").FirstOrDefault(t => (string)t.Element("address") == (string)record.Element("address"));
+                            if (threadId != null && AppStore.Find(threads, (int)threadId) == null && own != null)
+                                threadId.Value = own.Element("id").Value;
+                        }
                         result.Add(Named(Save(record.Name.LocalName, action == "batch" ? "update" : action, record, false), record.Name.LocalName));
+                    }
                     return;
             }
             CheckKind(ns);

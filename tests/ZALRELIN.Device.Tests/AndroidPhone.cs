@@ -22,9 +22,9 @@ namespace ZALRELIN.Device.Tests
         private readonly BlockingCollection<IMobileDevice> inserted = new BlockingCollection<IMobileDevice>();
         private readonly DeviceListChangedEventHandler onInserted;
 
-        public AndroidPhone(AdbFixture fixture, bool withApp = true)
+        public AndroidPhone(AdbFixture fixture, bool withApp = true, long data = 64 << 20)
         {
-            Adb = fixture.NewPhone(64 << 20, 32 << 20);
+            Adb = fixture.NewPhone(data, 32 << 20);
             Adb.State(s => s["packages"][DaemonConfig.Current.PackageName] = withApp ? new JsonObject { ["versionCode"] = 12, ["versionName"] = "1.2", ["path"] = "/data/app/daemon/base.apk" } : null, true);
             App = new AppServer(Adb.Root, 0);
             App.Start();

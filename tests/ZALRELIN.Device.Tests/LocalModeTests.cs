@@ -8,6 +8,8 @@ using Xunit;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
+using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.Transfer;
 using ZALRELIN.DeviceHelper.AndroidHelper;
 
 namespace ZALRELIN.Device.Tests
@@ -28,8 +30,11 @@ namespace ZALRELIN.Device.Tests
     [Collection("On the phone")]
     public class LocalModeTests
     {
-        [Fact]
-        public void ContactsOfThePhonesOwnStoreLoadAndSave()
+        /// <summary>
+        /// Runs body with the phone the program runs on opened by DeviceManager (its app on a folder
+        /// of its own), and puts the settings back after.
+        /// </summary>
+        private static void OnThePhone(Action<AndroidDevice> body)
         {
             string folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
             AppServer app = new AppServer(folder, 0);
@@ -41,7 +46,8 @@ namespace ZALRELIN.Device.Tests
             AndroidDevice device = null;
             DeviceListChangedEventHandler inserted = delegate(IMobileDevice d)
             {
-                if (((IAndroidDeviceConnection)d.Connection).IsLocalConnection)
+                IAndroidDeviceConnection connection = d.Connection as IAndroidDeviceConnection;
+                if (connection != null && connection.IsLocalConnection)
                     device = (AndroidDevice)d;
             };
             DeviceManager.DeviceInserted += inserted;
@@ -52,7 +58,27 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(SpinWait.SpinUntil(() => device != null && device.Connection.Status == DeviceConnectionStatus.FinalConnect, 20000));
                 Assert.True(device.Connection.IsLocalConnection);
                 Assert.Equal("127.0.0.1", device.Connection.DeviceInfo.Address);
+                body(device);
+            }
+            finally
+            {
+                OSUtils.IsAndroid = false;
+                DeviceManager.Stop();
+                DeviceManager.DeviceInserted -= inserted;
+                if (port != null)
+                    daemon.values["ListenPort"] = port;
+                else
+                    daemon.values.Remove("ListenPort");
+                app.Stop();
+                Directory.Delete(folder, true);
+            }
+        }
 
+        [Fact]
+        public void ContactsOfThePhonesOwnStoreLoadAndSave()
+        {
+            OnThePhone(delegate(AndroidDevice device)
+            {
                 string name = "Local" + Guid.NewGuid().ToString("N").Substring(0, 8);
                 TRawContact raw = new TRawContact();
                 raw.names = new TPersonName { givenName = name, familyName = "One" };
@@ -77,19 +103,37 @@ namespace ZALRELIN.Device.Tests
                 contacts.Single(c => c.GivenName == name && c.FamilyName == "Two").Delete();
                 Assert.True(contacts.Save(null, null).WaitDone(20000));
                 Assert.Equal(new[] { "Uno" }, LocalContactManager.Instance.query(false).Where(c => c.names != null && c.names.givenName == name).Select(c => c.names.familyName));
-            }
-            finally
+            });
+        }
+
+        /// <summary>
+        /// OTG: an iPhone plugged into the phone gives its contacts to the phone's own store; they
+        /// are loaded first from the backup the transfer makes, its cache, which is cleared after.
+        /// </summary>
+        [Fact]
+        public void AnIPhonesContactsMoveOntoThePhoneAndTheCacheIsClearedAfter()
+        {
+            OnThePhone(delegate(AndroidDevice device)
             {
-                OSUtils.IsAndroid = false;
-                DeviceManager.Stop();
-                DeviceManager.DeviceInserted -= inserted;
-                if (port != null)
-                    daemon.values["ListenPort"] = port;
-                else
-                    daemon.values.Remove("ListenPort");
-                app.Stop();
-                Directory.Delete(folder, true);
-            }
+                using (TestIPhone phone = new TestIPhone())
+                {
+                    IOSDevice source = PhoneTransferTests.Plug(phone);
+                    int before = LocalContactManager.Instance.query(false).Count(c => c.names != null && c.names.familyName == "Lee");
+                    OTGHuaWeiDeviceTransferTask transfer = new OTGHuaWeiDeviceTransferTask(source, device, TransferContentType.Contacts, TransferOptions.None, null, null);
+                    transfer.Tasks.Add(new ContactsTransferTask(source, device, TransferOptions.None, null, null));
+                    Assert.True(transfer.LoadContent(ExpectTaskState.ScheduleCompleted, SyncLoadKind.Normal, TransferLoadContentMode.BackupContent, MobileResLoadWay.AccurateEnum, null, null).IsSuccessCompleted);
+                    Assert.Equal(2, transfer.TotalContentCount);
+
+                    transfer.Start();
+                    Assert.True(transfer.WaitDone(20000), transfer.ErrorText);
+                    Assert.Equal(2, transfer.TotalSucceededCount);
+                    Assert.Equal(before + 1, LocalContactManager.Instance.query(false).Count(c => c.names != null && c.names.givenName == "Ann" && c.names.familyName == "Lee"));
+
+                    Assert.True(Directory.Exists(source.BackupFolder.FullName));
+                    Assert.True(MobileDeviceTransferTask.ClearTransferCacheFiles(ExpectTaskState.Running, TransferClearCacheFilesOptions.Default, null, null).WaitDone(20000));
+                    Assert.False(Directory.Exists(source.BackupFolder.FullName));
+                }
+            });
         }
     }
 }

@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Xunit;
+using ZALRELIN.Device.Android;
+using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.IOS.Protocols;
+using ZALRELIN.Device.Transfer;
+
+namespace ZALRELIN.Device.Tests
+{
+    /// <summary>
+    /// Transfers between the phones DeviceManager opens: two stand-in Android phones, and a
+    /// stand-in iPhone to an Android phone.
+    /// </summary>
+    [Collection("Phone")]
+    public class PhoneTransferTests
+    {
+        private const int Timeout = 30000;
+
+        private readonly AdbFixture fixture;
+
+        public PhoneTransferTests(AdbFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private static XElement Record(params object[] fields)
+        {
+            return new XElement("item", fields);
+        }
+
+        private static void Photo(AndroidPhone phone, string name, int size)
+        {
+            string file = phone.Local("/sdcard/DCIM/Camera/" + name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
+        }
+
+        /// <summary>
+        /// The iPhone plugged in, as DeviceManager opens it.
+        /// </summary>
+        internal static IOSDevice Plug(TestIPhone phone)
+        {
+            BlockingCollection<IMobileDevice> arrived = new BlockingCollection<IMobileDevice>();
+            DeviceListChangedEventHandler inserted = d => { if (d is IOSDevice) arrived.Add(d); };
+            DeviceManager.DeviceInserted += inserted;
+            try
+            {
+                DeviceListener.Attach(phone.Phone);
+                IMobileDevice device;
+                Assert.True(arrived.TryTake(out device, 15000));
+                Assert.True(SpinWait.SpinUntil(() => device.Connection.Status == DeviceConnectionStatus.FinalConnect, 15000));
+                return (IOSDevice)device;
+            }
+            finally
+            {
+                DeviceManager.DeviceInserted -= inserted;
+            }
+        }
+
+        [Fact]
+        public void ContentIsCountedThenMovedFromOnePhoneToAnother()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                source.Seed("contact", Record(new XElement("givenname", "Ann"), new XElement("familyname", "Lee"),
+                    new XElement("numbers", new XElement("id", 8), new XElement("name", "mobile"), new XElement("value", "111"))));
+                source.Seed("thread", Record(new XElement("address", "555"), new XElement("date", 1000)));
+                source.Seed("sms", Record(new XElement("threadid", 1), new XElement("address", "555"), new XElement("body", "hi"), new XElement("type", 1), new XElement("date", 1000)));
+                source.Seed("calllog", Record(new XElement("number", "555"), new XElement("time", 1000), new XElement("duration", 30), new XElement("type", "IncomingCall")));
+                source.Seed("calendar", Record(new XElement("calendarname", "Home")));
+                source.Seed("event", Record(new XElement("calendarid", 1), new XElement("title", "Dentist"), new XElement("dtstart", 1000), new XElement("dtend", 2000)));
+                dest.Seed("calendar", Record(new XElement("calendarname", "Mine")));
+                Photo(source, "P1.jpg", 3000);
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
+                    TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar | TransferContentType.Photos,
+                    TransferOptions.None, null, null);
+
+                Assert.True(transfer.LoadContent(ExpectTaskState.Running, SyncLoadKind.Normal, TransferLoadContentMode.Count, MobileResLoadWay.AccurateEnum, null, null).WaitDone(Timeout));
+                Assert.Equal(5, transfer.TotalContentCount);
+                Assert.Equal(3000, transfer.TotalContentSize);
+
+                transfer.Start();
+                Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
+                Assert.Equal(5, transfer.TotalSucceededCount);
+                Assert.Equal("Ann", (string)dest.Records("contact").Single().Element("givenname"));
+                Assert.Equal("111", (string)dest.Records("contact").Single().Element("numbers").Element("value"));
+                Assert.Equal((string)dest.Records("thread").Single().Element("id"), (string)dest.Records("sms").Single().Element("threadid"));
+                Assert.Equal("hi", (string)dest.Records("sms").Single().Element("body"));
+                Assert.Equal("555", (string)dest.Records("calllog").Single().Element("number"));
+                Assert.Equal("1", (string)dest.Records("event").Single().Element("calendarid"));
+                Assert.Equal(File.ReadAllBytes(source.Local("/sdcard/DCIM/Camera/P1.jpg")), File.ReadAllBytes(dest.Local("/sdcard/DCIM/Camera/P1.jpg")));
+            }
+        }
+
+        [Fact]
+        public void AnIPhonesContactsAndCameraRollMoveToAnAndroidPhone()
+        {
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            using (TestIPhone phone = new TestIPhone())
+            {
+                File.WriteAllText(Path.Combine(phone.Phone, "Media", "DCIM", "100APPLE", "IMG_0002.MOV"), "mov");
+                Assert.True(dest.WaitConnected());
+                IOSDevice source = Plug(phone);
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source, dest.Device,
+                    TransferContentType.Contacts | TransferContentType.Photos, TransferOptions.None, null, null);
+
+                transfer.Start();
+                Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
+                // The contacts come from the backup the transfer made.
+                Assert.True(Directory.Exists(source.BackupFolder.FullName));
+                Assert.Equal(new[] { "Ann", "Bob" }, dest.Records("contact").Select(c => (string)c.Element("givenname")));
+                Assert.Equal("Family", (string)dest.Records("group").Single().Element("name"));
+                Assert.Equal("heic", File.ReadAllText(dest.Local("/sdcard/DCIM/Camera/IMG_0001.HEIC")));
+                Assert.Equal("mov", File.ReadAllText(dest.Local("/sdcard/DCIM/Camera/IMG_0002.MOV")));
+            }
+        }
+
+        /// <summary>
+        /// The photo needs 2 MB, the destination has 1 MB: the transfer, which loads all the content
+        /// first (EstimateRemaining), reports InsufficientSpace before it moves anything, so the
+        /// handler that stops it leaves the destination untouched.
+        /// </summary>
+        [Fact]
+        public void TooLittleRoomOnTheDestinationIsReportedBeforeAnythingMoves()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture, true, 1 << 20))
+            {
+                source.Seed("contact", Record(new XElement("givenname", "Ann")));
+                Photo(source, "P1.jpg", 2 << 20);
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
+                    TransferContentType.Contacts | TransferContentType.Photos, TransferOptions.EstimateRemaining, null, null);
+                bool insufficient = false;
+                transfer.StepChanged += delegate(object sender, IAsyncTaskStepEventArgs e)
+                {
+                    if (e.Name == "InsufficientSpace")
+                    {
+                        insufficient = true;
+                        transfer.Cancel();
+                    }
+                };
+
+                transfer.Start();
+                transfer.WaitDone(Timeout);
+
+                Assert.True(insufficient);
+                Assert.True(transfer.IsCancelled);
+                Assert.Empty(dest.Records("contact"));
+                Assert.False(Directory.Exists(dest.Local("/sdcard/DCIM")));
+            }
+        }
+
+        /// <summary>
+        /// The destination phone goes (adb lets it go) while the transfer runs: the transfer ends
+        /// cancelled and has saved nothing on it.
+        /// </summary>
+        [Fact]
+        public void LostConnectionCancelsTheTransfer()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                source.Seed("contact", Record(new XElement("givenname", "Ann")));
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                SyncCompletedEventArgs completion = null;
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
+                    TransferContentType.Contacts, TransferOptions.None, delegate(object sender, SyncCompletedEventArgs e) { completion = e; }, null);
+                transfer.StepChanged += delegate(object sender, IAsyncTaskStepEventArgs e)
+                {
+                    if (e.Name == "LoadingSource" && !transfer.IsCancelled)
+                    {
+                        Assert.True(AdbHelper.Execute(null, "disconnect " + dest.Adb.Serial, string.Empty, out string result));
+                        Assert.True(SpinWait.SpinUntil(() => transfer.IsCancelled, 15000));
+                    }
+                };
+
+                transfer.Start();
+                transfer.WaitDone(Timeout);
+
+                Assert.True(transfer.IsCancelled);
+                Assert.True(completion.Cancelled);
+                Assert.Empty(dest.Records("contact"));
+            }
+        }
+    }
+}
