@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 
@@ -49,6 +50,20 @@ namespace ZALRELIN.Device.Android
         public MediaFolderKind Kind
         {
             get { return MediaFolderKind.Normal; }
+        }
+
+        /// <summary>
+        /// Each file under path (not in hidden folders) whose extension is one of extensions.
+        /// </summary>
+        internal static void Walk(AndroidDevice device, string path, string[] extensions, Action<IDeviceFileInfo> found)
+        {
+            foreach (IDeviceFileInfo entry in device.FileManager.GetFileAndDirectories(path))
+            {
+                if (entry.IsFolder && !entry.Name.StartsWith("."))
+                    Walk(device, entry.Path, extensions, found);
+                else if (!entry.IsFolder && Array.IndexOf(extensions, UnixPath.GetExtensionWithoutDot(entry.Name).ToLowerInvariant()) >= 0)
+                    found(entry);
+            }
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace ZALRELIN.Device.Android
                 Dictionary<string, T> found = new Dictionary<string, T>();
                 foreach (string root in roots)
                 {
-                    Walk(device, UnixPath.Combine(device.StorageInfos.Card.RootPath, root), extensions, delegate(IDeviceFileInfo file)
+                    MediaFolder.Walk(device, UnixPath.Combine(device.StorageInfos.Card.RootPath, root), extensions, delegate(IDeviceFileInfo file)
                     {
                         string path = UnixPath.GetDirectoryName(file.Path);
                         T folder;
@@ -64,20 +64,6 @@ namespace ZALRELIN.Device.Android
                 SyncState = SyncState.Loaded;
                 return true;
             }, completed, userState).Start(ExpectTaskState.Running);
-        }
-
-        /// <summary>
-        /// Each file under path (not in hidden folders) whose extension is one of extensions.
-        /// </summary>
-        internal static void Walk(AndroidDevice device, string path, string[] extensions, Action<IDeviceFileInfo> found)
-        {
-            foreach (IDeviceFileInfo entry in device.FileManager.GetFileAndDirectories(path))
-            {
-                if (entry.IsFolder && !entry.Name.StartsWith("."))
-                    Walk(device, entry.Path, extensions, found);
-                else if (!entry.IsFolder && Array.IndexOf(extensions, UnixPath.GetExtensionWithoutDot(entry.Name).ToLowerInvariant()) >= 0)
-                    found(entry);
-            }
         }
 
         public TI Find(string path)

@@ -1,25 +1,29 @@
 using System;
+using System.IO;
 
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// The phone's music and its playlists. The app on the phone serves no music library, so
-    /// they cannot be read or written here: what needs them throws NotSupportedException.
+    /// The phone's music: the song files under Music of its card, read and written through the
+    /// device's file manager; a song put on the phone is scanned into its media store. The app
+    /// serves no playlists or categories: those throw NotSupportedException.
     /// </summary>
     class MusicManager : IMusicManager
     {
         private static readonly string[] supportFileExtensions = { "mp3", "aac", "ogg", "m4a", "flac", "wav" };
 
         private readonly AndroidDevice device;
+        private readonly AudioList musics;
 
         public MusicManager(AndroidDevice device)
         {
             this.device = device;
+            this.musics = new AudioList(device);
         }
 
         public IAudioList Musics
         {
-            get { throw new NotSupportedException(); }
+            get { return musics; }
         }
 
         public IPlaylists Playlists
@@ -59,43 +63,107 @@ namespace ZALRELIN.Device.Android
 
         public MobileSyncMethods SupportSyncMethods
         {
-            get { return MobileSyncMethods.None; }
+            get { return MobileSyncMethods.Read | MobileSyncMethods.Write; }
         }
 
         public SyncState SyncState
         {
-            get { return SyncState.Initial; }
+            get { return musics.SyncState; }
         }
 
         public MobileSyncSupports SyncSupports
         {
-            get { return MobileSyncSupports.None; }
+            get { return MobileSyncSupports.LoadAndSave; }
         }
 
         public IAsyncTask Load(SyncCompletedHandler completed, object userState)
         {
-            throw new NotSupportedException();
+            musics.SyncState = SyncState.Loading;
+            return AsyncTask.NewTask("Load", delegate(AsyncTask task)
+            {
+                lock (musics.SyncRoot)
+                {
+                    musics.ListClear();
+                    MediaFolder.Walk(device, musics.Folder, supportFileExtensions, delegate(IDeviceFileInfo file)
+                    {
+                        Audio music = new Audio(device, file.Path, MediaCategoryType.Music) { Size = file.Length, AddedTime = file.CreationTime, ModifiedTime = file.LastWriteTime };
+                        musics.ListAdd(music);
+                        music.AcceptChanges();
+                    });
+                    musics.IncVersion();
+                }
+                musics.SyncState = SyncState.Loaded;
+                return true;
+            }, completed, userState).Start(ExpectTaskState.Running);
         }
 
+        /// <summary>
+        /// A song is put on the phone by itself: nothing is left to save.
+        /// </summary>
         public IAsyncTask Save(SyncCompletedHandler completed, object userState)
         {
-            throw new NotSupportedException();
+            return new DummyAsyncTask(true, completed, userState);
         }
 
         public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
         {
-            throw new NotSupportedException();
+            return Save(allCompleted, userState);
         }
 
-        /// <summary>
-        /// Nothing is kept to reset.
-        /// </summary>
         internal void Reset()
         {
+            musics.ListClear();
+            musics.SyncState = SyncState.Initial;
         }
 
         internal void MarkDirty()
         {
+            musics.SyncState = SyncState.Dirty;
+        }
+
+        internal class AudioList : ObjectKeyMediaList<Audio, IAudio>, IAudioList
+        {
+            private readonly AndroidDevice device;
+
+            public AudioList(AndroidDevice device)
+            {
+                this.device = device;
+            }
+
+            public SyncState SyncState { get; set; }
+
+            /// <summary>
+            /// Music of the card, where new songs go.
+            /// </summary>
+            public string Folder
+            {
+                get { return UnixPath.Combine(device.StorageInfos.Card.RootPath, "Music"); }
+            }
+
+            public IAudio Add(string destFileName)
+            {
+                return Add(destFileName, MediaCategoryType.Music);
+            }
+
+            public IAudio Add(string destFileName, MediaCategoryType category)
+            {
+                Audio music = new Audio(device, UnixPath.Combine(Folder, destFileName), category);
+                Add(music);
+                return music;
+            }
+
+            public IAudio Find(string path)
+            {
+                lock (SyncRoot)
+                {
+                    foreach (Audio music in this)
+                    {
+                        if (music.Path == path)
+                            return music;
+                    }
+                }
+                return null;
+            }
         }
     }
 }

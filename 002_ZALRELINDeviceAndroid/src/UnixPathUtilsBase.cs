@@ -20,9 +20,13 @@ namespace ZALRELIN.Device.Android
             get { return '/'; }
         }
 
+        /// <summary>
+        /// path2 goes under path1 even when it starts with '/': a path of another root cut off
+        /// from it ("/DCIM/Camera" of "/sdcard") is put under this one.
+        /// </summary>
         public string Combine(string path1, string path2)
         {
-            return UnixPath.Combine(path1, path2);
+            return string.IsNullOrEmpty(path1) || string.IsNullOrEmpty(path2) ? UnixPath.Combine(path1, path2) : path1.TrimEnd('/') + "/" + path2.TrimStart('/');
         }
 
         public string GetFileName(string path)

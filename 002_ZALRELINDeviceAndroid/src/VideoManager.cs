@@ -1,86 +1,36 @@
-using System;
+using System.Linq;
 
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// The phone's videos. The app on the phone serves no video library, so they cannot be read or
-    /// written here: what needs them throws NotSupportedException.
+    /// The phone's videos: the files under DCIM and Movies of its card; a video put on the phone
+    /// is scanned into its media store.
     /// </summary>
-    class VideoManager : IVideoManager
+    class VideoManager : FolderMediaManager<VideoFolder, IVideoFolder>, IVideoManager
     {
         private static readonly string[] supportFileExtensions = { "mp4", "3gp", "mkv", "webm" };
 
-        private readonly AndroidDevice device;
-
         public VideoManager(AndroidDevice device)
+            : base(device, new FolderList(device), MediaType.Video, supportFileExtensions)
         {
-            this.device = device;
         }
 
         public IVideoFolderList Folders
         {
-            get { throw new NotSupportedException(); }
+            get { return (FolderList)folders; }
         }
 
         public int VideoCount
         {
-            get { throw new NotSupportedException(); }
+            get { return folders.Sum(f => f.Items.Count); }
         }
 
-        public string[] SupportFileExtensions
+        internal class FolderList : MediaFolderList<VideoFolder, IVideoFolder>, IVideoFolderList
         {
-            get { return supportFileExtensions; }
-        }
-
-        public IEncodeParams EncodeParams
-        {
-            get { return ZALRELIN.Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize, MediaType.Video, MobilePlatformID.Android); }
-        }
-
-        public MediaCapacitability Capacitabilities
-        {
-            get { return MediaCapacitability.Insert | MediaCapacitability.Select | MediaCapacitability.Export | MediaCapacitability.Delete; }
-        }
-
-        public MobileSyncMethods SupportSyncMethods
-        {
-            get { return MobileSyncMethods.None; }
-        }
-
-        public SyncState SyncState
-        {
-            get { return SyncState.Initial; }
-        }
-
-        public MobileSyncSupports SyncSupports
-        {
-            get { return MobileSyncSupports.None; }
-        }
-
-        public IAsyncTask Load(SyncCompletedHandler completed, object userState)
-        {
-            throw new NotSupportedException();
-        }
-
-        public IAsyncTask Save(SyncCompletedHandler completed, object userState)
-        {
-            throw new NotSupportedException();
-        }
-
-        public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
-        {
-            throw new NotSupportedException();
-        }
-
-        /// <summary>
-        /// Nothing is kept to reset.
-        /// </summary>
-        internal void Reset()
-        {
-        }
-
-        internal void MarkDirty()
-        {
+            public FolderList(AndroidDevice device)
+                : base(device, new[] { "DCIM", "Movies" }, supportFileExtensions, (path, category) => new VideoFolder(device, path, category))
+            {
+            }
         }
     }
 }

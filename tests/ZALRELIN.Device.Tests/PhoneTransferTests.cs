@@ -33,9 +33,12 @@ namespace ZALRELIN.Device.Tests
             return new XElement("item", fields);
         }
 
-        private static void Photo(AndroidPhone phone, string name, int size)
+        /// <summary>
+        /// A file of size bytes on the phone's card.
+        /// </summary>
+        private static void Put(AndroidPhone phone, string path, int size)
         {
-            string file = phone.Local("/sdcard/DCIM/Camera/" + name);
+            string file = phone.Local(path);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllBytes(file, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
         }
@@ -76,27 +79,30 @@ namespace ZALRELIN.Device.Tests
                 source.Seed("calendar", Record(new XElement("calendarname", "Home")));
                 source.Seed("event", Record(new XElement("calendarid", 1), new XElement("title", "Dentist"), new XElement("dtstart", 1000), new XElement("dtend", 2000)));
                 dest.Seed("calendar", Record(new XElement("calendarname", "Mine")));
-                Photo(source, "P1.jpg", 3000);
+                Put(source, "/sdcard/DCIM/Camera/P1.jpg", 3000);
+                Put(source, "/sdcard/Movies/Trips/V1.mp4", 2000);
+                Put(source, "/sdcard/Music/S1.mp3", 1000);
                 Assert.True(source.WaitConnected());
                 Assert.True(dest.WaitConnected());
                 MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
-                    TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar | TransferContentType.Photos,
-                    TransferOptions.None, null, null);
+                    TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar
+                    | TransferContentType.Photos | TransferContentType.Videos | TransferContentType.Music, TransferOptions.None, null, null);
 
                 Assert.True(transfer.LoadContent(ExpectTaskState.Running, SyncLoadKind.Normal, TransferLoadContentMode.Count, MobileResLoadWay.AccurateEnum, null, null).WaitDone(Timeout));
-                Assert.Equal(5, transfer.TotalContentCount);
-                Assert.Equal(3000, transfer.TotalContentSize);
+                Assert.Equal(7, transfer.TotalContentCount);
+                Assert.Equal(6000, transfer.TotalContentSize);
 
                 transfer.Start();
                 Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
-                Assert.Equal(5, transfer.TotalSucceededCount);
+                Assert.Equal(7, transfer.TotalSucceededCount);
                 Assert.Equal("Ann", (string)dest.Records("contact").Single().Element("givenname"));
                 Assert.Equal("111", (string)dest.Records("contact").Single().Element("numbers").Element("value"));
                 Assert.Equal((string)dest.Records("thread").Single().Element("id"), (string)dest.Records("sms").Single().Element("threadid"));
                 Assert.Equal("hi", (string)dest.Records("sms").Single().Element("body"));
                 Assert.Equal("555", (string)dest.Records("calllog").Single().Element("number"));
                 Assert.Equal("1", (string)dest.Records("event").Single().Element("calendarid"));
-                Assert.Equal(File.ReadAllBytes(source.Local("/sdcard/DCIM/Camera/P1.jpg")), File.ReadAllBytes(dest.Local("/sdcard/DCIM/Camera/P1.jpg")));
+                foreach (string file in new[] { "/sdcard/DCIM/Camera/P1.jpg", "/sdcard/Movies/Trips/V1.mp4", "/sdcard/Music/S1.mp3" })
+                    Assert.Equal(File.ReadAllBytes(source.Local(file)), File.ReadAllBytes(dest.Local(file)));
             }
         }
 
@@ -135,7 +141,7 @@ namespace ZALRELIN.Device.Tests
             using (AndroidPhone dest = new AndroidPhone(fixture, true, 1 << 20))
             {
                 source.Seed("contact", Record(new XElement("givenname", "Ann")));
-                Photo(source, "P1.jpg", 2 << 20);
+                Put(source, "/sdcard/DCIM/Camera/P1.jpg", 2 << 20);
                 Assert.True(source.WaitConnected());
                 Assert.True(dest.WaitConnected());
                 MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
