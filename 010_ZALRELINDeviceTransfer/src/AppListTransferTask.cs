@@ -8,7 +8,7 @@ namespace ZALRELIN.Device.Transfer
     /// Moves the list of the source's apps (id, name, version) into the destination's app list,
     /// for the user to install them there. An app the list has already is skipped as a duplicate.
     /// </summary>
-    public class AppListTransferTask : ContentTransferTask
+    public class AppListTransferTask : RecordsTransferTask
     {
         public AppListTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice,
             ICollection transferItems, TransferOptions options,
@@ -23,88 +23,30 @@ namespace ZALRELIN.Device.Transfer
             TransferOptions options, SyncCompletedHandler completed, object userState)
             : this(sourceDevice, destDevice, null, options, completed, userState) { }
 
-        protected override void OnLoadContent(object sender, SyncCompletedEventArgs e)
+        protected override bool FindsDuplicates
         {
-            this.contentCount = sourceDevice.AppListManager.AppList.Count;
-            base.OnLoadContent(sender, e);
+            get { return true; }
         }
 
-        protected override void OnPrepareSave(object sender, SyncCompletedEventArgs e)
+        protected override bool SizedByDB
         {
-            this.destExitCount = destDevice.AppListManager.AppList.Count;
-            base.OnPrepareSave(sender, e);
+            get { return false; }
         }
 
-        protected override void InitTasks()
+        protected override ICollection ListOf(IMobileDevice device)
         {
-            base.InitTasks();
-            if (this.transferItems == null)
-            {
-                this.transferItems = sourceDevice.AppListManager.AppList;
-            }
-            this.transferCount = transferItems.Count;
+            return device.AppListManager.AppList;
         }
 
-        protected override bool Transfer()
+        protected override string KeyOf(object item)
         {
-            bool res = true;
-            Step = ContentTransferStep.Start;
+            return ((IAppListItem)item).Id;
+        }
 
-            IAppListItemList destList = destDevice.AppListManager.AppList;
-            bool singleSave = (destList.SupportSyncMethods & MobileSyncMethods.SingleSave) == MobileSyncMethods.SingleSave;
-
-            Transaction trans = BeginTransaction(destDevice.AppListManager);
-            try
-            {
-                foreach (IAppListItem item in transferItems)
-                {
-                    if (IsCancelled || !destDevice.Connection.IsOnline || !sourceDevice.Connection.IsOnline)
-                    {
-                        return false;
-                    }
-                    if (destList.Find(item.Id) != null)
-                    {
-                        this.duplicatedCount++;
-                        OnSaveItemCompleted(item, new SyncItemCompletedEventArgs(null, item, SyncResult.Success, 0, string.Empty, SyncItemAction.None));
-                        continue;
-                    }
-
-                    IAppListItem app = destList.Add(item.Id, item.Name, item.Version);
-                    if (singleSave)
-                    {
-                        curTask = app.Save(OnSaveItemCompleted, null);
-                        if (curTask != null && !inTransaction)
-                        {
-                            res &= ExecuteTask(curTask, 0);
-                        }
-                        curTask = null;
-                    }
-                    else
-                    {
-                        // Saved with the list below: the item counts as done now.
-                        OnSaveItemCompleted(app, new SyncItemCompletedEventArgs(null, app, SyncResult.Success, 0, string.Empty, SyncItemAction.Add));
-                    }
-                }
-
-                if (!singleSave && !IsCancelled && !inTransaction && CanBatchSave(destList))
-                {
-                    curTask = IMobileSyncHelper.Save(destList);
-                    if (curTask != null)
-                    {
-                        res &= ExecuteTask(curTask, 0);
-                        curTask = null;
-                    }
-                }
-            }
-            finally
-            {
-                res &= Commit(trans, 0);
-                if (!res)
-                {
-                    destList.RejectChanges();
-                }
-            }
-            return res;
+        protected override IMobileItemSync Add(ICollection destList, object item)
+        {
+            IAppListItem source = (IAppListItem)item;
+            return ((IAppListItemList)destList).Add(source.Id, source.Name, source.Version);
         }
 
         public override IMobileResManager SourceContentManager

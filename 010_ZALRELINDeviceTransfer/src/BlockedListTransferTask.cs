@@ -1,16 +1,14 @@
 using System.Collections;
-using System.Collections.Generic;
 
 using WUL.Localization;
 
 namespace ZALRELIN.Device.Transfer
 {
     /// <summary>
-    /// Moves the blocked numbers. A number the destination blocks already is skipped as a
-    /// duplicate. Each number is saved on its own when the destination saves them one by one,
-    /// else the list is saved at the end.
+    /// Moves the blocked numbers. A number the destination blocks already, or has just been given,
+    /// is skipped as a duplicate.
     /// </summary>
-    public class BlockedListTransferTask : ContentTransferTask
+    public class BlockedListTransferTask : RecordsTransferTask
     {
         public BlockedListTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice,
             ICollection transferItems, TransferOptions options,
@@ -25,94 +23,31 @@ namespace ZALRELIN.Device.Transfer
             TransferOptions options, SyncCompletedHandler completed, object userState)
             : this(sourceDevice, destDevice, null, options, completed, userState) { }
 
-        protected override void OnLoadContent(object sender, SyncCompletedEventArgs e)
+        protected override bool FindsDuplicates
         {
-            this.contentCount = sourceDevice.CallManager.BlockedList.Count;
-            base.OnLoadContent(sender, e);
+            get { return true; }
         }
 
-        protected override void OnPrepareSave(object sender, SyncCompletedEventArgs e)
+        protected override bool SizedByDB
         {
-            this.destExitCount = destDevice.CallManager.BlockedList.Count;
-            base.OnPrepareSave(sender, e);
+            get { return false; }
         }
 
-        protected override void InitTasks()
+        protected override ICollection ListOf(IMobileDevice device)
         {
-            base.InitTasks();
-            if (this.transferItems == null)
-            {
-                this.transferItems = sourceDevice.CallManager.BlockedList;
-            }
-            this.transferCount = transferItems.Count;
+            return device.CallManager.BlockedList;
         }
 
-        protected override bool Transfer()
+        protected override string KeyOf(object item)
         {
-            bool res = true;
-            Step = ContentTransferStep.Start;
+            return ((IBlockedCallItem)item).Number ?? string.Empty;
+        }
 
-            IBlockedCallList destList = destDevice.CallManager.BlockedList;
-            bool singleSave = (destList.SupportSyncMethods & MobileSyncMethods.SingleSave) == MobileSyncMethods.SingleSave;
-
-            Transaction trans = BeginTransaction(destDevice.CallManager);
-            try
-            {
-                Dictionary<string, IBlockedCallItem> blocked = new Dictionary<string, IBlockedCallItem>();
-                foreach (IBlockedCallItem it in destList)
-                {
-                    blocked[it.Number ?? string.Empty] = it;
-                }
-                foreach (IBlockedCallItem item in transferItems)
-                {
-                    if (IsCancelled || !destDevice.Connection.IsOnline || !sourceDevice.Connection.IsOnline)
-                    {
-                        return false;
-                    }
-                    if (blocked.ContainsKey(item.Number ?? string.Empty))
-                    {
-                        this.duplicatedCount++;
-                        OnSaveItemCompleted(item, new SyncItemCompletedEventArgs(null, item, SyncResult.Success, 0, string.Empty, SyncItemAction.None));
-                        continue;
-                    }
-
-                    IBlockedCallItem number = destList.Add(item.Number, item.UnCanonNumber);
-                    blocked[item.Number ?? string.Empty] = number;
-                    if (singleSave)
-                    {
-                        curTask = number.Save(OnSaveItemCompleted, null);
-                        if (curTask != null && !inTransaction)
-                        {
-                            res &= ExecuteTask(curTask, 0);
-                        }
-                        curTask = null;
-                    }
-                    else
-                    {
-                        // Saved with the list below: the item counts as done now.
-                        OnSaveItemCompleted(number, new SyncItemCompletedEventArgs(null, number, SyncResult.Success, 0, string.Empty, SyncItemAction.Add));
-                    }
-                }
-
-                if (!singleSave && !IsCancelled && !inTransaction && CanBatchSave(destList))
-                {
-                    curTask = IMobileSyncHelper.Save(destList);
-                    if (curTask != null)
-                    {
-                        res &= ExecuteTask(curTask, 0);
-                        curTask = null;
-                    }
-                }
-            }
-            finally
-            {
-                res &= Commit(trans, 0);
-                if (!res)
-                {
-                    destList.RejectChanges();
-                }
-            }
-            return res;
+        protected override IMobileItemSync Add(ICollection destList, object item)
+        {
+            IBlockedCallItem source = (IBlockedCallItem)item;
+            destKeys.Add(KeyOf(source));
+            return ((IBlockedCallList)destList).Add(source.Number, source.UnCanonNumber);
         }
 
         public override IMobileResManager SourceContentManager

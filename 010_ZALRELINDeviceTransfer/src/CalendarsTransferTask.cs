@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 
 using WUL.Localization;
 
@@ -7,11 +6,9 @@ namespace ZALRELIN.Device.Transfer
 {
     /// <summary>
     /// Moves the calendar events, with their alarms and attendees, each into the destination
-    /// calendar of the same name, else into the destination's first calendar. Each event is saved
-    /// on its own when the destination saves events one by one, else the events are saved at the
-    /// end.
+    /// calendar of the same name, else into the destination's first calendar.
     /// </summary>
-    public class CalendarsTransferTask : ContentTransferTask
+    public class CalendarsTransferTask : RecordsTransferTask
     {
         public CalendarsTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice,
             ICollection transferItems, TransferOptions options,
@@ -25,42 +22,18 @@ namespace ZALRELIN.Device.Transfer
             TransferOptions options, SyncCompletedHandler completed, object userState)
             : this(sourceDevice, destDevice, null, options, completed, userState) { }
 
-        protected override void OnLoadContent(object sender, SyncCompletedEventArgs e)
+        protected override ICollection ListOf(IMobileDevice device)
         {
-            this.contentCount = sourceDevice.CalendarManager.Events.Count;
-            if (this.contentCount > 0)
-            {
-                IMobileResDBSize mobileResDBSize = sourceDevice.CalendarManager as IMobileResDBSize;
-                if (mobileResDBSize != null)
-                {
-                    this.contentSize = mobileResDBSize.DBSize;
-                }
-            }
-            base.OnLoadContent(sender, e);
-        }
-
-        protected override void OnPrepareSave(object sender, SyncCompletedEventArgs e)
-        {
-            this.destExitCount = destDevice.CalendarManager.Events.Count;
-            base.OnPrepareSave(sender, e);
-        }
-
-        protected override void InitTasks()
-        {
-            base.InitTasks();
-            if (this.transferItems == null)
-            {
-                this.transferItems = (ICollection)sourceDevice.CalendarManager.Events;
-            }
-            this.transferCount = transferItems.Count;
+            return (ICollection)device.CalendarManager.Events;
         }
 
         /// <summary>
         /// Two events are the same when title, start and end match.
         /// </summary>
-        private static string MakeSkipDuplicateDictKey(ICalendarEvent item)
+        protected override string KeyOf(object item)
         {
-            return item.Title + "_" + item.StartTime.Ticks + "_" + item.EndTime.Ticks;
+            ICalendarEvent ev = (ICalendarEvent)item;
+            return ev.Title + "_" + ev.StartTime.Ticks + "_" + ev.EndTime.Ticks;
         }
 
         private ICalendar FindDestCalendar(string name)
@@ -80,120 +53,60 @@ namespace ZALRELIN.Device.Transfer
             return first;
         }
 
+        /// <summary>
+        /// The events go into the destination's calendars, which a plain save has not loaded.
+        /// </summary>
         protected override bool Transfer()
         {
-            bool res = true;
-            Step = ContentTransferStep.Start;
-
-            ICalendarEventList destList = destDevice.CalendarManager.Events;
-            bool singleSave = (destList.SupportSyncMethods & MobileSyncMethods.SingleSave) == MobileSyncMethods.SingleSave;
-            // The events go into the destination's calendars, which a plain save has not loaded.
             ICalendarList calendars = destDevice.CalendarManager.Calendars;
-            if (calendars.SyncState != SyncState.Loaded)
+            bool res = calendars.SyncState == SyncState.Loaded || ExecuteTask(calendars.Load(null, null), 0);
+            return base.Transfer() & res;
+        }
+
+        protected override IMobileItemSync Add(ICollection destList, object item)
+        {
+            ICalendarEvent source = (ICalendarEvent)item;
+            ICalendarEvent ev = ((ICalendarEventList)destList).Add();
+            IMobileAssignable assignable = ev as IMobileAssignable;
+            if (assignable != null)
             {
-                res &= ExecuteTask(calendars.Load(null, null), 0);
+                assignable.Assign(source);
             }
-
-            Transaction trans = BeginTransaction(destDevice.CalendarManager);
-            try
+            else
             {
-                Dictionary<string, ICalendarEvent> skipDuplicateDict = new Dictionary<string, ICalendarEvent>();
-                if (SkipDuplicate)
+                ev.Title = source.Title;
+                ev.Description = source.Description;
+                ev.Place = source.Place;
+                ev.StartTime = source.StartTime;
+                ev.EndTime = source.EndTime;
+                ev.Duration = source.Duration;
+                ev.AllDay = source.AllDay;
+                ev.Repeat = source.Repeat;
+                ev.Interval = source.Interval;
+                ev.RepeatUntilTime = source.RepeatUntilTime;
+                ev.Notes = source.Notes;
+                ev.Status = source.Status;
+                ev.HasAlarm = source.HasAlarm;
+                ev.Visibility = source.Visibility;
+                ev.IsTransparency = source.IsTransparency;
+                foreach (ICalendarReminderItem reminder in source.Reminders)
                 {
-                    foreach (ICalendarEvent it in destList)
-                    {
-                        skipDuplicateDict[MakeSkipDuplicateDictKey(it)] = it;
-                    }
+                    ev.Reminders.Add(reminder.Minutes);
                 }
-                foreach (ICalendarEvent item in transferItems)
+                foreach (ICalendarAttendeeItem attendee in source.Attendees)
                 {
-                    if (IsCancelled || !destDevice.Connection.IsOnline || !sourceDevice.Connection.IsOnline)
-                    {
-                        return false;
-                    }
-                    if (skipDuplicateDict.ContainsKey(MakeSkipDuplicateDictKey(item)))
-                    {
-                        this.duplicatedCount++;
-                        OnSaveItemCompleted(item, new SyncItemCompletedEventArgs(null, item, SyncResult.Success, 0, string.Empty, SyncItemAction.None));
-                        continue;
-                    }
-
-                    ICalendarEvent ev = destList.Add();
-                    IMobileAssignable assignable = ev as IMobileAssignable;
-                    if (assignable != null)
-                    {
-                        assignable.Assign(item);
-                    }
-                    else
-                    {
-                        ev.Title = item.Title;
-                        ev.Description = item.Description;
-                        ev.Place = item.Place;
-                        ev.StartTime = item.StartTime;
-                        ev.EndTime = item.EndTime;
-                        ev.Duration = item.Duration;
-                        ev.AllDay = item.AllDay;
-                        ev.Repeat = item.Repeat;
-                        ev.Interval = item.Interval;
-                        ev.RepeatUntilTime = item.RepeatUntilTime;
-                        ev.Notes = item.Notes;
-                        ev.Status = item.Status;
-                        ev.HasAlarm = item.HasAlarm;
-                        ev.Visibility = item.Visibility;
-                        ev.IsTransparency = item.IsTransparency;
-                        foreach (ICalendarReminderItem reminder in item.Reminders)
-                        {
-                            ev.Reminders.Add(reminder.Minutes);
-                        }
-                        foreach (ICalendarAttendeeItem attendee in item.Attendees)
-                        {
-                            ev.Attendees.Add(attendee.Name, attendee.Email);
-                        }
-                    }
-                    ICalendar calendar = FindDestCalendar(item.CalendarName);
-                    if (calendar != null)
-                    {
-                        ev.CalendarId = calendar.Id;
-                        ev.CalendarName = calendar.Title;
-                        ev.AccountName = calendar.AccountName;
-                        ev.AccountType = calendar.AccountType;
-                    }
-
-                    if (singleSave)
-                    {
-                        curTask = ev.Save(OnSaveItemCompleted, null);
-                        if (curTask != null && !inTransaction)
-                        {
-                            res &= ExecuteTask(curTask, 0);
-                        }
-                        curTask = null;
-                    }
-                    else
-                    {
-                        // Saved with the events below: the item counts as done now.
-                        OnSaveItemCompleted(ev, new SyncItemCompletedEventArgs(null, ev, SyncResult.Success, 0, string.Empty, SyncItemAction.Add));
-                    }
-                }
-
-                if (!singleSave && !IsCancelled && !inTransaction && CanBatchSave(destList))
-                {
-                    curTask = IMobileSyncHelper.Save(destList);
-                    if (curTask != null)
-                    {
-                        res &= ExecuteTask(curTask, 0);
-                        curTask = null;
-                    }
+                    ev.Attendees.Add(attendee.Name, attendee.Email);
                 }
             }
-            finally
+            ICalendar calendar = FindDestCalendar(source.CalendarName);
+            if (calendar != null)
             {
-                res &= Commit(trans, 0);
-                if (!res)
-                {
-                    destList.RejectChanges();
-                }
+                ev.CalendarId = calendar.Id;
+                ev.CalendarName = calendar.Title;
+                ev.AccountName = calendar.AccountName;
+                ev.AccountType = calendar.AccountType;
             }
-            return res;
+            return ev;
         }
 
         public override IMobileResManager SourceContentManager

@@ -1,15 +1,14 @@
 using System.Collections;
-using System.Collections.Generic;
 
 using WUL.Localization;
 
 namespace ZALRELIN.Device.Transfer
 {
     /// <summary>
-    /// Moves the voicemails, one VoicemailItemTransferTask each. The destination's voicemails are
-    /// saved at the end when they keep their changes until flushed.
+    /// Moves the voicemails, each with its caller and state; the destination's list of them is
+    /// what is saved at the end.
     /// </summary>
-    public class VoicemailTransferTask : FileMediaContentTransferTask
+    public class VoicemailTransferTask : MediaListTransferTask
     {
         public VoicemailTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice,
             ICollection transferItems, TransferOptions options,
@@ -24,97 +23,20 @@ namespace ZALRELIN.Device.Transfer
             TransferOptions options, SyncCompletedHandler completed, object userState)
             : this(sourceDevice, destDevice, null, options, completed, userState) { }
 
-        protected override void OnLoadContent(object sender, SyncCompletedEventArgs e)
+        protected override ICollection ListOf(IMobileDevice device)
         {
-            int count = 0;
-            long size = 0;
-            foreach (IVoicemail voicemail in sourceDevice.VoicemailManager.Voicemails)
-            {
-                if (OnItemFilter(voicemail, ContentFilterKind.Count))
-                {
-                    count++;
-                    size += voicemail.Size;
-                }
-            }
-            this.contentCount = count;
-            this.contentSize = size;
-            base.OnLoadContent(sender, e);
+            return device.VoicemailManager.Voicemails;
         }
 
-        protected override void OnPrepareSave(object sender, SyncCompletedEventArgs e)
+        protected override IMobileSync DestFlush
         {
-            this.destExitCount = destDevice.VoicemailManager.Voicemails.Count;
-            base.OnPrepareSave(sender, e);
+            get { return destDevice.VoicemailManager.Voicemails; }
         }
 
-        protected override void InitTasks()
+        protected internal override IPlayableMedia Add(IPlayableMedia source, string destFileName)
         {
-            if (transferItems == null)
-            {
-                ArrayList items = new ArrayList();
-                foreach (IVoicemail voicemail in sourceDevice.VoicemailManager.Voicemails)
-                {
-                    if (OnItemFilter(voicemail, ContentFilterKind.InitTask))
-                    {
-                        items.Add(voicemail);
-                    }
-                }
-                transferItems = items;
-            }
-            this.Tasks.Clear();
-            long size = 0;
-            foreach (IVoicemail voicemail in transferItems)
-            {
-                this.Tasks.Add(new VoicemailItemTransferTask(sourceDevice, destDevice, voicemail, this.options));
-                size += voicemail.Size;
-            }
-            this.transferCount = this.Tasks.Count;
-            this.transferSize = size;
-        }
-
-        protected override bool Transfer()
-        {
-            bool result = true;
-            this.Step = ContentTransferStep.Start;
-            IVoicemailList destList = destDevice.VoicemailManager.Voicemails;
-            Transaction tx = BeginTransaction(destDevice.VoicemailManager);
-            try
-            {
-                Dictionary<string, IPlayableMedia> skipDuplicateDict = new Dictionary<string, IPlayableMedia>();
-                if (SkipDuplicate)
-                {
-                    foreach (IVoicemail voicemail in destList)
-                    {
-                        if (voicemail.ItemExists())
-                            skipDuplicateDict[FileMediaItemTransferTask.MakeSkipDuplicateKeyNoPath(voicemail)] = voicemail;
-                    }
-                }
-                foreach (VoicemailItemTransferTask task in this.Tasks)
-                {
-                    if (IsCancelled)
-                        return false;
-                    result &= task.Transfer(inTransaction, skipDuplicateDict, ref duplicatedCount);
-                }
-                if (!IsCancelled && !inTransaction && (destList.SupportSyncMethods & (MobileSyncMethods.Flush | MobileSyncMethods.Push)) == MobileSyncMethods.Flush)
-                {
-                    curTask = IMobileSyncHelper.Save(destList);
-                    if (curTask != null)
-                    {
-                        result &= ExecuteTask(curTask, 0);
-                        curTask = null;
-                    }
-                    FireChildTasksCompleted(result);
-                }
-            }
-            finally
-            {
-                result &= Commit(tx, 0);
-                if (!result)
-                {
-                    destList.RejectChanges();
-                }
-            }
-            return result;
+            IVoicemail voicemail = (IVoicemail)source;
+            return destDevice.VoicemailManager.Voicemails.Add(destFileName, voicemail.Number, voicemail.AddedTime, voicemail.Duration, voicemail.State);
         }
 
         public override IMobileResManager SourceContentManager

@@ -3,24 +3,28 @@ using System.Collections.Generic;
 namespace ZALRELIN.Device.Transfer
 {
     /// <summary>
-    /// Moves one voicemail, with its caller and state, into the destination's voicemails,
-    /// converted when the destination does not play its format and ConvertOnDemand is set.
+    /// Moves one song, recording or voicemail into the destination's list of its kind (its
+    /// MediaListTransferTask's), converted when the destination does not play its format and
+    /// ConvertOnDemand is set.
     /// </summary>
-    public class VoicemailItemTransferTask : PlayableMediaItemTransferTask
+    public class MediaListItemTransferTask : PlayableMediaItemTransferTask
     {
-        public VoicemailItemTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice, IVoicemail sourceItem, TransferOptions options)
-            : base(sourceDevice, destDevice, sourceItem, TransferContentType.Voicemail, options)
+        private readonly MediaListTransferTask owner;
+
+        public MediaListItemTransferTask(MediaListTransferTask owner, IPlayableMedia sourceItem)
+            : base(owner.SourceDevice, owner.DestDevice, sourceItem, owner.ContentType, owner.Options)
         {
+            this.owner = owner;
         }
 
         public bool Transfer(bool inTransaction, Dictionary<string, IPlayableMedia> skipDuplicateDict, ref int duplicatedCount)
         {
             StartWorking();
             IPlayableMedia source = this.SourceMedia;
-            IVoicemailManager destManager = destDevice.VoicemailManager;
+            IMediaCapacitability destManager = (IMediaCapacitability)DestContentManager;
             if (source.Size == 0)
             {
-                this.ErrorText = WUL.Localization.ML.GetText("INF_Transfer_Error_File", "Voicemail.Size == 0 Error file!");
+                this.ErrorText = WUL.Localization.ML.GetText("INF_Transfer_Error_File", contentType + ".Size == 0 Error file!");
                 this.Step = ContentItemTransferStep.Failure;
                 FireCompleted(false);
                 return false;
@@ -55,20 +59,19 @@ namespace ZALRELIN.Device.Transfer
                 return true;
             }
 
-            IVoicemail voicemail = (IVoicemail)source;
-            IVoicemail message = destManager.Voicemails.Add(destFileName, voicemail.Number, voicemail.AddedTime, voicemail.Duration, voicemail.State);
-            this.DestMedia = message;
-            return message != null && TransferMedia(source, message, source.FileName, destFileName, destManager.EncodeParams, needConvert, inTransaction);
+            IPlayableMedia media = owner.Add(source, destFileName);
+            this.DestMedia = media;
+            return media != null && TransferMedia(source, media, source.FileName, destFileName, destManager.EncodeParams, needConvert, inTransaction);
         }
 
         public override IMobileResManager SourceContentManager
         {
-            get { return sourceDevice.VoicemailManager; }
+            get { return owner.SourceContentManager; }
         }
 
         public override IMobileResManager DestContentManager
         {
-            get { return destDevice.VoicemailManager; }
+            get { return owner.DestContentManager; }
         }
     }
 }
