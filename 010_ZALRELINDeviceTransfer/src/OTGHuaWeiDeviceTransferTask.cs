@@ -29,8 +29,12 @@ namespace ZALRELIN.Device.Transfer {
             : base(sourceDevice, destDevice, options, completed, userState) {
             // The content tasks are the caller's to add; a lost phone cancels the transfer.
             this.contents = contents;
-            sourceDevice.Connection.Losted += OnConnectionLosted;
-            destDevice.Connection.Losted += OnConnectionLosted;
+            if (sourceDevice != null) {
+                sourceDevice.Connection.Losted += OnConnectionLosted;
+            }
+            if (destDevice != null) {
+                destDevice.Connection.Losted += OnConnectionLosted;
+            }
         }
         /// <summary>
         /// 回收资源
