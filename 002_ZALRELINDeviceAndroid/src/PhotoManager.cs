@@ -1,91 +1,40 @@
-using System;
+using System.Linq;
 
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// The phone's photos. The app on the phone serves no photo library, so they cannot be read or
-    /// written here: what needs them throws NotSupportedException.
+    /// The phone's photos: the files under DCIM and Pictures of its card. It keeps no favourites.
     /// </summary>
-    class PhotoManager : IPhotoManager
+    class PhotoManager : FolderMediaManager<PhotoFolder, IPhotoFolder>, IPhotoManager
     {
         private static readonly string[] supportFileExtensions = { "jpg", "jpeg", "png", "gif", "bmp", "webp" };
 
-        private readonly AndroidDevice device;
-
         public PhotoManager(AndroidDevice device)
+            : base(device, new FolderList(device), MediaType.Image, supportFileExtensions)
         {
-            this.device = device;
         }
 
         public IPhotoFolderList Folders
         {
-            get { throw new NotSupportedException(); }
+            get { return (FolderList)folders; }
         }
 
         public int PhotoCount
         {
-            get { throw new NotSupportedException(); }
+            get { return folders.Sum(f => f.Items.Count); }
         }
 
         public IFavoriteFolders FavoriteFolders
         {
-            get { throw new NotSupportedException(); }
+            get { return null; }
         }
 
-        public string[] SupportFileExtensions
+        internal class FolderList : MediaFolderList<PhotoFolder, IPhotoFolder>, IPhotoFolderList
         {
-            get { return supportFileExtensions; }
-        }
-
-        public IEncodeParams EncodeParams
-        {
-            get { return ZALRELIN.Conversion.EPEncodeParams.Build(device.DeviceInfo.ScreenSize, MediaType.Image, MobilePlatformID.Android); }
-        }
-
-        public MediaCapacitability Capacitabilities
-        {
-            get { return MediaCapacitability.Insert | MediaCapacitability.Select | MediaCapacitability.Export | MediaCapacitability.Delete; }
-        }
-
-        public MobileSyncMethods SupportSyncMethods
-        {
-            get { return MobileSyncMethods.None; }
-        }
-
-        public SyncState SyncState
-        {
-            get { return SyncState.Initial; }
-        }
-
-        public MobileSyncSupports SyncSupports
-        {
-            get { return MobileSyncSupports.None; }
-        }
-
-        public IAsyncTask Load(SyncCompletedHandler completed, object userState)
-        {
-            throw new NotSupportedException();
-        }
-
-        public IAsyncTask Save(SyncCompletedHandler completed, object userState)
-        {
-            throw new NotSupportedException();
-        }
-
-        public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
-        {
-            throw new NotSupportedException();
-        }
-
-        /// <summary>
-        /// Nothing is kept to reset.
-        /// </summary>
-        internal void Reset()
-        {
-        }
-
-        internal void MarkDirty()
-        {
+            public FolderList(AndroidDevice device)
+                : base(device, new[] { "DCIM", "Pictures" }, supportFileExtensions, (path, category) => new PhotoFolder(device, path, category))
+            {
+            }
         }
     }
 }
