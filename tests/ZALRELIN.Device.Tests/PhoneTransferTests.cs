@@ -79,6 +79,7 @@ namespace ZALRELIN.Device.Tests
                 source.Seed("calendar", Record(new XElement("calendarname", "Home")));
                 source.Seed("event", Record(new XElement("calendarid", 1), new XElement("title", "Dentist"), new XElement("dtstart", 1000), new XElement("dtend", 2000)));
                 dest.Seed("calendar", Record(new XElement("calendarname", "Mine")));
+                source.Seed("bookmark", Record(new XElement("title", "News"), new XElement("url", "http://news.example"), new XElement("bookmark", 1)));
                 Put(source, "/sdcard/DCIM/Camera/P1.jpg", 3000);
                 Put(source, "/sdcard/Movies/Trips/V1.mp4", 2000);
                 Put(source, "/sdcard/Music/S1.mp3", 1000);
@@ -86,21 +87,23 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(dest.WaitConnected());
                 MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
                     TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar
-                    | TransferContentType.Photos | TransferContentType.Videos | TransferContentType.Music, TransferOptions.None, null, null);
+                    | TransferContentType.BrowserMark | TransferContentType.Photos | TransferContentType.Videos | TransferContentType.Music, TransferOptions.None, null, null);
 
                 Assert.True(transfer.LoadContent(ExpectTaskState.Running, SyncLoadKind.Normal, TransferLoadContentMode.Count, MobileResLoadWay.AccurateEnum, null, null).WaitDone(Timeout));
-                Assert.Equal(7, transfer.TotalContentCount);
+                Assert.Equal(8, transfer.TotalContentCount);
                 Assert.Equal(6000, transfer.TotalContentSize);
 
                 transfer.Start();
                 Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
-                Assert.Equal(7, transfer.TotalSucceededCount);
+                Assert.Equal(8, transfer.TotalSucceededCount);
                 Assert.Equal("Ann", (string)dest.Records("contact").Single().Element("givenname"));
                 Assert.Equal("111", (string)dest.Records("contact").Single().Element("numbers").Element("value"));
                 Assert.Equal((string)dest.Records("thread").Single().Element("id"), (string)dest.Records("sms").Single().Element("threadid"));
                 Assert.Equal("hi", (string)dest.Records("sms").Single().Element("body"));
                 Assert.Equal("555", (string)dest.Records("calllog").Single().Element("number"));
                 Assert.Equal("1", (string)dest.Records("event").Single().Element("calendarid"));
+                XElement bookmark = XElement.Load(dest.Local("/sdcard/itransfer/Bookmark.xml")).Elements("node").Single();
+                Assert.Equal("http://news.example", (string)bookmark.Element("url"));
                 foreach (string file in new[] { "/sdcard/DCIM/Camera/P1.jpg", "/sdcard/Movies/Trips/V1.mp4", "/sdcard/Music/S1.mp3" })
                     Assert.Equal(File.ReadAllBytes(source.Local(file)), File.ReadAllBytes(dest.Local(file)));
             }
