@@ -7,7 +7,8 @@ using ZALRELIN.Device.Android.Serialization;
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// A media file on the phone over its record, reached through the device's file manager. The
+    /// A media file on the phone over its record, reached through the device's file manager (a
+    /// Local one, a copy cached on this computer, is read from its path). The
     /// media of a list are saved by their list, so the item has no save of its own and no
     /// thumbnail.
     /// </summary>
@@ -117,6 +118,8 @@ namespace ZALRELIN.Device.Android
 
         public Stream Open(FileStreamAccess mode, FileOptions options)
         {
+            if (StoreMedium == StoreMedium.Local && mode == FileStreamAccess.Read)
+                return File.OpenRead(Path);
             return FileManager.Open(Path, mode, options);
         }
 

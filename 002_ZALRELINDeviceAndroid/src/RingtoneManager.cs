@@ -179,10 +179,13 @@ namespace ZALRELIN.Device.Android
                     }
 
                     // Cached tones get id 0 and a local path, unlike RingtoneList.Add, which
-                    // assigns increasing ids and a device path.
+                    // assigns increasing ids and a device path; their size and Local medium are
+                    // those of the cached file.
                     Ringtone Item = new Ringtone((RingtoneManager)device.RingtoneManager, 0, file, MediaCategoryType.UnKnown);
 
                     Item.Type = Rtype;
+                    Item.Size = new FileInfo(file).Length;
+                    Item.StoreMedium = StoreMedium.Local;
 
                     ringtones.Add(Item);
                 }

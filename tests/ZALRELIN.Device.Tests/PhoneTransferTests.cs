@@ -83,19 +83,22 @@ namespace ZALRELIN.Device.Tests
                 Put(source, "/sdcard/DCIM/Camera/P1.jpg", 3000);
                 Put(source, "/sdcard/Movies/Trips/V1.mp4", 2000);
                 Put(source, "/sdcard/Music/S1.mp3", 1000);
+                Put(source, "/sdcard/ring.ogg", 4);
+                source.Seed("soundsetting", Record(new XElement("callringtone", "/sdcard/ring.ogg")));
                 Assert.True(source.WaitConnected());
                 Assert.True(dest.WaitConnected());
                 MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
                     TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar
-                    | TransferContentType.BrowserMark | TransferContentType.Photos | TransferContentType.Videos | TransferContentType.Music, TransferOptions.None, null, null);
+                    | TransferContentType.BrowserMark | TransferContentType.Photos | TransferContentType.Videos | TransferContentType.Music
+                    | TransferContentType.Ringtones, TransferOptions.None, null, null);
 
                 Assert.True(transfer.LoadContent(ExpectTaskState.Running, SyncLoadKind.Normal, TransferLoadContentMode.Count, MobileResLoadWay.AccurateEnum, null, null).WaitDone(Timeout));
-                Assert.Equal(8, transfer.TotalContentCount);
-                Assert.Equal(6000, transfer.TotalContentSize);
+                Assert.Equal(9, transfer.TotalContentCount);
+                Assert.Equal(6004, transfer.TotalContentSize);
 
                 transfer.Start();
                 Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
-                Assert.Equal(8, transfer.TotalSucceededCount);
+                Assert.Equal(9, transfer.TotalSucceededCount);
                 Assert.Equal("Ann", (string)dest.Records("contact").Single().Element("givenname"));
                 Assert.Equal("111", (string)dest.Records("contact").Single().Element("numbers").Element("value"));
                 Assert.Equal((string)dest.Records("thread").Single().Element("id"), (string)dest.Records("sms").Single().Element("threadid"));
@@ -106,6 +109,8 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal("http://news.example", (string)bookmark.Element("url"));
                 foreach (string file in new[] { "/sdcard/DCIM/Camera/P1.jpg", "/sdcard/Movies/Trips/V1.mp4", "/sdcard/Music/S1.mp3" })
                     Assert.Equal(File.ReadAllBytes(source.Local(file)), File.ReadAllBytes(dest.Local(file)));
+                // The call ringtone is cached as ring.ogg.m4r and lands in the destination's ringtone folder.
+                Assert.Equal(File.ReadAllBytes(source.Local("/sdcard/ring.ogg")), File.ReadAllBytes(dest.Local("/sdcard/itransfer/Ringtones/ring.ogg.m4r")));
             }
         }
 
