@@ -1,12 +1,10 @@
-using System.Drawing;
-
 namespace ZALRELIN.Device.Base
 {
     /// <summary>
     /// A Safari bookmark over its record. Bookmarks are written back by their list, so the item
     /// has no save of its own and no thumbnail.
     /// </summary>
-    public abstract class BaseIOSBookmark<T> : DataItem<T>, IBookmark where T : BaseIOSBookmarkRecord, new()
+    public abstract class BaseIOSBookmark<T> : BaseBookmark<T>, IBookmark where T : BaseIOSBookmarkRecord, new()
     {
         protected BaseIOSBookmark()
         {
@@ -17,76 +15,7 @@ namespace ZALRELIN.Device.Base
         {
         }
 
-        public int Id
-        {
-            get { return Record.id; }
-        }
-
-        public string Title
-        {
-            get { return Record.title; }
-            set { Record.title = value; }
-        }
-
-        public string Url
-        {
-            get { return Record.url; }
-            set { Record.url = value; }
-        }
-
-        public int ParentId
-        {
-            get { return Record.parentid; }
-            set { Record.parentid = value; }
-        }
-
-        public BookmarkType Type
-        {
-            get { return Record.type; }
-            set { Record.type = value; }
-        }
-
-        public BookmarkSpecialType SpecialType
-        {
-            get { return Record.specialtype; }
-            set { Record.specialtype = value; }
-        }
-
-        public BookmarkKind Kind
-        {
-            get { return Record.kind; }
-            set { Record.kind = value; }
-        }
-
-        public int ChildrenCount
-        {
-            get { return Record.childrencount; }
-            set { Record.childrencount = value; }
-        }
-
-        public int Position
-        {
-            get { return Record.position; }
-            set { Record.position = value; }
-        }
-
-        public bool Read
-        {
-            get { return Record.read; }
-            set { Record.read = value; }
-        }
-
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)
-        {
-            return null;
-        }
-
-        public IAsyncTask GetThumbnail(IFileConsumer storage, Size resolution, SyncCompletedHandler completed, object userState)
-        {
-            return null;
-        }
-
-        public IAsyncTask SetThumbnail(IFileProvider source, SyncCompletedHandler completed, object userState)
         {
             return null;
         }

@@ -1,24 +1,15 @@
 namespace ZALRELIN.Device.Base
 {
     /// <summary>
-    /// One bookmark or bookmark folder of Safari.
+    /// One bookmark or bookmark folder of Safari: a browser bookmark's record and what Safari keeps
+    /// beside it.
     /// </summary>
-    public class BaseIOSBookmarkRecord : DataRecord
+    public class BaseIOSBookmarkRecord : BaseBookmarkRecord
     {
-        public int id;
-        public int parentid;
         public string syncId;
-        public string title;
-        public string url;
-        public BookmarkType type;
-        public BookmarkKind kind;
-        public BookmarkSpecialType specialtype;
-        public int childrencount;
-        public int position;
         public int editable;
         public int deletable;
         public bool syncable;
-        public bool read;
         public byte[] icon;
     }
 }
