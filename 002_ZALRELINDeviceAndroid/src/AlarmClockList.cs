@@ -92,10 +92,11 @@ namespace ZALRELIN.Device.Android
 
             if (e.State == IQResponseType.response)
             {
-                // The list is replaced, not merged, so unsaved local changes are discarded on
-                // reload.
-                this.ListClear();
+                // The list is replaced from its first page, not merged, so unsaved local changes
+                // are discarded on reload.
                 AlarmClockResponse response = e.GetResponse<AlarmClockResponse>();
+                if (response.IsFirstPage)
+                    this.ListClear();
                 if (response.items != null)
                     foreach (AlarmPacket item in response.items) //store
                     {

@@ -81,9 +81,9 @@ namespace ZALRELIN.Device.Android
         {
             if (e.State == IQResponseType.response)
             {
-                this.ListClear();
-
                 BlockedNumberResponse response = e.GetResponse<BlockedNumberResponse>();
+                if (response.IsFirstPage)
+                    this.ListClear();
                 if (response.items != null)
                 {
                     foreach (BlockedNumberItem node in response.items)

@@ -219,10 +219,11 @@ namespace ZALRELIN.Device.Android
         {
             if (e.State == IQResponseType.response)
             {
-                // The reload replaces the list, so unsaved local changes are lost.
-                this.ListClear();
-
+                // The reload replaces the list from its first page, so unsaved local changes are
+                // lost.
                 BookmarkResponse response = e.GetResponse<BookmarkResponse>();
+                if (response.IsFirstPage)
+                    this.ListClear();
                 if (response.items != null)
                     foreach (BookmarkItem item in response.items) //store
                     {

@@ -48,10 +48,11 @@ namespace ZALRELIN.Device.Android
         {
             if (e.State == IQResponseType.response)
             {
-                // The list is cleared only once a response arrives, so a failed load keeps the
+                // The list is cleared only once the first page arrives, so a failed load keeps the
                 // previous items. Loaded items are accepted so they do not count as changes.
-                this.ListClear();
                 CallLogResponse response = e.GetResponse<CallLogResponse>();
+                if (response.IsFirstPage)
+                    this.ListClear();
                 if (response.items != null)
                 {
                     foreach (CallLogNode node in response.items)

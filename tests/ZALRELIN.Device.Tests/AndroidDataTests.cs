@@ -231,6 +231,29 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void PagedLoadsKeepEveryPage()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("calllog", Enumerable.Range(0, 60).Select(i => Record(new XElement("number", i), new XElement("type", "IncomingCall"))).ToArray());
+                phone.Seed("bookmark", Enumerable.Range(0, 55).Select(i => Record(new XElement("title", i), new XElement("url", "http://" + i))).ToArray());
+                phone.Seed("blockednumber", Enumerable.Range(0, 55).Select(i => Record(new XElement("originalnumber", i))).ToArray());
+                phone.Seed("alarm", Enumerable.Range(0, 55).Select(i => Record(new XElement("title", i))).ToArray());
+                Assert.True(phone.WaitConnected());
+                AndroidDevice device = phone.Device;
+
+                Assert.True(device.CallManager.CallLog.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(60, device.CallManager.CallLog.Count);
+                Assert.True(device.BrowserMarkManager.Bookmarks.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(55, device.BrowserMarkManager.Bookmarks.Count);
+                Assert.True(device.CallManager.BlockedList.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(55, device.CallManager.BlockedList.Count);
+                Assert.True(device.AlarmManager.Alarms.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(55, device.AlarmManager.Alarms.Count);
+            }
+        }
+
+        [Fact]
         public void ScreenshotReadsTheFramebufferThroughTheAdbServer()
         {
             using (AndroidPhone phone = new AndroidPhone(fixture))
