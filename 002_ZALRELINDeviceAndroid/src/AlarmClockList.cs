@@ -100,9 +100,10 @@ namespace ZALRELIN.Device.Android
                 if (response.items != null)
                     foreach (AlarmPacket item in response.items) //store
                     {
-                        // Loaded alarms always get AlarmRepeats.Default, and the packet's vibrate
-                        // flag is passed in the snooze position with vibrate set to false.
-                        AlarmClockItem ac = new AlarmClockItem(this.owner, item.title, item.hour, item.minutes, AlarmRepeats.Default, item.vibrate, false);
+                        // Loaded alarms keep the packet's repeat days, flags and ringtone.
+                        AlarmClockItem ac = new AlarmClockItem(this.owner, item.title, item.hour, item.minutes, (AlarmRepeats)item.repeat, item.snooze, item.vibrate);
+                        ac.Enabled = item.enabled;
+                        ac.RingTone = item.ringtone;
                         ac.Id = item.id;
                         this.ListAdd(ac);
                         // Accepting changes right away keeps loaded items out of GetChanges, so a

@@ -140,6 +140,30 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void AnAlarmLoadsWithItsSettingsAndARenameKeepsThem()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("alarm", Record(new XElement("title", "Wake"), new XElement("hour", 7), new XElement("minutes", 0), new XElement("repeat", 62),
+                    new XElement("enabled", false), new XElement("vibrate", true), new XElement("snooze", false), new XElement("ringtone", "/sdcard/bell.ogg")));
+                Assert.True(phone.WaitConnected());
+                IAlarmClockList alarms = phone.Device.AlarmManager.Alarms;
+
+                Assert.True(alarms.Load(null, null).WaitDone(Timeout));
+                IAlarmClock wake = alarms.Find(1);
+                Assert.Equal(AlarmRepeats.Weekdays, wake.Repeat);
+                Assert.Equal(new[] { false, true, false }, new[] { wake.Enabled, wake.Vibrate, wake.Snooze });
+                Assert.Equal("/sdcard/bell.ogg", wake.RingTone);
+                wake.Label = "Get up";
+                ((IDataItem)wake).SetModified();
+                Assert.True(alarms.Save(null, null).WaitDone(Timeout));
+                XElement stored = phone.Records("alarm").Single();
+                Assert.Equal(new[] { "Get up", "62", "false", "true", "false", "/sdcard/bell.ogg" },
+                    new[] { "title", "repeat", "enabled", "vibrate", "snooze", "ringtone" }.Select(f => (string)stored.Element(f)));
+            }
+        }
+
+        [Fact]
         public void RingtonesAndSoundSettingsLoadAndSave()
         {
             using (AndroidPhone phone = new AndroidPhone(fixture))
