@@ -145,7 +145,7 @@ namespace ZALRELIN.Device.Android
 
         public MobileSyncMethods SupportSyncMethods
         {
-            get { return MobileSyncMethods.LoadAndSave; }
+            get { return MobileSyncMethods.LoadAndSave | MobileSyncMethods.BatchSave; }
         }
 
         public SyncState SyncState

@@ -115,6 +115,24 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void AnAlarmMovesFromOnePhoneToAnother()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                source.Seed("alarm", Record(new XElement("title", "Wake"), new XElement("hour", 7), new XElement("minutes", 30)));
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device, TransferContentType.AlarmClock, TransferOptions.None, null, null);
+
+                transfer.Start();
+                Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
+                Assert.Equal(1, transfer.TotalSucceededCount);
+                Assert.Equal("Wake", (string)dest.Records("alarm").Single().Element("title"));
+            }
+        }
+
+        [Fact]
         public void AnIPhonesContactsAndCameraRollMoveToAnAndroidPhone()
         {
             using (AndroidPhone dest = new AndroidPhone(fixture))
