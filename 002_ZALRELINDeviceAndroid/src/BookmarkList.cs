@@ -139,6 +139,7 @@ namespace ZALRELIN.Device.Android
 
             foreach (Bookmark item in this)
             {
+                if (item.ItemState == DataItemState.Deleted) continue;
                 XmlElement xEle = this.InserNode(item, xmlDocument);
                 xmlElement.AppendChild(xEle);
             }
@@ -229,6 +230,7 @@ namespace ZALRELIN.Device.Android
                     {
                         Bookmark m = new Bookmark(this.owner, item.title, item.url, 0, BookmarkType.Google);
                         m.Id = item.id;
+                        this.maxId = Math.Max(this.maxId, item.id);
                         this.ListAdd(m);
                         m.AcceptChanges();
                     }

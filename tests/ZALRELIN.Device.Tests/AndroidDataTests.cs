@@ -278,6 +278,25 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void ABookmarkSaveLeavesOutTheDeletedAndGivesNewOnesTheirOwnIds()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Seed("bookmark", Record(new XElement("title", "News"), new XElement("url", "http://news.example")));
+                Assert.True(phone.WaitConnected());
+                IBookmarkList bookmarks = phone.Device.BrowserMarkManager.Bookmarks;
+
+                Assert.True(bookmarks.Load(null, null).WaitDone(Timeout));
+                IBookmark mail = bookmarks.Add("Mail", "http://mail.example", 0, BookmarkType.Google);
+                Assert.Same(mail, bookmarks.Find(mail.Id));
+                ((IDataItem)bookmarks.Find(1)).Delete();
+                Assert.True(bookmarks.Save(null, null).WaitDone(Timeout));
+                XElement node = XElement.Load(phone.Local("/sdcard/itransfer/Bookmark.xml")).Elements("node").Single();
+                Assert.Equal("Mail", (string)node.Element("title"));
+            }
+        }
+
+        [Fact]
         public void ScreenshotReadsTheFramebufferThroughTheAdbServer()
         {
             using (AndroidPhone phone = new AndroidPhone(fixture))
