@@ -7,7 +7,8 @@ using System.IO;
 namespace ZALRELIN.Device.Android
 {
     /// <summary>
-    /// The phone's blocked-number list. Every save also writes a copy to the storage card.
+    /// The phone's blocked-number list. Every save that succeeds also writes a copy to the storage
+    /// card.
     /// </summary>
     class BlockedCallList : DataItemList<BlockedCallItem, IBlockedCallItem>, IBlockedCallList
     {
@@ -113,16 +114,6 @@ namespace ZALRELIN.Device.Android
                 multitask.Add(item.GetSaveTask(callback, userState));
             }
             multitask.Start();
-
-            // The storage-card copy is written on a separate task at the same time as the device
-            // requests, from the current local records, whether or not those requests succeed.
-            new AsyncTask(delegate(AsyncTask s, object e) {
-                BlockedCallContent content = new BlockedCallContent();
-                content.items = GetRecords<BlockedCallItemRecord>();
-                owner.Device.FileManager.SavePList(BlockedListFilePath, content);
-                return true;
-            }, null).Start();
-           
             return multitask;
         }
 
@@ -131,6 +122,14 @@ namespace ZALRELIN.Device.Android
             if (e.Result == Device.SyncResult.Success)
             {
                 this.syncState = SyncState.Success;
+                // The storage-card copy is written on a separate task once the device requests
+                // have succeeded, from the records the list then holds.
+                new AsyncTask(delegate(AsyncTask s, object state) {
+                    BlockedCallContent content = new BlockedCallContent();
+                    content.items = GetRecords<BlockedCallItemRecord>();
+                    owner.Device.FileManager.SavePList(BlockedListFilePath, content);
+                    return true;
+                }, null).Start();
             }
         }
 

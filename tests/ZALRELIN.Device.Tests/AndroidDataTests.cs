@@ -41,7 +41,7 @@ namespace ZALRELIN.Device.Tests
             {
                 phone.Seed("calllog", Record(new XElement("number", "111"), new XElement("time", 1000), new XElement("duration", 5000), new XElement("type", "IncomingCall")),
                     Record(new XElement("number", "222"), new XElement("type", "IncomingMissed")));
-                phone.Seed("blockednumber", Record(new XElement("originalnumber", "999"), new XElement("enumber", "999")));
+                phone.Seed("blockednumber", Record(new XElement("originalnumber", "999"), new XElement("enumber", "999")), Record(new XElement("originalnumber", "777")));
                 Assert.True(phone.WaitConnected());
                 ICallManager calls = phone.Device.CallManager;
 
@@ -55,12 +55,16 @@ namespace ZALRELIN.Device.Tests
 
                 Assert.True(calls.BlockedList.Load(null, null).WaitDone(Timeout));
                 Assert.Equal("999", calls.BlockedList.Find(1).Number);
+                ((IDataItem)calls.BlockedList.Find(2)).Delete();
                 calls.BlockedList.Add("888", "888");
                 Assert.True(calls.BlockedList.Save(null, null).WaitDone(Timeout));
                 Assert.Equal(new[] { "999", "888" }, phone.Records("blockednumber").Select(c => (string)c.Element("originalnumber")));
-                // Its copy in the transfer folder is written beside the save.
+                // Its copy in the transfer folder is written once the save has succeeded, from what
+                // the list then holds.
                 string copy = phone.Local("/sdcard/itransfer/BlockedNumbers.list");
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(copy) && File.ReadAllText(copy).Contains("888"), Timeout));
+                BlockedCallContent content = phone.Device.FileManager.LoadPList<BlockedCallContent>("/sdcard/itransfer/BlockedNumbers.list");
+                Assert.Equal(new[] { "1 999", "3 888" }, content.items.Select(i => i.id + " " + i.number));
 
                 Assert.True(((IMobilePrepareSaveSync)calls).PrepareSave(PurposeOfPrepareSave.ClearingDestAll, null, null).WaitDone(Timeout));
                 Assert.Empty(phone.Records("calllog"));
