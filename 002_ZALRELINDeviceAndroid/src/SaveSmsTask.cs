@@ -67,7 +67,7 @@ namespace ZALRELIN.Device.Android
 					else
 					{
 						// A task that is not a data item's (an add or a removal) is run by itself.
-						ExecuteTask(task, 0);
+						success &= ExecuteTask(task, 0);
 					}
 				}
 

@@ -199,10 +199,15 @@ namespace ZALRELIN.Device.Tests
             using (AndroidPhone phone = new AndroidPhone(fixture))
             {
                 phone.Seed("contact", Record(new XElement("name", "Ann")));
+                phone.Seed("thread", Record(new XElement("address", "555")));
+                phone.Seed("sms", Record(new XElement("threadid", 1), new XElement("address", "555"), new XElement("body", "hi")));
                 Assert.True(phone.WaitConnected());
                 ContactList contacts = phone.Device.ContactManager.Contacts;
                 Assert.True(contacts.Load(null, null).WaitDone(Timeout));
+                ISmsManager sms = phone.Device.SmsManager;
+                Assert.True(sms.Threads.Load(null, null).WaitDone(Timeout));
                 phone.Store.Save("contact", new XElement("items"));
+                phone.Store.Save("sms", new XElement("items"));
 
                 IContact ann = contacts.Find(1);
                 ann.FullName = "Anna";
@@ -213,6 +218,12 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(404, itemResult.ErrorCode);
                 Assert.Equal(DataItemState.Modified, ann.ItemState);
                 Assert.Equal(SyncState.Saving, contacts.SyncState);
+
+                // A message the phone no longer has cannot be deleted.
+                sms.Threads[0].Items[0].Delete();
+                IAsyncTask removal = sms.AllSms.Save(null, null);
+                Assert.False(removal.WaitDone(Timeout));
+                Assert.Equal("No sms with id 1", removal.ErrorText);
             }
         }
 
