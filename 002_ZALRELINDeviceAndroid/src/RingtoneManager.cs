@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ZALRELIN.Device.Android.Serialization;
 using ZALRELIN.Device;
 using System.IO;
@@ -110,13 +111,12 @@ namespace ZALRELIN.Device.Android
             }
 
             // Sound settings are loaded only when they are not synchronized yet;
-            // LoadFormSoundSetting reads their tone paths, so it must run after this load
-            // succeeds.
-            if (device.Settings != null && device.Settings.SoundSetting != null && ((IMobileReadSync)device.Settings.SoundSetting).SyncState != SyncState.Synchronized)
+            // LoadFormSoundSetting reads their tone paths, so it runs once they are.
+            if (device.Settings != null && device.Settings.SoundSetting != null)
             {
                 //加载 铃声设置
-                var task1 = ((IMobileReadSync)device.Settings.SoundSetting).Load(null, null);
-                bool result = task.ExecuteTask(task1);
+                bool result = ((IMobileReadSync)device.Settings.SoundSetting).SyncState == SyncState.Synchronized
+                    || task.ExecuteTask(((IMobileReadSync)device.Settings.SoundSetting).Load(null, null));
                 if (result == true)
                 {
                     LoadFormSoundSetting();
@@ -210,9 +210,10 @@ namespace ZALRELIN.Device.Android
         {
             var ringtoneContent = new RingtoneContent();
             // Changes are accepted before the records are read and again after a successful write.
-            // The list is left accepted even if the write fails.
+            // The list is left accepted even if the write fails. The tones cached on this
+            // computer (Local) are not the phone's and stay out of its list.
             ringtones.AcceptChanges();
-            ringtoneContent.Ringtones = ringtones.GetRecords<ZALRELIN.Device.Android.Serialization.RingtoneRecord>();
+            ringtoneContent.Ringtones = ringtones.Where(r => r.StoreMedium != StoreMedium.Local).Select(r => (RingtoneRecord)r.Record).ToArray();
             bool ok = device.FileManager.SavePList(RingToneListFilePath, ringtoneContent);
             if (ok)
             {

@@ -176,6 +176,9 @@ namespace ZALRELIN.Device.Tests
                 phone.Seed("soundsetting", Record(new XElement("ringervol", 5), new XElement("callringtone", "/sdcard/ring.ogg")));
                 Assert.True(phone.WaitConnected());
                 IRingtoneManager ringtones = phone.Device.RingtoneManager;
+                ISoundSetting sound = phone.Device.Settings.SoundSetting;
+                // The sound settings loaded first still give the ringtones their tones.
+                Assert.True(((IMobileReadSync)sound).Load(null, null).WaitDone(Timeout));
 
                 Assert.True(ringtones.Load(null, null).WaitDone(Timeout));
                 IRingtone call = ringtones.Ringtones.Cast<IRingtone>().Single();
@@ -185,9 +188,9 @@ namespace ZALRELIN.Device.Tests
                 ringtones.Ringtones.Add("bell.mp3");
                 Assert.True(ringtones.Save(null, null).WaitDone(Timeout));
                 Assert.True(ringtones.Load(null, null).WaitDone(Timeout));
-                Assert.Equal(new[] { call.Path, "/sdcard/itransfer/Ringtones/bell.mp3" }, ringtones.Ringtones.Cast<IRingtone>().Select(r => r.Path));
+                // The cached tone stays out of the phone's list and comes again from the settings.
+                Assert.Equal(new[] { "/sdcard/itransfer/Ringtones/bell.mp3", call.Path }, ringtones.Ringtones.Cast<IRingtone>().Select(r => r.Path));
 
-                ISoundSetting sound = phone.Device.Settings.SoundSetting;
                 Assert.Equal(5, sound.RingerVolume);
                 sound.RingerVolume = 7;
                 Assert.True(sound.Save(null, null).WaitDone(Timeout));
