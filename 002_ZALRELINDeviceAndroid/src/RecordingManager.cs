@@ -14,7 +14,7 @@ namespace ZALRELIN.Device.Android
 	/// Lists voice recordings from known folders on the phone's storage and keeps their metadata in
 	/// a plist file there.
 	/// </summary>
-	class RecordingManager : ReadWriteSync, IRecordingManager, IMobilePrepareSaveSync
+	class RecordingManager : ReadWriteSync, IRecordingManager, IMobilePrepareSaveSync, IMobileStatistics
 	{
 		const string RecordingsListFileName = "Recordings.list";
 

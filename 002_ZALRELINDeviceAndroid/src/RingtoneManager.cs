@@ -13,7 +13,7 @@ namespace ZALRELIN.Device.Android
     /// Keeps the ringtone list stored as a plist file on the phone's transfer root, and adds the
     /// phone's current call, notification and alarm tones to it on load.
     /// </summary>
-    class RingtoneManager : Backup.ReadWriteSync, IRingtoneManager
+    class RingtoneManager : Backup.ReadWriteSync, IRingtoneManager, IMobileStatistics
     {
         private const string RingtoneListFileName = "Ringtones.list";
 

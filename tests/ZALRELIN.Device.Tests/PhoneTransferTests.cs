@@ -115,6 +115,26 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void TheCountIsTakenFromTheRingtoneAndRecordingStatistics()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                Put(source, "/sdcard/Sounds/memo.m4a", 5);
+                Put(source, "/sdcard/ring.ogg", 4);
+                source.Seed("soundsetting", Record(new XElement("callringtone", "/sdcard/ring.ogg")));
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device,
+                    TransferContentType.Ringtones | TransferContentType.Recordings, TransferOptions.None, null, null);
+
+                Assert.True(transfer.LoadContent(ExpectTaskState.Running, SyncLoadKind.Normal, TransferLoadContentMode.Count, MobileResLoadWay.AccurateEnum, null, null).WaitDone(Timeout));
+                Assert.Equal(9, transfer.TotalContentSize);
+                Assert.Equal(new[] { 1, 1 }, new[] { ((IMobileStatistics)source.Device.RingtoneManager).StatItem.Count, ((IMobileStatistics)source.Device.RecordingManager).StatItem.Count });
+            }
+        }
+
+        [Fact]
         public void AnAlarmMovesFromOnePhoneToAnother()
         {
             using (AndroidPhone source = new AndroidPhone(fixture))
