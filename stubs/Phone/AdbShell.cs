@@ -1,7 +1,8 @@
 // Part of the stand-in phone (AdbPhone): the phone's shell for "shell:COMMAND". The line is split as
 // sh does (quotes, backslashes, a '*' in a name matches files); the commands are getprop [NAME],
 // df PATH..., mkdir [-p], ls, rm [-r] [-f], rmdir, mv, cp [-r], pm install [-r] [-d] [-s|-f] [-g] APK, pm uninstall [-k],
-// dumpsys package NAME and reboot [MODE]. Output lines end in CR LF, as through the phone's terminal.
+// pm list packages [-f] [-s] (an app under /system is a system app), dumpsys package NAME and reboot [MODE].
+// Output lines end in CR LF, as through the phone's terminal.
 // An APK is a zip holding AndroidManifest.xml as text: <manifest package="..." android:versionCode="3"
 // android:versionName="1.2">; "pm install" copies it under /data/app (with -s, under
 // /sdcard/.android_secure) and records the package in phone.json.
@@ -51,7 +52,10 @@ namespace Phone
                         Move(phone, args, output);
                         break;
                     case "pm":
-                        output.AppendLine(args.Count > 1 && args[1] == "install" ? Install(phone, args) : args.Count > 2 && args[1] == "uninstall" ? Uninstall(phone, args) : "Error: unknown command");
+                        if (args.Count > 2 && args[1] == "list" && args[2] == "packages")
+                            ListPackages(phone, args, output);
+                        else
+                            output.AppendLine(args.Count > 1 && args[1] == "install" ? Install(phone, args) : args.Count > 2 && args[1] == "uninstall" ? Uninstall(phone, args) : "Error: unknown command");
                         break;
                     case "dumpsys":
                         if (args.Count > 2 && args[1] == "package")
@@ -346,6 +350,24 @@ namespace Phone
                 s["packages"].AsObject().Remove(name);
                 return "Success";
             }, true);
+        }
+
+        /// <summary>
+        /// "package:NAME" for each package, with -f "package:APK=NAME"; with -s only the system apps,
+        /// those under /system.
+        /// </summary>
+        private static void ListPackages(AdbPhone phone, List<string> args, StringBuilder output)
+        {
+            phone.State(s =>
+            {
+                foreach (KeyValuePair<string, JsonNode> p in s["packages"].AsObject().Where(p => p.Value != null).OrderBy(p => p.Key, StringComparer.Ordinal))
+                {
+                    string path = (string)p.Value["path"];
+                    if (!args.Contains("-s") || path.StartsWith("/system/"))
+                        output.AppendFormat("package:{0}{1}\n", args.Contains("-f") ? path + "=" : string.Empty, p.Key);
+                }
+                return 0;
+            });
         }
 
         private static void DumpPackage(AdbPhone phone, string name, StringBuilder output)
