@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Xml.Linq;
 using Xunit;
@@ -243,6 +244,40 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(SyncState.Error, contacts.SyncState);
                 Assert.True(SpinWait.SpinUntil(() => phone.Device.Connection.Status != DeviceConnectionStatus.FinalConnect, Timeout));
                 Assert.True(phone.Device.Session.IsNeedReconnect);
+            }
+        }
+
+        /// <summary>
+        /// The phone's packages as its package manager lists them (an app under /system is a system
+        /// app); an APK added by name installs, a removed app is uninstalled when the list is saved.
+        /// </summary>
+        [Fact]
+        public void AppsAreListedInstalledAndUninstalled()
+        {
+            using (AndroidPhone phone = new AndroidPhone(fixture))
+            {
+                phone.Adb.State(s => s["packages"]["com.android.settings"] = new JsonObject { ["versionCode"] = 28, ["versionName"] = "9", ["path"] = "/system/app/Settings/Settings.apk" }, true);
+                Assert.True(phone.WaitConnected());
+                IAppItemList apps = phone.Device.AppManager.Applications;
+                Assert.True(apps.Load(null, null).WaitDone(Timeout));
+                Assert.Equal(2, apps.Count);
+                Assert.True(apps.Find("com.android.settings").IsSystem);
+                Assert.Equal("1.2", apps.Find(DaemonConfig.Current.PackageName).Version);
+
+                string apk = fixture.MakeApk("com.example.notes", 3, "1.3", 10000);
+                Assert.True(apps.Add("notes.apk").Put(new LocalFile(apk), AppInstallMedia.Auto, AppInstallOptions.Default, null, null).WaitDone(Timeout));
+                Assert.True(apps.Load(null, null).WaitDone(Timeout));
+                IDeviceAppItem notes = apps.Find("com.example.notes");
+                Assert.False(notes.IsSystem);
+                Assert.Equal(3, notes.VersionCode);
+                Assert.Equal("1.3", notes.Version);
+                Assert.Equal("/data/app/com.example.notes/base.apk", notes.Path);
+                Assert.Equal(new FileInfo(apk).Length, notes.Size);
+
+                Assert.True(apps.Remove(notes));
+                Assert.True(apps.Save(null, null).WaitDone(Timeout));
+                Assert.Null(apps.Find("com.example.notes"));
+                Assert.Null(phone.Adb.State(s => s["packages"]["com.example.notes"]));
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Xml.Linq;
 using Xunit;
@@ -111,6 +112,46 @@ namespace ZALRELIN.Device.Tests
                     Assert.Equal(File.ReadAllBytes(source.Local(file)), File.ReadAllBytes(dest.Local(file)));
                 // The call ringtone is cached as ring.ogg.m4r and lands in the destination's ringtone folder.
                 Assert.Equal(File.ReadAllBytes(source.Local("/sdcard/ring.ogg")), File.ReadAllBytes(dest.Local("/sdcard/itransfer/Ringtones/ring.ogg.m4r")));
+            }
+        }
+
+        /// <summary>
+        /// An APK of size bytes installed on the phone; its length.
+        /// </summary>
+        private long Install(AndroidPhone phone, string package, int size)
+        {
+            string apk = fixture.MakeApk(package, 1, "1.0", size);
+            Assert.True(new ADBInstallTask(phone.Adb.Serial, new LocalFile(apk), AndroidAppInstallMedia.Auto, AndroidAppInstallOptions.None, null, null).Start(true));
+            return new FileInfo(apk).Length;
+        }
+
+        /// <summary>
+        /// The source's user apps (the phone's app, which has no APK file here, notes and maps; not
+        /// its system app) are counted; the destination has the app and maps, so only notes moves.
+        /// </summary>
+        [Fact]
+        public void UserAppsTheDestinationLacksMoveFromOnePhoneToAnother()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                long notes = Install(source, "com.example.notes", 3000);
+                long maps = Install(source, "com.example.maps", 1000);
+                Install(dest, "com.example.maps", 1000);
+                source.Adb.State(s => s["packages"]["com.android.settings"] = new JsonObject { ["versionCode"] = 28, ["versionName"] = "9", ["path"] = "/system/app/Settings/Settings.apk" }, true);
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device, TransferContentType.Apps, TransferOptions.None, null, null);
+
+                Assert.True(transfer.LoadContent(ExpectTaskState.Running, SyncLoadKind.Normal, TransferLoadContentMode.Count, MobileResLoadWay.AccurateEnum, null, null).WaitDone(Timeout));
+                Assert.Equal(3, transfer.TotalContentCount);
+                Assert.Equal(notes + maps, transfer.TotalContentSize);
+
+                transfer.Start();
+                Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
+                Assert.Equal(File.ReadAllBytes(source.Local("/data/app/com.example.notes/base.apk")), File.ReadAllBytes(dest.Local("/data/app/com.example.notes/base.apk")));
+                Assert.Equal(new[] { "com.example.maps", "com.example.notes", DaemonConfig.Current.PackageName },
+                    dest.Adb.State(s => s["packages"].AsObject().Select(p => p.Key).OrderBy(k => k).ToArray()));
             }
         }
 
