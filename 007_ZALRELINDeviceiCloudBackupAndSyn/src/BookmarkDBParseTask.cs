@@ -280,7 +280,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
 
         private bool LoadBookmarks(IBookmarkDB dbHelper)
         {
-            dbHelper.GetItems();
+            PureBackup(new List<BaseIOSBookmarkRecord>(dbHelper.GetItems()));
             return true;
         }
     }

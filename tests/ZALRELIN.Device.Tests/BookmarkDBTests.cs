@@ -8,16 +8,24 @@ namespace ZALRELIN.Device.Tests
 {
     public class BookmarkDBTests
     {
+        /// <summary>
+        /// Safari's Bookmarks.db: the root, the favourites bar holding Example, the reading list.
+        /// </summary>
+        internal static string CreateBookmarks(TestDb db)
+        {
+            return db.Create("Bookmarks.db",
+                "create table bookmarks (id integer primary key, parent integer, title text, url text, type integer, num_children integer, " +
+                    "order_index integer, editable integer, deletable integer, external_uuid text)",
+                "insert into bookmarks values (0, null, 'Root', null, 1, 2, 0, 0, 0, 'ROOT'), (1, 0, 'BookmarksBar', null, 1, 1, 0, 0, 0, 'BAR'), " +
+                    "(2, 1, 'Example', 'https://example.com/', 0, 0, 0, 1, 1, 'EX'), (3, 0, 'com.apple.ReadingList', null, 1, 0, 1, 0, 0, 'RL')");
+        }
+
         [Fact]
         public void ListsBookmarksOfABackupAndOfTheSyncedStore()
         {
             using (TestDb db = new TestDb())
             {
-                string backup = db.Create("Bookmarks.db",
-                    "create table bookmarks (id integer primary key, parent integer, title text, url text, type integer, num_children integer, " +
-                        "order_index integer, editable integer, deletable integer, external_uuid text)",
-                    "insert into bookmarks values (0, null, 'Root', null, 1, 2, 0, 0, 0, 'ROOT'), (1, 0, 'BookmarksBar', null, 1, 1, 0, 0, 0, 'BAR'), " +
-                        "(2, 1, 'Example', 'https://example.com/', 0, 0, 0, 1, 1, 'EX'), (3, 0, 'com.apple.ReadingList', null, 1, 0, 1, 0, 0, 'RL')");
+                string backup = CreateBookmarks(db);
                 using (IBookmarkDB bookmarks = new BookmarkDB(backup, new Version(12, 0), false))
                 {
                     BaseIOSBookmarkRecord[] items = bookmarks.GetItems().ToArray();

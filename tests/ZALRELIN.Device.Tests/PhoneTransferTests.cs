@@ -115,7 +115,7 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
-        public void AnIPhonesContactsAndCameraRollMoveToAnAndroidPhone()
+        public void AnIPhonesContactsBookmarksAndCameraRollMoveToAnAndroidPhone()
         {
             using (AndroidPhone dest = new AndroidPhone(fixture))
             using (TestIPhone phone = new TestIPhone())
@@ -124,14 +124,17 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(dest.WaitConnected());
                 IOSDevice source = Plug(phone);
                 MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source, dest.Device,
-                    TransferContentType.Contacts | TransferContentType.Photos, TransferOptions.None, null, null);
+                    TransferContentType.Contacts | TransferContentType.BrowserMark | TransferContentType.Photos, TransferOptions.None, null, null);
 
                 transfer.Start();
                 Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
-                // The contacts come from the backup the transfer made.
+                // The contacts and Safari's bookmarks come from the backup the transfer made.
                 Assert.True(Directory.Exists(source.BackupFolder.FullName));
                 Assert.Equal(new[] { "Ann", "Bob" }, dest.Records("contact").Select(c => (string)c.Element("givenname")));
                 Assert.Equal("Family", (string)dest.Records("group").Single().Element("name"));
+                XElement[] bookmarks = XElement.Load(dest.Local("/sdcard/itransfer/Bookmark.xml")).Elements("node").ToArray();
+                Assert.Equal(new[] { "Favorites", "Example" }, bookmarks.Select(n => (string)n.Element("title")));
+                Assert.Equal("https://example.com/", (string)bookmarks[1].Element("url"));
                 Assert.Equal("heic", File.ReadAllText(dest.Local("/sdcard/DCIM/Camera/IMG_0001.HEIC")));
                 Assert.Equal("mov", File.ReadAllText(dest.Local("/sdcard/DCIM/Camera/IMG_0002.MOV")));
             }

@@ -8,8 +8,8 @@ namespace ZALRELIN.Device.Tests
 {
     /// <summary>
     /// A stand-in iPhone's folder built for one test (see stubs/iPhone/StandInIPhone.cs): its
-    /// lockdown values, Photos.sqlite and a photo in its Media tree, and a backup holding its address book, notes
-    /// and a camera roll photo, with the Manifest.db that lists them. Dispose unplugs it and removes
+    /// lockdown values, Photos.sqlite and a photo in its Media tree, and a backup holding its address book, notes,
+    /// Safari bookmarks and a camera roll photo, with the Manifest.db that lists them. Dispose unplugs it and removes
     /// what the computer kept of it.
     /// </summary>
     public sealed class TestIPhone : IDisposable
@@ -58,6 +58,7 @@ namespace ZALRELIN.Device.Tests
                 TestDb backup = new TestDb(BackupFolder);
                 ContactDBTests.CreateBackup(backup);
                 NotesDBTests.AddBody(NotesDBTests.CreateStore(new TestDb(backup.Path("AppDomainGroup-group.com.apple.notes"))), 1, "Groceries\nmilk");
+                BookmarkDBTests.CreateBookmarks(new TestDb(backup.Path(Path.Combine("HomeDomain", "Library", "Safari"))));
                 string photo = backup.Path(Path.Combine("CameraRollDomain", "Media", "DCIM", "100APPLE", "IMG_0001.HEIC"));
                 Directory.CreateDirectory(Path.GetDirectoryName(photo));
                 File.WriteAllText(photo, "heic");
