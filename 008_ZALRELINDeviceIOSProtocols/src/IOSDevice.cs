@@ -12,7 +12,7 @@ namespace ZALRELIN.Device.IOS
     /// history and bookmarks from its backup, made by BackupTask into BackupFolder (in backup mode
     /// when a transfer loads them). It offers no other data; those managers are null.
     /// </summary>
-    public class IOSDevice : IMobileDevice, IAFCDevice, IMobileBackupMode
+    public class IOSDevice : IMobileDevice, IAFCDevice, IMobileBackupMode, IMobileResetSync
     {
         private readonly IOSDeviceConnection connection;
         private readonly IOSDeviceInfo info;
@@ -182,6 +182,18 @@ namespace ZALRELIN.Device.IOS
         public IWhatsappManager WhatsappManager { get { return null; } }
         public IWeChatManager WeChatManager { get { return null; } }
         public IAppListManager AppListManager { get { return null; } }
+
+        /// <summary>
+        /// Forgets the backup made (the next backup task makes it again) and what was read from it.
+        /// </summary>
+        public void Reset()
+        {
+            this.BaseDevice.IsHaveBackup = false;
+            this.contactManager = null;
+            this.notesManager = null;
+            this.historyManager = null;
+            this.bookmarkManager = null;
+        }
 
         public void Dispose()
         {

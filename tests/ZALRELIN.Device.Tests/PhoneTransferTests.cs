@@ -211,4 +211,48 @@ namespace ZALRELIN.Device.Tests
             }
         }
     }
+
+    /// <summary>
+    /// Clearing the transfer cache deletes the iOS folders every iPhone test uses: these run alone,
+    /// with the tests on the phone.
+    /// </summary>
+    [Collection("On the phone")]
+    public class TransferCacheTests
+    {
+        private readonly AdbFixture fixture;
+
+        public TransferCacheTests(AdbFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>
+        /// Once the cache is cleared, the iPhone forgets the backup it made and what was read from
+        /// it: the next transfer backs it up again and moves its contacts again, and a full backup
+        /// into another folder is made.
+        /// </summary>
+        [Fact]
+        public void AfterTheCacheIsClearedAnIPhoneIsBackedUpAgain()
+        {
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            using (TestIPhone phone = new TestIPhone())
+            {
+                Assert.True(dest.WaitConnected());
+                IOSDevice source = PhoneTransferTests.Plug(phone);
+                for (int i = 0; i < 2; i++)
+                {
+                    MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source, dest.Device, TransferContentType.Contacts, TransferOptions.None, null, null);
+                    transfer.Start();
+                    Assert.True(transfer.WaitDone(30000), transfer.ErrorText);
+                    Assert.Equal(2, transfer.TotalSucceededCount);
+                    Assert.True(Directory.Exists(source.BackupFolder.FullName));
+                    Assert.True(MobileDeviceTransferTask.ClearTransferCacheFiles(ExpectTaskState.Running, TransferClearCacheFilesOptions.Default, null, null).WaitDone(30000));
+                    Assert.False(Directory.Exists(source.BackupFolder.FullName));
+                    Assert.Empty(source.ContactManager.Contacts);
+                }
+                Assert.True(new FullBackupTask(source.BaseDevice, phone.Root.Path("again"), default(AppleBackupOptions), null, null).Start(true));
+                Assert.True(File.Exists(phone.Root.Path(Path.Combine("again", "Manifest.db"))));
+            }
+        }
+    }
 }
