@@ -1,11 +1,13 @@
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Xunit;
 using ZALRELIN.Device.IOS;
 using ZALRELIN.Device.IOS.Protocols;
 
 namespace ZALRELIN.Device.Tests
 {
+    [Collection("Phone")]
     public class IOSDeviceTests
     {
         static void Load(IMobileReadSync resource)
@@ -49,6 +51,26 @@ namespace ZALRELIN.Device.Tests
                     Assert.Equal("heic", new StreamReader(stream).ReadToEnd());
                 }
                 Assert.False(live.GetFile(IOSPhotoFileType.Live).Exists);
+            }
+        }
+
+        /// <summary>
+        /// The albums of the phone's library beside its folders (its user's album Trip, Favorites...),
+        /// each with its photos, as the phone DeviceManager opens lists them.
+        /// </summary>
+        [Fact]
+        public void AnIPhonesOwnAlbumsAreListedWithTheirPhotos()
+        {
+            Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
+            using (TestIPhone phone = new TestIPhone())
+            {
+                IOSDevice device = PhoneTransferTests.Plug(phone);
+                Load(device.PhotoManager);
+                IFavoriteFolder trip = device.PhotoManager.FavoriteFolders.Cast<IFavoriteFolder>().Single(f => f.SubClass == FavoriteSubClass.UserAlbum);
+                Assert.Equal("Trip", trip.Title);
+                IFavoriteItem video = trip.Items.Cast<IFavoriteItem>().Single();
+                Assert.Equal("VIDEO-2", video.MediaId);
+                Assert.Equal("IMG_0002.MOV", ((IPhoto)video.Media).FileName);
             }
         }
     }
