@@ -115,6 +115,23 @@ namespace ZALRELIN.Device.Tests
             }
         }
 
+        /// <summary>
+        /// An iPhone whose user declines to trust the computer is an IOSDevice too, left Online, unpaired.
+        /// </summary>
+        [Fact]
+        public void AnIPhoneThatDeclinesTrustStaysOnline()
+        {
+            using (TestIPhone phone = new TestIPhone())
+            {
+                phone.Set("Device.plist", "TrustComputer", false);
+                DeviceListener.Attach(phone.Phone);
+                IDeviceConnection connection = Next(true, c => c is IIOSDeviceConnection);
+                Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.Online && !connection.IsConnecting, 15000));
+                Assert.IsType<IOSDevice>(DeviceManager.Devices.Cast<IMobileDevice>().Single(d => d.Connection == connection));
+                Assert.False(((IIOSDeviceConnection)connection).BaseDevice.HavePairedRecord());
+            }
+        }
+
         [Fact]
         public void APhoneAdbListsOverTcpIsFoundAndLostWhenNoLongerListed()
         {
