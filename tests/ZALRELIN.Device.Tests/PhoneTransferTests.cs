@@ -194,7 +194,7 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
-        public void AnIPhonesContactsAndCameraRollMoveToAnAndroidPhone()
+        public void AnIPhonesContactsBookmarksAndCameraRollMoveToAnAndroidPhone()
         {
             using (AndroidPhone dest = new AndroidPhone(fixture))
             using (TestIPhone phone = new TestIPhone())
@@ -203,14 +203,17 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(dest.WaitConnected());
                 IOSDevice source = Plug(phone);
                 MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source, dest.Device,
-                    TransferContentType.Contacts | TransferContentType.Photos, TransferOptions.None, null, null);
+                    TransferContentType.Contacts | TransferContentType.BrowserMark | TransferContentType.Photos, TransferOptions.None, null, null);
 
                 transfer.Start();
                 Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
-                // The contacts come from the backup the transfer made.
+                // The contacts and Safari's bookmarks come from the backup the transfer made.
                 Assert.True(Directory.Exists(source.BackupFolder.FullName));
                 Assert.Equal(new[] { "Ann", "Bob" }, dest.Records("contact").Select(c => (string)c.Element("givenname")));
                 Assert.Equal("Family", (string)dest.Records("group").Single().Element("name"));
+                XElement[] bookmarks = XElement.Load(dest.Local("/sdcard/itransfer/Bookmark.xml")).Elements("node").ToArray();
+                Assert.Equal(new[] { "Favorites", "Example" }, bookmarks.Select(n => (string)n.Element("title")));
+                Assert.Equal("https://example.com/", (string)bookmarks[1].Element("url"));
                 Assert.Equal("heic", File.ReadAllText(dest.Local("/sdcard/DCIM/Camera/IMG_0001.HEIC")));
                 Assert.Equal("mov", File.ReadAllText(dest.Local("/sdcard/DCIM/Camera/IMG_0002.MOV")));
             }
@@ -284,6 +287,50 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(transfer.IsCancelled);
                 Assert.True(completion.Cancelled);
                 Assert.Empty(dest.Records("contact"));
+            }
+        }
+    }
+
+    /// <summary>
+    /// Clearing the transfer cache deletes the iOS folders every iPhone test uses: these run alone,
+    /// with the tests on the phone.
+    /// </summary>
+    [Collection("On the phone")]
+    public class TransferCacheTests
+    {
+        private readonly AdbFixture fixture;
+
+        public TransferCacheTests(AdbFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>
+        /// Once the cache is cleared, the iPhone forgets the backup it made and what was read from
+        /// it: the next transfer backs it up again and moves its contacts again, and a full backup
+        /// into another folder is made.
+        /// </summary>
+        [Fact]
+        public void AfterTheCacheIsClearedAnIPhoneIsBackedUpAgain()
+        {
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            using (TestIPhone phone = new TestIPhone())
+            {
+                Assert.True(dest.WaitConnected());
+                IOSDevice source = PhoneTransferTests.Plug(phone);
+                for (int i = 0; i < 2; i++)
+                {
+                    MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source, dest.Device, TransferContentType.Contacts, TransferOptions.None, null, null);
+                    transfer.Start();
+                    Assert.True(transfer.WaitDone(30000), transfer.ErrorText);
+                    Assert.Equal(2, transfer.TotalSucceededCount);
+                    Assert.True(Directory.Exists(source.BackupFolder.FullName));
+                    Assert.True(MobileDeviceTransferTask.ClearTransferCacheFiles(ExpectTaskState.Running, TransferClearCacheFilesOptions.Default, null, null).WaitDone(30000));
+                    Assert.False(Directory.Exists(source.BackupFolder.FullName));
+                    Assert.Empty(source.ContactManager.Contacts);
+                }
+                Assert.True(new FullBackupTask(source.BaseDevice, phone.Root.Path("again"), default(AppleBackupOptions), null, null).Start(true));
+                Assert.True(File.Exists(phone.Root.Path(Path.Combine("again", "Manifest.db"))));
             }
         }
     }
