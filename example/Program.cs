@@ -3,7 +3,11 @@
 // runs on (stubs/Android), plugs the first phone in over USB and reaches the second over the
 // network, prints the phones as they arrive, moves the first phone's contacts and messages to the
 // second (MobileDeviceTransferTask), printing its progress and result, and lets the phones go.
+// Then it reads an iCloud account on the stand-in web services (stubs/Servers) and the native sync
+// library's stand-in: it signs in with a two-step code, prints the contacts and photos it loads, and
+// counts and downloads the photos into the settings' iCloudBackupFolder.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -16,7 +20,11 @@ using System.Xml.Linq;
 using Android.Content;
 using Android.Hardware.Usb;
 using Phone;
+using Servers;
+using ZALRELIN.Configuration;
 using ZALRELIN.Device;
+using ZALRELIN.Device.iCloudBackupAndSync;
+using ZALRELIN.Device.iCloudBackupAndSync.iCloudSync;
 using ZALRELIN.Device.Transfer;
 
 namespace Example
@@ -29,15 +37,20 @@ namespace Example
 
         private static int adbPort;
 
+        // The native sync library's stand-in finds the iCloud accounts in the folder this names.
+        [DllImport("libc.so.6")]
+        private static extern int setenv(string name, string value, int overwrite);
+
         public static int Main(string[] args)
         {
             string root = Path.Combine(Path.GetTempPath(), "zalrelin-example-" + Guid.NewGuid().ToString("N"));
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            adbPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            // The program's settings: its adb server on that port, asked every half second.
-            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "ZALRELIN.ini"), "[Adb]\nServerPort=" + adbPort + "\nPollInterval=500\n");
+            adbPort = FreePort();
+            string services = "http://127.0.0.1:" + FreePort();
+            // The program's settings: its adb server on that port, asked every half second; the iCloud
+            // services on the stand-in server, and the folder iCloud data is downloaded into.
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, "ZALRELIN.ini"), "[Adb]\nServerPort=" + adbPort + "\nPollInterval=500\n[Servers]\niCloudLoginUrl="
+                + services + "/idmsa\niCloudSetupUrl=" + services + "/setup\niCloudConfigUrl=" + services + "/config/icloudservicesettings.json\n"
+                + "[WorkingDirectory]\niCloudBackupFolder=" + Path.Combine(root, "iCloudBackup") + "\n");
             if (!Adb("start-server"))
             {
                 Console.Error.WriteLine("adb does not start: install Debian's adb");
@@ -102,7 +115,9 @@ namespace Example
                 Adb("disconnect " + second.Serial);
                 Wait(() => DeviceManager.Connections.Length == 0);
                 DeviceManager.Stop();
-                return transfer.IsSuccessCompleted ? 0 : 1;
+
+                using (new StandInServer(Path.Combine(root, "server"), new Uri(services).Port))
+                    return transfer.IsSuccessCompleted && ICloud(Path.Combine(root, "server")) ? 0 : 1;
             }
             finally
             {
@@ -113,6 +128,80 @@ namespace Example
                 second.Dispose();
                 Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>
+        /// An iCloud account in the stand-in server's folder, with two contacts, two photos and a
+        /// two-step code sent to a trusted device; signed in on the web, its contacts and photos
+        /// loaded, and its photos counted and downloaded by the native sync library.
+        /// </summary>
+        private static bool ICloud(string serverFolder)
+        {
+            const string appleId = "anna@example.com", password = "s3cret", code = "246810";
+            string account = Path.Combine(serverFolder, "icloud", appleId);
+            Directory.CreateDirectory(Path.Combine(account, "contacts"));
+            Directory.CreateDirectory(Path.Combine(account, "photos"));
+            JsonObject device = new JsonObject { ["deviceId"] = "d1", ["deviceName"] = "Anna's iPhone", ["modelName"] = "iPhone 15", ["deviceType"] = "iPhone" };
+            File.WriteAllText(Path.Combine(account, "account.json"), new JsonObject { ["password"] = password, ["fullName"] = "Anna Berg",
+                ["dsid"] = "1234567", ["code"] = code, ["trustedDevices"] = new JsonArray(device) }.ToJsonString());
+            File.WriteAllText(Path.Combine(account, "contacts", "ann.json"), "{\"firstName\":\"Ann\",\"lastName\":\"Lee\",\"phones\":[{\"label\":\"mobile\",\"field\":\"555-0100\"}]}");
+            File.WriteAllText(Path.Combine(account, "contacts", "bob.json"), "{\"firstName\":\"Bob\"}");
+            File.WriteAllBytes(Path.Combine(account, "photos", "IMG_0001.JPG"), new byte[] { 0xff, 0xd8, 0xff, 0xd9 });
+            File.WriteAllBytes(Path.Combine(account, "photos", "IMG_0002.JPG"), new byte[] { 0xff, 0xd8, 0, 0xff, 0xd9 });
+            setenv("ICLOUD_STANDIN", serverFolder, 1);
+
+            iCloudBackupAndSyncDevice iCloud = new iCloudBackupAndSyncDevice(new BackupFileInfo(
+                Path.Combine(BaseConfig.Instance.WorkingDirectory.iCloudBackupFolder, appleId, "backup", "snapshot")), new Version(17, 0));
+            using (iCloudSyncClient client = new iCloudSyncClient(appleId, password))
+            {
+                IAsyncTask devices = Run(client.Login()) && client.Requires2sa ? client.GetTrustedDevices(null) : null;
+                if (devices == null || !Run(devices))
+                    return false;
+                IVerificationDeviceInfo trusted = ((IVerificationDeviceList)((AsyncTask)devices).Result)[0];
+                Console.WriteLine("iCloud   {0}: code sent to {1}", appleId, trusted.DeviceName);
+                if (!Run(client.SendVerificationCode(trusted, null)) || !Run(client.ValidateVerificationCode(code, null)))
+                    return false;
+                Console.WriteLine("iCloud   {0}: code {1} entered, signed in", appleId, code);
+                if (!Run(client.LoadContacts(iCloud.ContactManager)) || !Run(client.LoadPhotos(iCloud.PhotoManager)))
+                    return false;
+                foreach (Contact contact in iCloud.ContactManager.Contacts)
+                    Console.WriteLine("  contact {0} {1}", contact.FullName, contact.PhoneNumbers.Count > 0 ? contact.PhoneNumbers[0].Value : string.Empty);
+                foreach (Photo photo in iCloud.PhotoManager.Folders.CameraFolder.Items)
+                    Console.WriteLine("  photo {0} ({1} bytes)", photo.FileName, photo.Size);
+            }
+
+            // The native sync library signs in, counts the photos and downloads them.
+            GetiCloudDataInfoTask count = new GetiCloudDataInfoTask(iCloud.BackupDirectoryInfo, iCloudBackupContentTypes.Photos, null, null);
+            DownloadProcessInfo counted = null;
+            count.StepProgressChanged += (sender, e) => counted = (DownloadProcessInfo)sender;
+            if (!Run(new iCloudLoginTask(appleId, password, code, null, null)) || !Run(count))
+                return false;
+            Console.WriteLine("iCloud   {0} photos to download, {1} bytes", counted.Total, counted.TotalSize);
+            SelectedDataDownloadTask download = new SelectedDataDownloadTask(iCloud.BackupDirectoryInfo, iCloudBackupContentTypes.Photos, null, null, null);
+            download.StepProgressChanged += (sender, e) =>
+            {
+                foreach (IPhoto photo in e.Value as List<IPhoto> ?? new List<IPhoto>())
+                    Console.WriteLine("  downloaded {0}", Path.GetFullPath(photo.Path));
+            };
+            return Run(download);
+        }
+
+        /// <summary>
+        /// Starts the task, when it is not already, and waits for it; its success.
+        /// </summary>
+        private static bool Run(IAsyncTask task)
+        {
+            task.Start();
+            return task.WaitDone(30000);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         /// <summary>

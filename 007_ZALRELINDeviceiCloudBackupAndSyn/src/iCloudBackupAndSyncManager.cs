@@ -1,15 +1,23 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
+using ZALRELIN.Configuration;
 
 namespace ZALRELIN.Device.iCloudBackupAndSync
 {
     /// <summary>
     /// The signed-in iCloud account that the native sync library downloads from, and where it
     /// downloads to: the account's data lands in DownloadFolderPath + LoginAccountId + "/sync".
+    /// The download folder is the settings' [WorkingDirectory] iCloudBackupFolder from the first use on.
     /// </summary>
     static class iCloudBackupAndSyncManager
     {
         private static string downloadFolderPath = string.Empty;
+
+        static iCloudBackupAndSyncManager()
+        {
+            DownloadFolderPath = BaseConfig.Instance.WorkingDirectory.iCloudBackupFolder + Path.DirectorySeparatorChar;
+        }
 
         /// <summary>
         /// When the native library last signed in; the download tasks sign in again once it is

@@ -15,7 +15,7 @@ namespace ZALRELIN.Device.Tests
 {
     /// <summary>
     /// The stand-in web services on a free port of 127.0.0.1, serving a temp folder, with the
-    /// program's hosts and drivers folder pointed at them.
+    /// program's hosts, drivers folder and iCloud download folder pointed at them.
     /// </summary>
     public class ConnectionFixture : IDisposable
     {
@@ -37,6 +37,7 @@ namespace ZALRELIN.Device.Tests
             foreach (string key in new[] { "DriversHost", "CloudApiHost", "DriverApiHost", "ConnectApiHost" })
                 BaseConfig.Instance.GetSection("Servers").values[key] = host;
             BaseConfig.Instance.GetSection("Drivers").values["DriversPath"] = Path.Combine(Root, "Drivers");
+            BaseConfig.Instance.WorkingDirectory.values["iCloudBackupFolder"] = Path.Combine(Root, "iCloudBackup");
         }
 
         public string Root { get; private set; }

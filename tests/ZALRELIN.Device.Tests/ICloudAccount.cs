@@ -10,8 +10,8 @@ namespace ZALRELIN.Device.Tests
 {
     /// <summary>
     /// An iCloud account of its own in the stand-in server's folder (icloud/APPLEID/), with the
-    /// program's iCloud services, the native library's account folder and its download folder
-    /// pointed at the stand-ins; and the device that reads the account's data.
+    /// program's iCloud services and the native library's account folder pointed at the stand-ins,
+    /// downloading into the settings' iCloudBackupFolder; and the device that reads the account's data.
     /// </summary>
     internal sealed class ICloudAccount : IDisposable
     {
@@ -21,7 +21,7 @@ namespace ZALRELIN.Device.Tests
         public readonly string AppleId = "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
         public readonly string Password = "s3cret";
         public readonly string Folder;
-        public readonly string DownloadFolder = Path.Combine(Path.GetTempPath(), "zicloud-" + Guid.NewGuid().ToString("N"));
+        public readonly string DownloadFolder = BaseConfig.Instance.WorkingDirectory.iCloudBackupFolder;
         private readonly iCloudBackupAndSyncDevice device;
 
         public ICloudAccount(ConnectionFixture server, JObject account = null)
@@ -38,8 +38,6 @@ namespace ZALRELIN.Device.Tests
             account["fullName"] = "Anna Berg";
             account["dsid"] = "1234567";
             Write("account.json", account);
-            Directory.CreateDirectory(DownloadFolder);
-            iCloudBackupAndSyncManager.DownloadFolderPath = DownloadFolder + Path.DirectorySeparatorChar;
             device = new iCloudBackupAndSyncDevice(new BackupFileInfo(Path.Combine(DownloadFolder, AppleId, "backup", "snapshot")), new Version(17, 0));
         }
 
@@ -85,7 +83,6 @@ namespace ZALRELIN.Device.Tests
         public void Dispose()
         {
             Directory.Delete(Folder, true);
-            Directory.Delete(DownloadFolder, true);
         }
     }
 }

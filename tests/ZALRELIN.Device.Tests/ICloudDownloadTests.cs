@@ -56,6 +56,7 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(new[] { "IMG_0001.JPG", "IMG_0002.MOV" }, photos.Select(p => p.FileName));
                 Assert.Equal(MediaType.Video, photos[1].MediaType);
                 Assert.Equal(new byte[] { 0xff, 0xd8, 1 }, File.ReadAllBytes(photos[0].Path));
+                Assert.StartsWith(account.DownloadFolder, photos[0].Path);
 
                 DocumentManager documents = account.Device.DocumentManager;
                 Assert.True(ICloudAccount.Run(documents.Load(null, null)));
