@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -7,7 +8,6 @@ using System.Xml.Linq;
 using Xunit;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
-using ZALRELIN.Device.Android.Protocols.TelephonyPhonebook;
 
 namespace ZALRELIN.Device.Tests
 {
@@ -231,29 +231,34 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
-        public void ScreenshotReadsTheFramebufferThroughTheAdbServer()
+        public void ScreenshotIsTheFramebufferTurnedUpright()
         {
             using (AndroidPhone phone = new AndroidPhone(fixture))
             {
-                // A 3 x 2 screen as screencap writes it: RGBA_8888 pixels after width, height, format, color space.
-                byte[] screen = new byte[16 + 3 * 2 * 4];
-                Buffer.BlockCopy(new uint[] { 3, 2, 1, 0 }, 0, screen, 0, 16);
-                for (int i = 0; i < 6; i++)
-                    Buffer.BlockCopy(new byte[] { (byte)(0x10 * i), 0x20, 0x30, 0xFF }, 0, screen, 16 + 4 * i, 4);
-                File.WriteAllBytes(Path.Combine(phone.Adb.Root, "screen.raw"), screen);
-                Assert.True(phone.WaitConnected());
-                AndroidDevice device = phone.Device;
-
-                int width, height;
-                int[] pixels = new Screenshot(device.DeviceInfo.PSN).ReadFrame(out width, out height);
-                Assert.Equal(new[] { 3, 2 }, new[] { width, height });
-                Assert.Equal(Enumerable.Range(0, 6).Select(i => unchecked((int)0xFF002030) | (0x10 * i) << 16), pixels);
-                if (OperatingSystem.IsWindows())
+                // A screen as screencap writes it: width, height, pixel format and color space, then the pixels.
+                void Show(uint width, uint height, uint format, byte[] pixels)
                 {
-                    // System.Drawing runs on Windows only; there the landscape capture turns upright.
-                    using (System.Drawing.Bitmap shot = device.GetScreenshot())
-                        Assert.Equal(new[] { 2, 3 }, new[] { shot.Width, shot.Height });
+                    byte[] screen = new byte[16 + pixels.Length];
+                    Buffer.BlockCopy(new uint[] { width, height, format, 0 }, 0, screen, 0, 16);
+                    pixels.CopyTo(screen, 16);
+                    File.WriteAllBytes(Path.Combine(phone.Adb.Root, "screen.raw"), screen);
                 }
+                int[] Shot(int width, int height)
+                {
+                    using (Bitmap shot = phone.Device.GetScreenshot())
+                    {
+                        Assert.Equal((width, height), (shot.Width, shot.Height));
+                        return Enumerable.Range(0, width * height).Select(i => shot.GetPixel(i % width, i / width).ToArgb()).ToArray();
+                    }
+                }
+                Assert.True(phone.WaitConnected());
+
+                // 3 x 2 landscape, RGBA_8888: turned a quarter clockwise, the bottom row becomes the left column.
+                Show(3, 2, 1, Enumerable.Range(0, 6).SelectMany(i => new byte[] { (byte)(0x10 * i), 0x20, 0x30, 0xFF }).ToArray());
+                Assert.Equal(new[] { 3, 0, 4, 1, 5, 2 }.Select(i => unchecked((int)0xFF002030) | (0x10 * i) << 16), Shot(2, 3));
+                // 2 x 3 portrait, RGB_565: as it is.
+                Show(2, 3, 4, new ushort[] { 0xF800, 0x07E0, 0x001F, 0xFFFF, 0x0000, 0xF81F }.SelectMany(BitConverter.GetBytes).ToArray());
+                Assert.Equal(new[] { 0xFFFF0000, 0xFF00FF00, 0xFF0000FF, 0xFFFFFFFF, 0xFF000000, 0xFFFF00FF }.Select(c => unchecked((int)c)), Shot(2, 3));
             }
         }
 

@@ -21,6 +21,12 @@ namespace ZALRELIN.Device.Android.Protocols.TelephonyPhonebook
     {
         private readonly string serial;
 
+        static Screenshot()
+        {
+            // System.Drawing.Common 6 draws through libgdiplus off Windows once this switch is on.
+            AppContext.SetSwitch("System.Drawing.EnableUnixSupport", true);
+        }
+
         public Screenshot(string serial)
         {
             this.serial = serial;
