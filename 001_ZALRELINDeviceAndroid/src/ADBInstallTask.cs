@@ -134,6 +134,11 @@ namespace ZALRELIN.Device.Android
                             }
                         }
                     }
+                    else if (statFs.IsSuccessCompleted && statFs.Free < source.Length * 2)
+                    {
+                        // The failed push's own error gives way to the lack of room found above.
+                        this.ErrorCode = 9; //InsufficientStorage
+                    }
                 }
 
                 // On insufficient storage the user is told, and the loop waits 3 seconds before

@@ -95,10 +95,15 @@ namespace ZALRELIN.Device.Tests
             AssertNothingStaged(phone);
         }
 
-        [Fact]
-        public void TooLittleSpaceIsReportedToTheUser()
+        /// <summary>
+        /// A 300 KiB package on a phone with room for its push only, and on one without room for it.
+        /// </summary>
+        [Theory]
+        [InlineData(500 << 10)]
+        [InlineData(200 << 10)]
+        public void TooLittleSpaceIsReportedToTheUser(long room)
         {
-            AdbPhone small = fixture.NewPhone(500 << 10, 500 << 10);
+            AdbPhone small = fixture.NewPhone(room, room);
             string result;
             Assert.True(AdbHelper.Execute(null, "connect " + small.Serial, string.Empty, out result));
             List<object> steps = new List<object>();
