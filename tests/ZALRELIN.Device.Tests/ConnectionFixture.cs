@@ -59,6 +59,15 @@ namespace ZALRELIN.Device.Tests
             get { return Path.Combine(BaseConfig.AppPath, "DriverStore", "installed.txt"); }
         }
 
+        /// <summary>
+        /// Records the device's driver as installed, as the driver installer stand-in does.
+        /// </summary>
+        public static void RecordDriver(string deviceId)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(InstalledLog));
+            File.AppendAllText(InstalledLog, deviceId + "\tphone.inf\n");
+        }
+
         public static void MakeDriverZip(string zipFile, string infName)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(zipFile));
@@ -108,6 +117,15 @@ namespace ZALRELIN.Device.Tests
 
     [CollectionDefinition("Connection")]
     public class ConnectionCollection : ICollectionFixture<ConnectionFixture>
+    {
+    }
+
+    /// <summary>
+    /// DeviceManager's phones with the stand-in web services: an adb server and the services of
+    /// their own, the settings pointed at both, so these tests run alone.
+    /// </summary>
+    [CollectionDefinition("Phone and services", DisableParallelization = true)]
+    public class PhoneAndServicesCollection : ICollectionFixture<AdbFixture>, ICollectionFixture<ConnectionFixture>
     {
     }
 

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Web;
 using Android.Hardware.Usb;
 using Phone;
 using Xunit;
@@ -128,6 +130,79 @@ namespace ZALRELIN.Device.Tests
             Assert.True(AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out result));
             Assert.Same(connection, Next(false, c => c.DeviceInfo.PSN == phone.Serial));
             Assert.DoesNotContain(connection, DeviceManager.Connections);
+        }
+    }
+
+    /// <summary>
+    /// USB phones that DeviceManager connects with the stand-in web services behind [Servers].
+    /// </summary>
+    [Collection("Phone and services")]
+    public class UsbPhoneServicesTests : IDisposable
+    {
+        private const int Timeout = 30000;
+        private readonly AdbFixture adb;
+        private readonly ConnectionFixture services;
+
+        public UsbPhoneServicesTests(AdbFixture adb, ConnectionFixture services)
+        {
+            this.adb = adb;
+            this.services = services;
+            Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
+        }
+
+        public void Dispose()
+        {
+            DeviceManager.Stop();
+        }
+
+        /// <summary>
+        /// The phone's USB device, under a device name no driver install has recorded.
+        /// </summary>
+        private static UsbDevice UsbPhone(AdbPhone phone)
+        {
+            Random random = new Random();
+            string name;
+            do
+                name = string.Format("/dev/bus/usb/{0}/{1:D3}", random.Next(100, 1000), random.Next(1, 1000));
+            while (ConnectionFixture.Lines(ConnectionFixture.InstalledLog, name + "\t").Count > 0);
+            return StandInPhone.AndroidPhone(name, phone.Serial);
+        }
+
+        /// <summary>
+        /// Plugs the phone in over USB; the connection DeviceManager makes for it.
+        /// </summary>
+        private static IDeviceConnection Plug(AdbPhone phone, UsbDevice usb)
+        {
+            StandInPhone.Usb.Attach(usb);
+            IDeviceConnection connection = null;
+            Assert.True(SpinWait.SpinUntil(() => (connection = Array.Find(DeviceManager.Connections, c => c.DeviceInfo.PSN == phone.Serial)) != null, Timeout));
+            return Assert.IsType<USBADBConnection>(connection);
+        }
+
+        private static void Unplug(AdbPhone phone, UsbDevice usb)
+        {
+            StandInPhone.Usb.Detach(usb);
+            AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out string result);
+        }
+
+        [Fact]
+        public void AUsbPhoneWithItsDriverConnectsAndTheConnectIsReportedAsSucceeded()
+        {
+            AdbPhone phone = adb.NewPhone(1 << 20, 1 << 20);
+            UsbDevice usb = UsbPhone(phone);
+            ConnectionFixture.RecordDriver(usb.DeviceName);
+            try
+            {
+                IDeviceConnection connection = Plug(phone, usb);
+                Assert.True(AdbHelper.Execute(null, "connect " + phone.Serial, string.Empty, out string result), result);
+                Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.Connected, Timeout));
+                Assert.NotEmpty(ConnectionFixture.WaitLines(Path.Combine(services.ServerFolder, "reports.txt"),
+                    "/api/report_connection", "serial=" + HttpUtility.UrlEncode(phone.Serial), "status=Connected", "result=success"));
+            }
+            finally
+            {
+                Unplug(phone, usb);
+            }
         }
     }
 }

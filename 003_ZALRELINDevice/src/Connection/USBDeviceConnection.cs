@@ -246,13 +246,14 @@ namespace ZALRELIN.Device.Connection
                 // send connect result.
                 string error = e.ErrorText;
                 int errorCode = e.ErrorCode;
-                // Success always reports an empty error and code 0, whatever the args hold.
+                // Success always reports an empty error and code 0, whatever the args hold, and
+                // counts as reaching the target (a device's FinalConnect comes after this task).
                 if (e.IsSuccessCompleted)
                 {
                     error = string.Empty;
                     errorCode = 0;
                 }
-                WSCollector.GetInstance().PushConnect(this.connection.DeviceInfo, this.connection.Status, this.toStatus, this.lastStep, error, errorCode, IsCancelled);
+                WSCollector.GetInstance().PushConnect(this.connection.DeviceInfo, this.connection.Status, e.IsSuccessCompleted ? (DeviceConnectionToStatus)this.connection.Status : this.toStatus, this.lastStep, error, errorCode, IsCancelled);
 
                 if (!e.IsSuccessCompleted)
                 {
