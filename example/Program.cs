@@ -67,6 +67,9 @@ namespace Example
                 UsbManager usb = (UsbManager)app.GetSystemService(Context.UsbService);
                 UsbDevice cable = new UsbDevice("/dev/bus/usb/001/002", 0x18D1, 0x4EE7, UsbClass.PerInterface, 0, 0, "Google", "Pixel", first.Serial,
                     new UsbInterface(0, UsbClass.VendorSpec, 0x42, 1, new UsbEndpoint(0x81, 2, 512, 0), new UsbEndpoint(0x01, 2, 512, 0)));
+                // Its driver is installed: the record the driver installer keeps beside the program.
+                Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "DriverStore"));
+                File.AppendAllText(Path.Combine(AppContext.BaseDirectory, "DriverStore", "installed.txt"), cable.DeviceName + "\tphone.inf\n");
                 usb.Attach(cable);
                 Adb("connect " + first.Serial);
                 // The second is reached over the network.

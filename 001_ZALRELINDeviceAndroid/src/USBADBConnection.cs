@@ -15,14 +15,16 @@ namespace ZALRELIN.Device.Android
 		}
 
 		/// <summary>
-		/// A node that is there counts as working with its drivers (this system needs none for a
-		/// phone); the adb interface and adb's "device" state add their flags.
+		/// A node that is there works, with the adb interface it shows, once its driver is loaded;
+		/// without its driver only the node is there. The adb interface found among its children
+		/// and adb's "device" state add their flags.
 		/// </summary>
 		public override DeviceConnectPrepareStatus ConnectPrepareCheck()
 		{
 			DeviceConnectPrepareStatus status = DeviceConnectPrepareStatus.None;
 			if(DeviceInfo.DeviceNode.IsAvailable)
-				status |= DeviceConnectPrepareStatus.Normal;
+				status |= (Interop.DeviceHelper.GetDeviceNodeCapacility(DeviceInfo.DeviceNode.Id) & Interop.DevNodeCapacility.DriverLoaded) != 0
+					? DeviceConnectPrepareStatus.Normal | DeviceConnectPrepareStatus.DeviceInterfaceOk : DeviceConnectPrepareStatus.DeviceNodeOk;
 			if(DeviceInfo.ContainsExpertInterface())
 				status |= DeviceConnectPrepareStatus.DeviceInterfaceOk;
 			if(AdbHelper.GetDeviceState(null, DeviceInfo.PSN) == AndroidDeviceStatus.Device)
@@ -30,9 +32,12 @@ namespace ZALRELIN.Device.Android
 			return status;
 		}
 
+		/// <summary>
+		/// A phone without its driver is not waited for: adb reaches it once the driver is installed.
+		/// </summary>
 		protected override bool DoWaitReady(IAsyncTaskExecution task, WaitReadyState expectState, IntPtr wndOwner, ConnectionOptions options)
 		{
-			return task.ExecuteTask(new WaitForDeviceTask(this, expectState));
+			return (ConnectPrepareCheck() & DeviceConnectPrepareStatus.Normal) == DeviceConnectPrepareStatus.Normal && task.ExecuteTask(new WaitForDeviceTask(this, expectState));
 		}
 
 		public override AsyncTask GetConnectTask(DeviceConnectionToStatus toStatus, IntPtr wndOwner, ConnectionOptions options, SyncCompletedHandler completed, object userState)

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Web;
 using Android.Hardware.Usb;
@@ -57,6 +58,7 @@ namespace ZALRELIN.Device.Tests
         {
             AdbPhone phone = fixture.NewPhone(1 << 20, 1 << 20);
             UsbDevice usb = StandInPhone.AndroidPhone("/dev/bus/usb/004/002", phone.Serial);
+            ConnectionFixture.RecordDriver(usb.DeviceName);
             StandInPhone.Usb.Attach(usb);
             try
             {
@@ -202,6 +204,33 @@ namespace ZALRELIN.Device.Tests
             finally
             {
                 Unplug(phone, usb);
+            }
+        }
+
+        [Fact]
+        public void AUsbPhoneWithoutItsDriverGetsItLookedUpDownloadedAndInstalledThenConnects()
+        {
+            ConnectionFixture.MakeDriverZip(Path.Combine(services.ServerFolder, "drivers", "18d1_4ee7.zip"), "pixel.inf");
+            AdbPhone phone = adb.NewPhone(64 << 20, 32 << 20);
+            phone.State(s => s["packages"][DaemonConfig.Current.PackageName] = new JsonObject { ["versionCode"] = 12, ["versionName"] = "1.2", ["path"] = "/data/app/daemon/base.apk" }, true);
+            using (AppServer app = new AppServer(phone.Root, 0))
+            {
+                app.Start();
+                phone.Ports[DaemonConfig.Current.ListenPort] = app.Port;
+                UsbDevice usb = UsbPhone(phone);
+                try
+                {
+                    IDeviceConnection connection = Plug(phone, usb);
+                    string installed = Assert.Single(ConnectionFixture.WaitLines(ConnectionFixture.InstalledLog, usb.DeviceName + "\t"));
+                    Assert.EndsWith(Path.Combine(services.DriversPath, "CloudDriverFolder", "18d1_4ee7", "pixel.inf"), installed);
+                    // With its driver, adb reaches the phone.
+                    Assert.True(AdbHelper.Execute(null, "connect " + phone.Serial, string.Empty, out string result), result);
+                    Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.FinalConnect, Timeout));
+                }
+                finally
+                {
+                    Unplug(phone, usb);
+                }
             }
         }
     }

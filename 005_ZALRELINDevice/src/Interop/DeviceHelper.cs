@@ -567,9 +567,11 @@ namespace ZALRELIN.Device.Interop
         /// <returns>The device capacility</returns>
         public static DevNodeCapacility GetDeviceNodeCapacility(string deviceId)
         {
-            // Fixed flags are returned for every id, including ids of devices that are not
-            // present.
-            return DevNodeCapacility.DriverLoaded |
+            // The driver counts as loaded once the driver installer beside the program has
+            // recorded an install for the id in its driver store (DriverStore/installed.txt, one
+            // "id<TAB>inf" a line); the other flags are the same for every id.
+            string installed = Path.Combine(ZALRELIN.Configuration.BaseConfig.AppPath, "DriverStore", "installed.txt");
+            return (File.Exists(installed) && File.ReadLines(installed).Any(l => l.StartsWith(deviceId + "\t")) ? DevNodeCapacility.DriverLoaded : 0) |
                 DevNodeCapacility.Disableable | DevNodeCapacility.Removable;
         }
 
