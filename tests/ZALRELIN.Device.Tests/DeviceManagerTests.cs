@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.Json.Nodes;
 using System.Threading;
+using System.Web;
 using Android.Hardware.Usb;
 using Phone;
 using Xunit;
@@ -55,6 +58,7 @@ namespace ZALRELIN.Device.Tests
         {
             AdbPhone phone = fixture.NewPhone(1 << 20, 1 << 20);
             UsbDevice usb = StandInPhone.AndroidPhone("/dev/bus/usb/004/002", phone.Serial);
+            ConnectionFixture.RecordDriver(usb.DeviceName);
             StandInPhone.Usb.Attach(usb);
             try
             {
@@ -145,6 +149,106 @@ namespace ZALRELIN.Device.Tests
             Assert.True(AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out result));
             Assert.Same(connection, Next(false, c => c.DeviceInfo.PSN == phone.Serial));
             Assert.DoesNotContain(connection, DeviceManager.Connections);
+        }
+    }
+
+    /// <summary>
+    /// USB phones that DeviceManager connects with the stand-in web services behind [Servers].
+    /// </summary>
+    [Collection("Phone and services")]
+    public class UsbPhoneServicesTests : IDisposable
+    {
+        private const int Timeout = 30000;
+        private readonly AdbFixture adb;
+        private readonly ConnectionFixture services;
+
+        public UsbPhoneServicesTests(AdbFixture adb, ConnectionFixture services)
+        {
+            this.adb = adb;
+            this.services = services;
+            Assert.True(DeviceManager.Start(new HandleRef(null, StandInPhone.App.Handle)));
+        }
+
+        public void Dispose()
+        {
+            DeviceManager.Stop();
+        }
+
+        /// <summary>
+        /// The phone's USB device, under a device name no driver install has recorded.
+        /// </summary>
+        private static UsbDevice UsbPhone(AdbPhone phone)
+        {
+            Random random = new Random();
+            string name;
+            do
+                name = string.Format("/dev/bus/usb/{0}/{1:D3}", random.Next(100, 1000), random.Next(1, 1000));
+            while (ConnectionFixture.Lines(ConnectionFixture.InstalledLog, name + "\t").Count > 0);
+            return StandInPhone.AndroidPhone(name, phone.Serial);
+        }
+
+        /// <summary>
+        /// Plugs the phone in over USB; the connection DeviceManager makes for it.
+        /// </summary>
+        private static IDeviceConnection Plug(AdbPhone phone, UsbDevice usb)
+        {
+            StandInPhone.Usb.Attach(usb);
+            IDeviceConnection connection = null;
+            Assert.True(SpinWait.SpinUntil(() => (connection = Array.Find(DeviceManager.Connections, c => c.DeviceInfo.PSN == phone.Serial)) != null, Timeout));
+            return Assert.IsType<USBADBConnection>(connection);
+        }
+
+        private static void Unplug(AdbPhone phone, UsbDevice usb)
+        {
+            StandInPhone.Usb.Detach(usb);
+            AdbHelper.Execute(null, "disconnect " + phone.Serial, string.Empty, out string result);
+        }
+
+        [Fact]
+        public void AUsbPhoneWithItsDriverConnectsAndTheConnectIsReportedAsSucceeded()
+        {
+            AdbPhone phone = adb.NewPhone(1 << 20, 1 << 20);
+            UsbDevice usb = UsbPhone(phone);
+            ConnectionFixture.RecordDriver(usb.DeviceName);
+            try
+            {
+                IDeviceConnection connection = Plug(phone, usb);
+                Assert.True(AdbHelper.Execute(null, "connect " + phone.Serial, string.Empty, out string result), result);
+                Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.Connected, Timeout));
+                Assert.NotEmpty(ConnectionFixture.WaitLines(Path.Combine(services.ServerFolder, "reports.txt"),
+                    "/api/report_connection", "serial=" + HttpUtility.UrlEncode(phone.Serial), "status=Connected", "result=success"));
+            }
+            finally
+            {
+                Unplug(phone, usb);
+            }
+        }
+
+        [Fact]
+        public void AUsbPhoneWithoutItsDriverGetsItLookedUpDownloadedAndInstalledThenConnects()
+        {
+            ConnectionFixture.MakeDriverZip(Path.Combine(services.ServerFolder, "drivers", "18d1_4ee7.zip"), "pixel.inf");
+            AdbPhone phone = adb.NewPhone(64 << 20, 32 << 20);
+            phone.State(s => s["packages"][DaemonConfig.Current.PackageName] = new JsonObject { ["versionCode"] = 12, ["versionName"] = "1.2", ["path"] = "/data/app/daemon/base.apk" }, true);
+            using (AppServer app = new AppServer(phone.Root, 0))
+            {
+                app.Start();
+                phone.Ports[DaemonConfig.Current.ListenPort] = app.Port;
+                UsbDevice usb = UsbPhone(phone);
+                try
+                {
+                    IDeviceConnection connection = Plug(phone, usb);
+                    string installed = Assert.Single(ConnectionFixture.WaitLines(ConnectionFixture.InstalledLog, usb.DeviceName + "\t"));
+                    Assert.EndsWith(Path.Combine(services.DriversPath, "CloudDriverFolder", "18d1_4ee7", "pixel.inf"), installed);
+                    // With its driver, adb reaches the phone.
+                    Assert.True(AdbHelper.Execute(null, "connect " + phone.Serial, string.Empty, out string result), result);
+                    Assert.True(SpinWait.SpinUntil(() => connection.Status == DeviceConnectionStatus.FinalConnect, Timeout));
+                }
+                finally
+                {
+                    Unplug(phone, usb);
+                }
+            }
         }
     }
 }
