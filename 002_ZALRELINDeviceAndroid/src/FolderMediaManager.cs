@@ -3,9 +3,9 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// The phone's media of one kind (photos, videos), folder by folder (MediaFolderList), read and
     /// written through the device's file manager. A file is put on the phone by itself, so there
-    /// is nothing left to save at the end.
+    /// is nothing left to save at the end. Its folder (IFolderAbsolutePath) is the camera's.
     /// </summary>
-    abstract class FolderMediaManager<T, TI>
+    abstract class FolderMediaManager<T, TI> : IFolderAbsolutePath
         where T : MediaFolder, TI
         where TI : class
     {
@@ -25,6 +25,11 @@ namespace ZALRELIN.Device.Android
         public string[] SupportFileExtensions
         {
             get { return supportFileExtensions; }
+        }
+
+        public string AbsolutePath
+        {
+            get { return folders.CameraPath; }
         }
 
         public IEncodeParams EncodeParams

@@ -29,7 +29,7 @@ namespace ZALRELIN.Device.Android
 
         public SyncState SyncState { get; internal set; }
 
-        private string CameraPath
+        internal string CameraPath
         {
             get { return UnixPath.Combine(device.StorageInfos.Card.RootPath, "DCIM/Camera"); }
         }

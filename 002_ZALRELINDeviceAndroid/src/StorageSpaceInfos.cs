@@ -6,7 +6,8 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// The phone's storage: its memory (/data), its card (/sdcard) and an external card
     /// (/storage/sdcard1), each as df states it over adb, or, for the phone the program runs on,
-    /// as its own file system does. One that cannot be stated is not mounted.
+    /// as its own file system does, its card where its OS says. One that cannot be stated is not
+    /// mounted.
     /// </summary>
     internal class StorageSpaceInfos : IStorageSpaceInfos
     {
@@ -19,6 +20,8 @@ namespace ZALRELIN.Device.Android
         public StorageSpaceInfos(AndroidDevice device)
         {
             this.device = device;
+            if (device.Connection.IsLocalConnection)
+                card = new StorageSpaceInfo(global::Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, StoreMedium.PrimitiveStore);
         }
 
         public event EventHandler MountedChanged;
