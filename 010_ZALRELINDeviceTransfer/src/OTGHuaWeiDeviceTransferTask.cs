@@ -27,8 +27,10 @@ namespace ZALRELIN.Device.Transfer {
         public OTGHuaWeiDeviceTransferTask(IMobileDevice sourceDevice, IMobileDevice destDevice,
             TransferContentType contents, TransferOptions options, SyncCompletedHandler completed, System.Object userState)
             : base(sourceDevice, destDevice, options, completed, userState) {
-            // The content tasks are the caller's to add; a lost phone cancels the transfer.
+            // The content tasks are the caller's to add; a lost phone cancels the transfer, a
+            // successful one reports 100.
             this.contents = contents;
+            CompleteProgress = true;
             if (sourceDevice != null) {
                 sourceDevice.Connection.Losted += OnConnectionLosted;
             }
@@ -234,7 +236,7 @@ namespace ZALRELIN.Device.Transfer {
                     // need size rather than the whole used storage. This must happen before
                     // ExecuteTask, because OnProgress reads it for the first estimate.
                     sourceDeviceStorageUsed = huaWeiAfcTransferTask.CalculNeedAllSize;
-                    pendding = ExecuteTask(huaWeiAfcTransferTask);
+                    pendding = ExecuteTask(huaWeiAfcTransferTask, RemainWeight);
                     Loger.Trace("Transfer end only afc task");
                 } else {
                     //不管存在不存在Afc 任务
