@@ -1,14 +1,16 @@
+using System.Collections;
 using System.Collections.Generic;
 
 namespace ZALRELIN.Device
 {
     /// <summary>
     /// A task whose work is to run the tasks in Tasks, one after another by default, sharing its
-    /// progress between them. It succeeds when all of them succeed.
+    /// progress between them. It succeeds when all of them succeed. A task may be added to Tasks
+    /// while another thread walks them: each walk goes over the tasks as they stood when it began.
     /// </summary>
     public class MultiAsyncTask : AsyncTask, IMultiAsyncTask
     {
-        private readonly List<IAsyncTask> tasks = new List<IAsyncTask>();
+        private readonly TaskCollection tasks = new TaskCollection();
 
         public MultiAsyncTask()
         {
@@ -98,6 +100,67 @@ namespace ZALRELIN.Device
         public virtual double GetItemWeight(IAsyncTask task, int taskCount, double totalWeight)
         {
             return taskCount > 0 ? totalWeight / taskCount : 0;
+        }
+
+        private class TaskCollection : ICollection<IAsyncTask>
+        {
+            private readonly List<IAsyncTask> items = new List<IAsyncTask>();
+
+            public int Count
+            {
+                get { lock (items) return items.Count; }
+            }
+
+            public bool IsReadOnly
+            {
+                get { return false; }
+            }
+
+            public void Add(IAsyncTask item)
+            {
+                lock (items)
+                    items.Add(item);
+            }
+
+            public bool Remove(IAsyncTask item)
+            {
+                lock (items)
+                    return items.Remove(item);
+            }
+
+            public void Clear()
+            {
+                lock (items)
+                    items.Clear();
+            }
+
+            public bool Contains(IAsyncTask item)
+            {
+                lock (items)
+                    return items.Contains(item);
+            }
+
+            public void CopyTo(IAsyncTask[] array, int arrayIndex)
+            {
+                lock (items)
+                    items.CopyTo(array, arrayIndex);
+            }
+
+            public IAsyncTask[] ToArray()
+            {
+                lock (items)
+                    return items.ToArray();
+            }
+
+            public IEnumerator<IAsyncTask> GetEnumerator()
+            {
+                return ((IEnumerable<IAsyncTask>)ToArray()).GetEnumerator();
+            }
+
+            IEnumerator IEnumerable.GetEnumerator()
+            {
+                return GetEnumerator();
+            }
         }
     }
 }
