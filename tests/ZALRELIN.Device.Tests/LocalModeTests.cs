@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Xml;
 using Phone;
 using Xunit;
 using ZALRELIN.Common;
@@ -43,6 +45,7 @@ namespace ZALRELIN.Device.Tests
             string port;
             daemon.values.TryGetValue("ListenPort", out port);
             daemon.values["ListenPort"] = app.Port.ToString();
+            global::Android.OS.Environment.ExternalStorageDirectory = new Java.IO.File(Directory.CreateDirectory(Path.Combine(folder, "sdcard")).FullName);
             AndroidDevice device = null;
             DeviceListChangedEventHandler inserted = delegate(IMobileDevice d)
             {
@@ -69,6 +72,7 @@ namespace ZALRELIN.Device.Tests
                     daemon.values["ListenPort"] = port;
                 else
                     daemon.values.Remove("ListenPort");
+                global::Android.OS.Environment.ExternalStorageDirectory = new Java.IO.File("/sdcard");
                 app.Stop();
                 Directory.Delete(folder, true);
             }
@@ -132,6 +136,68 @@ namespace ZALRELIN.Device.Tests
                     Assert.True(Directory.Exists(source.BackupFolder.FullName));
                     Assert.True(MobileDeviceTransferTask.ClearTransferCacheFiles(ExpectTaskState.Running, TransferClearCacheFilesOptions.Default, null, null).WaitDone(20000));
                     Assert.False(Directory.Exists(source.BackupFolder.FullName));
+                }
+            });
+        }
+
+        /// <summary>
+        /// The paths in the media store of the phone whose card is card, as far as they can be read.
+        /// </summary>
+        private static string[] Scanned(string card)
+        {
+            try
+            {
+                return new AppStore(Path.GetDirectoryName(card)).Load("media").Elements("item").Select(e => (string)e.Element("path")).OrderBy(f => f).ToArray();
+            }
+            catch (XmlException)
+            {
+                return new string[0];
+            }
+        }
+
+        /// <summary>
+        /// OTG: an iPhone's camera photos and videos (alone, and with its contacts) are read over
+        /// AFC into the camera folder of the phone's card and scanned there; the progress reaches 100.
+        /// Run several times, as the AFC branch and the contacts' branch run side by side.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnIPhonesCameraRollMovesIntoThePhonesCameraFolder(bool withContacts)
+        {
+            OnThePhone(delegate(AndroidDevice device)
+            {
+                string card = global::Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
+                string camera = Path.Combine(card, "DCIM", "Camera");
+                using (TestIPhone phone = new TestIPhone())
+                {
+                    File.WriteAllText(Path.Combine(phone.Phone, "Media", "DCIM", "100APPLE", "IMG_0002.MOV"), "mov");
+                    IOSDevice source = PhoneTransferTests.Plug(phone);
+                    for (int run = 0; run < 3; run++)
+                    {
+                        OTGHuaWeiDeviceTransferTask transfer = new OTGHuaWeiDeviceTransferTask(source, device, TransferContentType.CameraPhotos, TransferOptions.None, null, null);
+                        if (withContacts)
+                            transfer.Tasks.Add(new ContactsTransferTask(source, device, TransferOptions.None, null, null));
+                        transfer.Tasks.Add(new AfcCameraPhotosTransferTask(source, device, TransferOptions.None, null, null));
+                        transfer.Tasks.Add(new AfcCameraVideosTransferTask(source, device, TransferOptions.None, null, null));
+                        Assert.True(transfer.LoadContent(ExpectTaskState.ScheduleCompleted, SyncLoadKind.Normal, TransferLoadContentMode.BackupContent, MobileResLoadWay.AccurateEnum, null, null).IsSuccessCompleted);
+                        ConcurrentQueue<int> progress = new ConcurrentQueue<int>();
+                        transfer.ProgressChanged += (sender, e) => progress.Enqueue(e.ProgressPercentage);
+                        bool insufficient = false;
+                        transfer.StepChanged += (sender, e) => insufficient |= e.Name == "InsufficientSpace";
+
+                        transfer.Start();
+                        Assert.True(transfer.WaitDone(30000), transfer.ErrorText);
+                        Assert.Equal(withContacts ? 4 : 2, transfer.TotalSucceededCount);
+                        string[] files = Directory.GetFiles(camera).OrderBy(f => f).ToArray();
+                        Assert.Equal(new[] { "heic", "mov" }, files.Select(File.ReadAllText));
+                        // The scans are sent, not waited for.
+                        Assert.True(SpinWait.SpinUntil(() => files.SequenceEqual(Scanned(card)), 5000));
+                        Assert.False(insufficient);
+                        Assert.Contains(progress, p => p > 0 && p < 100);
+                        Assert.Equal(100, progress.Max());
+                        Directory.Delete(camera, true);
+                    }
                 }
             });
         }
