@@ -1,7 +1,10 @@
 // Stand-in for usbmuxd's list of attached iPhones. A stand-in phone is a folder (see
 // StandInIPhone); it is attached by Attach(folder) and leaves by Detach(udid). Start attaches
 // each phone folder found in the folder the [iPhone] Folder setting names. The native backup
-// tools (stubs/native/tools) are told of each phone that comes and goes, as usbmuxd would.
+// tools (stubs/native/tools) are told of each phone that comes and goes, as usbmuxd would. The
+// Apple USB service (stubs/native/androidappleservice) tells of the iPhones plugged into the phone
+// the program runs on: the one of a UDID handed to it is the phone folder of that UDID in the
+// folder the [iPhone] UsbFolder setting names; it leaves when the service lets it go.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +17,7 @@ namespace ZALRELIN.Device.IOS.Protocols
     {
         private static readonly DeviceList devices = new DeviceList();
         private static bool started;
+        private static readonly UsbListener usbAttached = OnUsbAttached, usbDetached = Detach;
 
         public static event AMDeviceListChangeEventHandler Attached;
 
@@ -36,6 +40,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                 started = true;
                 folder = BaseConfig.Instance.GetSection("iPhone").ReadValue("Folder", string.Empty);
             }
+            setDeviceListener(usbAttached, usbDetached);
             if (Directory.Exists(folder))
             {
                 foreach (string phone in Directory.GetDirectories(folder))
@@ -86,6 +91,24 @@ namespace ZALRELIN.Device.IOS.Protocols
                 handler(new AMDeviceListChangeEventArgs(id));
             }
         }
+
+        private static void OnUsbAttached(string udid)
+        {
+            string folder = BaseConfig.Instance.GetSection("iPhone").ReadValue("UsbFolder", string.Empty);
+            foreach (string phone in Directory.Exists(folder) ? Directory.GetDirectories(folder) : new string[0])
+            {
+                if (File.Exists(Path.Combine(phone, "Lockdown.plist")) && StringComparer.OrdinalIgnoreCase.Equals(new StandInIPhone(phone).UDID, udid))
+                {
+                    Attach(phone);
+                }
+            }
+        }
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        private delegate void UsbListener([MarshalAs(UnmanagedType.LPUTF8Str)] string udid);
+
+        [DllImport("androidappleservice", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void setDeviceListener(UsbListener attached, UsbListener detached);
 
         [DllImport("tools", CallingConvention = CallingConvention.Cdecl)]
         private static extern void AttachDevice([MarshalAs(UnmanagedType.LPUTF8Str)] string udid, [MarshalAs(UnmanagedType.LPUTF8Str)] string folder);

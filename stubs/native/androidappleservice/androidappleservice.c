@@ -5,11 +5,17 @@
  * node; the service keeps its own copy of the descriptor and reads the device's serial number
  * from the raw descriptors there (the stand-in's device node holds the string descriptors after
  * the device and configuration ones, in index order). A device is removed by its serial.
+ * As usbmuxd tells its clients, the listener the iOS layer's stand-in (stubs/iPhone
+ * DeviceListener) sets is told the serial of each device added and of each that goes: removed,
+ * its node gone (the connection closed, as when its cable is pulled; looked at every 100 ms while
+ * the service runs) or the service stopped.
  */
 #include <fcntl.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <string.h>
+#include <sys/stat.h>
+#include <time.h>
 #include <unistd.h>
 
 #define MAX_DEVICES 64
@@ -21,11 +27,37 @@ static int running, stop_requested, log_enabled = 1;
 static char lockdown_path[MAX_PATH], socket_path[MAX_PATH];
 static struct { int fd; char serial[256]; } devices[MAX_DEVICES];
 static int device_count;
+typedef void (*device_listener)(const char *serial);
+static device_listener on_attached, on_detached;
 
 static void log_line(const char *what, const char *serial)
 {
     if (log_enabled)
         fprintf(stderr, "androidappleservice: %s %s\n", what, serial);
+}
+
+void setDeviceListener(device_listener attached, device_listener detached)
+{
+    pthread_mutex_lock(&lock);
+    on_attached = attached;
+    on_detached = detached;
+    pthread_mutex_unlock(&lock);
+}
+
+/* Drops device i and tells the listener; called with the lock held, let go while it is told. */
+static void drop(int i)
+{
+    char serial[256];
+    device_listener detached = on_detached;
+
+    snprintf(serial, sizeof serial, "%s", devices[i].serial);
+    close(devices[i].fd);
+    devices[i] = devices[--device_count];
+    pthread_mutex_unlock(&lock);
+    log_line("removed", serial);
+    if (detached)
+        detached(serial);
+    pthread_mutex_lock(&lock);
 }
 
 /* Runs the service until stop(); -1 when it already runs. */
@@ -41,8 +73,22 @@ int start(const char *lockdownPath, const char *socketPath)
     running = 1;
     stop_requested = 0;
     log_line("listening on", socket_path);
-    while (!stop_requested)
-        pthread_cond_wait(&stop_signal, &lock);
+    while (!stop_requested) {
+        struct timespec until;
+        struct stat node;
+        clock_gettime(CLOCK_REALTIME, &until);
+        until.tv_nsec += 100000000;
+        if (until.tv_nsec >= 1000000000) {
+            until.tv_sec++;
+            until.tv_nsec -= 1000000000;
+        }
+        pthread_cond_timedwait(&stop_signal, &lock, &until);
+        for (int i = device_count - 1; i >= 0; i--)
+            if (i < device_count && fstat(devices[i].fd, &node) == 0 && node.st_nlink == 0)
+                drop(i);
+    }
+    while (device_count > 0)
+        drop(device_count - 1);
     running = 0;
     socket_path[0] = '\0';
     pthread_mutex_unlock(&lock);
@@ -99,6 +145,7 @@ int addDevice(int fd)
     char serial[256] = "";
     ssize_t size;
     int copy, i;
+    device_listener attached;
 
     if (fcntl(fd, F_GETFD) == -1)
         return -1;
@@ -125,20 +172,19 @@ int addDevice(int fd)
         device_count++;
     devices[i].fd = copy;
     snprintf(devices[i].serial, sizeof devices[i].serial, "%s", serial);
+    attached = on_attached;
     pthread_mutex_unlock(&lock);
     log_line("added", serial);
+    if (attached)
+        attached(serial);
     return 0;
 }
 
 void removeDevice(const char *uuid)
 {
     pthread_mutex_lock(&lock);
-    for (int i = 0; i < device_count; i++) {
-        if (uuid && strcmp(devices[i].serial, uuid) == 0) {
-            close(devices[i].fd);
-            devices[i--] = devices[--device_count];
-            log_line("removed", uuid);
-        }
-    }
+    for (int i = device_count - 1; i >= 0; i--)
+        if (i < device_count && uuid && strcmp(devices[i].serial, uuid) == 0)
+            drop(i);
     pthread_mutex_unlock(&lock);
 }
