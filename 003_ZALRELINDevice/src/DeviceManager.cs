@@ -23,7 +23,8 @@ namespace ZALRELIN.Device
     /// where one can be made (CreateDevice) and is begun connecting; one without a device is announced
     /// as unsupported. A phone that goes (unplugged, no longer listed) is lost: its connection is
     /// removed and announced, its device removed and disposed. Everything is static; an instance is
-    /// the same manager as IDeviceManager.
+    /// the same manager as IDeviceManager. On Android an iPhone showing its usbmux interface is opened
+    /// and handed to the Apple USB service, which lists it to DeviceListener.
     /// </summary>
     public class DeviceManager : IDeviceManager
     {
@@ -113,7 +114,8 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
-        /// Stops watching; the connections held are let go (announced as removed).
+        /// Stops watching and the Apple USB service; the connections held are let go (announced as
+        /// removed).
         /// </summary>
         public static void Stop()
         {
@@ -129,6 +131,7 @@ namespace ZALRELIN.Device
             poll.Dispose();
             foreach (IDeviceConnection connection in Connections)
                 Remove(connection);
+            Interop.Android.AndroidUsbNotifier.Cleanup();
         }
 
         /// <summary>
@@ -168,6 +171,8 @@ namespace ZALRELIN.Device
                 Lose(c => c.DeviceInfo.Id == info.InstanceId);
             else if (info.ClassGuid == DeviceClassGuids.AndroidUSBClassId && Find(c => c.DeviceInfo.Id == info.InstanceId) == null)
                 Add(new USBADBConnection(USBDriverManager.GetDeviceInfo(new DeviceNodeInfo(info.InstanceId), MobilePlatformID.Android)));
+            else if (info.ClassGuid == DeviceClassGuids.IOSUSBInterfaceId && OSUtils.IsAndroid)
+                DeviceHelper.StartListen(info.InstanceId, IntPtr.Zero);
         }
 
         /// <summary>

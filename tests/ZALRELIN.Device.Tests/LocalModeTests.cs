@@ -1,14 +1,17 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Android.Hardware.Usb;
 using Phone;
 using Xunit;
 using ZALRELIN.Common;
 using ZALRELIN.Configuration;
 using ZALRELIN.Device.Android;
 using ZALRELIN.Device.IOS;
+using ZALRELIN.Device.IOS.Protocols;
 using ZALRELIN.Device.Transfer;
 using ZALRELIN.DeviceHelper.AndroidHelper;
 
@@ -104,6 +107,59 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(contacts.Save(null, null).WaitDone(20000));
                 Assert.Equal(new[] { "Uno" }, LocalContactManager.Instance.query(false).Where(c => c.names != null && c.names.givenName == name).Select(c => c.names.familyName));
             });
+        }
+
+        /// <summary>
+        /// OTG by USB: an iPhone plugged into the phone (its usbmux interface FF/FE/02, its UDID as
+        /// serial) is opened once the user allows it and handed to the Apple USB service, which lists
+        /// it: its IOSDevice comes up, gives its contacts to the phone and goes when its cable is
+        /// pulled. Plugged in again, it goes from the list when DeviceManager stops the service.
+        /// </summary>
+        [Fact]
+        public void AnIPhonePluggedIntoThePhoneComesUpUntilItsCableIsPulled()
+        {
+            using (TestIPhone phone = new TestIPhone())
+            {
+                BaseConfig.Instance.GetSection("iPhone").values["UsbFolder"] = phone.Root.Folder;
+                UsbDevice usb = new UsbDevice("/dev/bus/usb/005/002", 0x05AC, 0x12A8, UsbClass.PerInterface, 0, 0, "Apple Inc.", "iPhone", phone.Udid,
+                    new UsbInterface(1, UsbClass.VendorSpec, 0xFE, 2, new UsbEndpoint(0x85, 2, 512, 0), new UsbEndpoint(0x04, 2, 512, 0)));
+                BlockingCollection<IMobileDevice> changes = new BlockingCollection<IMobileDevice>();
+                DeviceListChangedEventHandler changed = d => { if (d is IOSDevice) changes.Add(d); };
+                DeviceManager.DeviceInserted += changed;
+                DeviceManager.DeviceRemoved += changed;
+                try
+                {
+                    OnThePhone(delegate(AndroidDevice device)
+                    {
+                        StandInPhone.Usb.Attach(usb);
+                        IMobileDevice source, gone;
+                        Assert.True(changes.TryTake(out source, 20000));
+                        Assert.Equal(phone.Udid, source.Connection.DeviceInfo.Id);
+                        Assert.True(SpinWait.SpinUntil(() => source.Connection.Status == DeviceConnectionStatus.FinalConnect, 15000));
+                        OTGHuaWeiDeviceTransferTask transfer = new OTGHuaWeiDeviceTransferTask(source, device, TransferContentType.Contacts, TransferOptions.None, null, null);
+                        transfer.Tasks.Add(new ContactsTransferTask(source, device, TransferOptions.None, null, null));
+                        Assert.True(transfer.LoadContent(ExpectTaskState.ScheduleCompleted, SyncLoadKind.Normal, TransferLoadContentMode.BackupContent, MobileResLoadWay.AccurateEnum, null, null).IsSuccessCompleted);
+                        transfer.Start();
+                        Assert.True(transfer.WaitDone(20000), transfer.ErrorText);
+                        Assert.Equal(2, transfer.TotalSucceededCount);
+
+                        StandInPhone.Usb.Detach(usb);
+                        Assert.True(changes.TryTake(out gone, 5000));
+                        Assert.Same(source, gone);
+                        Assert.DoesNotContain(source, DeviceManager.Devices);
+                        StandInPhone.Usb.Attach(usb);
+                        Assert.True(changes.TryTake(out source, 20000));
+                    });
+                    Assert.True(SpinWait.SpinUntil(() => DeviceListener.Devices.FindDevice(phone.Udid) == null, 5000));
+                }
+                finally
+                {
+                    StandInPhone.Usb.Detach(usb);
+                    BaseConfig.Instance.GetSection("iPhone").values.Remove("UsbFolder");
+                    DeviceManager.DeviceInserted -= changed;
+                    DeviceManager.DeviceRemoved -= changed;
+                }
+            }
         }
 
         /// <summary>

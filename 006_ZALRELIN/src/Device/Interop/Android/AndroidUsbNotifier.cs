@@ -207,9 +207,9 @@ namespace ZALRELIN.Device.Interop.Android
         }
 
         /// <summary>
-        /// Resets inited so Init would run its body again.
+        /// Stops the Apple USB service and resets inited so Init would run its body again.
         /// </summary>
-        private static void Cleanup()
+        internal static void Cleanup()
         {
             if(inited)
             {
