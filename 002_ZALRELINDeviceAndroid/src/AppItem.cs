@@ -104,11 +104,13 @@ namespace ZALRELIN.Device.Android
 
         /// <summary>
         /// Installs the package over adb (ADBInstallTask: its space check, push, pm install and retry
-        /// on the card); the media and options are adb's own.
+        /// on the card); the media and options are adb's own. The list is read again on its next
+        /// load, so the app is found by its package name.
         /// </summary>
         public IAsyncTask Put(IFileProvider sourceStream, AppInstallMedia appInstallMedia, AppInstallOptions options, SyncCompletedHandler completed, object userState)
         {
             Size = sourceStream.Length;
+            owner.SyncState = SyncState.Dirty;
             AsyncTask task = new ADBInstallTask(owner.Sn, sourceStream, (AndroidAppInstallMedia)appInstallMedia, (AndroidAppInstallOptions)options, completed, userState);
             task.Start();
             return task;

@@ -80,10 +80,11 @@ namespace ZALRELIN.Device.Android
 					var packet = new IQPacket(IQPacketType.set, new SmsBatchUpdateQuery(MediaAction.batch, nodes.ToArray()));
 
 					var asyncResult = session.SendIQPacket(packet, this.OnSaveSmses, null);
+					bool batchSuccess = true;
 
 					if (asyncResult != null)
 					{
-						success = WaitTaskDone(asyncResult);
+						batchSuccess = WaitTaskDone(asyncResult);
 						responseEventArgs = asyncResult.Response;
 					}
 
@@ -96,9 +97,10 @@ namespace ZALRELIN.Device.Android
 						{
 							saveTask.OnIQCompleted(task, responseEventArgs);
 
-							saveTask.FireCompleted(success);
+							saveTask.FireCompleted(batchSuccess);
 						}
 					}
+					success &= batchSuccess;
 				}
 			}
 

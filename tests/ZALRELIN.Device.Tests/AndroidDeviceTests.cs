@@ -201,14 +201,17 @@ namespace ZALRELIN.Device.Tests
             {
                 phone.Seed("contact", Record(new XElement("name", "Ann")));
                 phone.Seed("thread", Record(new XElement("address", "555")));
-                phone.Seed("sms", Record(new XElement("threadid", 1), new XElement("address", "555"), new XElement("body", "hi")));
+                phone.Seed("sms", Record(new XElement("threadid", 1), new XElement("address", "555"), new XElement("body", "hi")),
+                    Record(new XElement("threadid", 1), new XElement("address", "555"), new XElement("body", "on my way")));
                 Assert.True(phone.WaitConnected());
                 ContactList contacts = phone.Device.ContactManager.Contacts;
                 Assert.True(contacts.Load(null, null).WaitDone(Timeout));
                 ISmsManager sms = phone.Device.SmsManager;
                 Assert.True(sms.Threads.Load(null, null).WaitDone(Timeout));
                 phone.Store.Save("contact", new XElement("items"));
-                phone.Store.Save("sms", new XElement("items"));
+                XElement messages = phone.Store.Load("sms");
+                messages.Elements().First().Remove();
+                phone.Store.Save("sms", messages);
 
                 IContact ann = contacts.Find(1);
                 ann.FullName = "Anna";
@@ -220,11 +223,16 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(DataItemState.Modified, ann.ItemState);
                 Assert.Equal(SyncState.Saving, contacts.SyncState);
 
-                // A message the phone no longer has cannot be deleted.
+                // A message the phone no longer has cannot be deleted, though an edit in the same save
+                // is sent.
+                ISmsItem onMyWay = sms.Threads[0].Items[1];
                 sms.Threads[0].Items[0].Delete();
+                onMyWay.Read = false;
+                onMyWay.SetModified();
                 IAsyncTask removal = sms.AllSms.Save(null, null);
                 Assert.False(removal.WaitDone(Timeout));
                 Assert.Equal("No sms with id 1", removal.ErrorText);
+                Assert.Equal(DataItemState.Unchanged, onMyWay.ItemState);
             }
         }
 

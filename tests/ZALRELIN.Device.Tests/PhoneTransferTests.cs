@@ -127,7 +127,8 @@ namespace ZALRELIN.Device.Tests
 
         /// <summary>
         /// The source's user apps (the phone's app, which has no APK file here, notes and maps; not
-        /// its system app) are counted; the destination has the app and maps, so only notes moves.
+        /// its system app) are counted; the destination has the app and maps, so only notes moves,
+        /// and a second transfer moves none.
         /// </summary>
         [Fact]
         public void UserAppsTheDestinationLacksMoveFromOnePhoneToAnother()
@@ -152,6 +153,11 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(File.ReadAllBytes(source.Local("/data/app/com.example.notes/base.apk")), File.ReadAllBytes(dest.Local("/data/app/com.example.notes/base.apk")));
                 Assert.Equal(new[] { "com.example.maps", "com.example.notes", DaemonConfig.Current.PackageName },
                     dest.Adb.State(s => s["packages"].AsObject().Select(p => p.Key).OrderBy(k => k).ToArray()));
+
+                // A second transfer between the same phones finds the installed apps and skips them.
+                MobileDeviceTransferTask again = new MobileDeviceTransferTask(source.Device, dest.Device, TransferContentType.Apps, TransferOptions.None, null, null);
+                again.Start();
+                Assert.True(again.WaitDone(Timeout), again.ErrorText);
             }
         }
 
