@@ -33,6 +33,8 @@ namespace ZALRELIN.Device
         private static readonly Dictionary<IDeviceConnection, Tuple<IMobileDevice, IAsyncTask>> held = new Dictionary<IDeviceConnection, Tuple<IMobileDevice, IAsyncTask>>();
         private static volatile bool started;
         private static Timer poll;
+        // One poll at a time: one still running when Stop and Start come would act on its older list.
+        private static readonly object polling = new object();
         private static IMobileDevice currentDevice;
 
         public static event EventHandler CurrentDeviceChanged;
@@ -183,16 +185,19 @@ namespace ZALRELIN.Device
         {
             try
             {
-                Dictionary<string, AndroidDeviceStatus> listed = started ? AdbHelper.GetDevices(null) : null;
-                if (listed != null)
+                lock (polling)
                 {
-                    foreach (string serial in listed.Keys)
+                    Dictionary<string, AndroidDeviceStatus> listed = started ? AdbHelper.GetDevices(null) : null;
+                    if (listed != null)
                     {
-                        IWirelessConnectionInfo info = new WirelessADBCustomConnectionInfo(serial);
-                        if (serial.IndexOf(':') > 0 && Find(c => info.IsEqual(c) || c.DeviceInfo.PSN == serial) == null)
-                            Add(info.CreateConnection());
+                        foreach (string serial in listed.Keys)
+                        {
+                            IWirelessConnectionInfo info = new WirelessADBCustomConnectionInfo(serial);
+                            if (serial.IndexOf(':') > 0 && Find(c => info.IsEqual(c) || c.DeviceInfo.PSN == serial) == null)
+                                Add(info.CreateConnection());
+                        }
+                        Lose(c => c is WirelessADBConnection && !listed.ContainsKey(c.DeviceInfo.PSN));
                     }
-                    Lose(c => c is WirelessADBConnection && !listed.ContainsKey(c.DeviceInfo.PSN));
                 }
             }
             catch (Exception e)
