@@ -22,9 +22,9 @@ namespace ZALRELIN.Device.Android
 		{
 			DeviceBaseInfo baseInfo = Connection.USBDriverManager.FindDeviceInfoByModel(manufacturer, model);
 			if(baseInfo == null)
-				baseInfo = new DeviceBaseInfo(IMEI, ipAddress, string.Empty, manufacturer, string.Empty, model, MobilePlatformID.WindowsMobile, string.Empty, string.Empty, false);
+				baseInfo = new DeviceBaseInfo(IMEI, ipAddress, string.Empty, manufacturer, string.Empty, model, MobilePlatformID.Android, string.Empty, string.Empty, false);
 			else
-				baseInfo = new DeviceBaseInfo(IMEI, ipAddress, baseInfo.Alias, baseInfo.Manufacturer, baseInfo.Brand, baseInfo.Model, MobilePlatformID.WindowsMobile, baseInfo.SmallIcon, baseInfo.LargeIcon, baseInfo.IsUnknown);
+				baseInfo = new DeviceBaseInfo(IMEI, ipAddress, baseInfo.Alias, baseInfo.Manufacturer, baseInfo.Brand, baseInfo.Model, MobilePlatformID.Android, baseInfo.SmallIcon, baseInfo.LargeIcon, baseInfo.IsUnknown);
 			baseInfo.Address = ipAddress;
 			return baseInfo;
 		}
