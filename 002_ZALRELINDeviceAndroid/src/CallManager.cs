@@ -109,16 +109,16 @@ namespace ZALRELIN.Device.Android
 
         /// <summary>
         /// Loads the call history first, then the blocked numbers, one after the other on the same
-        /// task. The result is true if either load reports true.
+        /// task. The result is true only if both loads report true.
         /// </summary>
         private bool OnLoadWork(AsyncTask task, object userState)
         {
-            bool ret = false;
+            bool ret = true;
             IAsyncTask task1 = this.list.Load(null, userState);
-            ret |= task.ExecuteTask(task1);
+            ret &= task.ExecuteTask(task1);
 
             IAsyncTask task2 = this.blockedCalls.Load(null, null);
-            ret |= task.ExecuteTask(task2);
+            ret &= task.ExecuteTask(task2);
             return ret;
         }
 
