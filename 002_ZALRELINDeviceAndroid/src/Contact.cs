@@ -595,7 +595,7 @@ namespace ZALRELIN.Device.Android
 						foreach (ContactResponse.ContactNode node in response.items)
 						{
 							// Only the item whose id matches this contact is applied; others in
-							// the response are ignored. Dates get no id update here.
+							// the response are ignored.
 							if (node.id != Id)
 								continue;
 
@@ -640,6 +640,9 @@ namespace ZALRELIN.Device.Android
 
 							props = node.addresses;
 							UpdateContactProperty(props, (IPropertyCollection)Addresses);
+
+							props = node.dates;
+							UpdateContactProperty(props, (IPropertyCollection)Dates);
 							break;
 						}
 					}
@@ -1151,7 +1154,6 @@ namespace ZALRELIN.Device.Android
 					node.givenname = name.First;
 					node.middlename = name.Middle;
 					node.familyname = name.Last;
-					node.name = fullName;
 
 					node.prefix = name.Prefix;
 					node.suffix = name.Suffix;

@@ -89,12 +89,15 @@ namespace ZALRELIN.Device.Tests
                 IContact ann = contacts.Contacts.Find(1);
                 ann.PhoneNumbers[0].Value = "112";
                 ann.PhoneNumbers[0].SetModified();
+                ann.FullName = "Anna";
+                IContactDateProperty birthday = ann.Dates.Add("birthday", new DateTime(2000, 1, 2));
                 contacts.Contacts.Find(2).Delete();
                 Assert.True(contacts.Contacts.Save(null, null).WaitDone(Timeout));
 
                 XElement[] stored = phone.Records("contact");
-                Assert.Equal(new[] { "Ann", "Carl" }, stored.Select(c => (string)(c.Element("name") ?? c.Element("givenname"))));
+                Assert.Equal(new[] { "Anna", "Carl" }, stored.Select(c => (string)(c.Element("name") ?? c.Element("givenname"))));
                 Assert.Equal("112", (string)stored[0].Element("numbers").Element("value"));
+                Assert.Equal((int)stored[0].Element("dates").Element("id"), birthday.Id);
                 Assert.Equal("222", (string)stored[1].Element("numbers").Element("value"));
                 Assert.Equal(carl.Id, (int)stored[1].Element("id"));
                 Assert.Equal(DataItemState.Unchanged, carl.ItemState);
