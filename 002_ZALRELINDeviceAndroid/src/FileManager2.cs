@@ -267,14 +267,26 @@ namespace ZALRELIN.Device.Android
         /// <returns>查找到的驱动器，未找到时返回null</returns>
         public IDeviceDriveInfo Find(string path)
         {
+            IDeviceDriveInfo found = null;
             foreach (IDeviceDriveInfo drive in this)
             {
-                // Only the drive root path is compared, so a path deeper under a drive does not
-                // match it despite the doc comment.
+                // An exact root match wins; otherwise the drive with the deepest root containing
+                // the path is chosen.
                 if (owner.PathUtils.PathEqual(path, drive.RootDirectory.FullName))
                     return drive;
+                if (IsUnderRoot(path, drive.RootDirectory.FullName)
+                    && (found == null || drive.RootDirectory.FullName.Length > found.RootDirectory.FullName.Length))
+                    found = drive;
             }
-            return null;
+            return found;
+        }
+
+        private static bool IsUnderRoot(string path, string root)
+        {
+            if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(root))
+                return false;
+            string prefix = root.EndsWith("/") ? root : root + "/";
+            return path.StartsWith(prefix, StringComparison.Ordinal);
         }
 
         public IAsyncTask Load(SyncCompletedHandler completed, object userState)

@@ -152,6 +152,7 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(files.Drives.Load(null, null).WaitDone(Timeout));
                 Assert.Equal(new[] { "/data", "/sdcard" }, files.Drives.Cast<IDeviceDriveInfo>().Select(d => d.RootDirectory.FullName));
                 Assert.Equal(32L << 20, files.Drives.Find("/sdcard").TotalSize);
+                Assert.Same(files.Drives.Find("/sdcard"), files.Drives.Find("/sdcard/DCIM/a.txt"));
 
                 string local = Path.Combine(fixture.Root, Guid.NewGuid().ToString("N") + ".txt");
                 File.WriteAllText(local, "hello phone");
