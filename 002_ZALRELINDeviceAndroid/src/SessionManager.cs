@@ -157,6 +157,7 @@ namespace ZALRELIN.Device.Android
                 // Forward can change commandLocalPort by reference, and the session then connects
                 // to that port.
                 bool bforward = connection.Forward(parentTask, ref this.commandLocalPort, this.commandRemotePort);
+                ret = bforward;
                 if (bforward)
                 {
                     Session.DeviceSN = deviceSN;
@@ -369,10 +370,14 @@ namespace ZALRELIN.Device.Android
                     if (this.connection.IsSupportADB)
                     {
                         AdbHelper.Forward(null, ref newFileLocalPort, this.mmsBindPort, usbDeviceSN);
+                        this.mmsfileLocalPort = newFileLocalPort;
                     }
-                    // Without ADB this is still the command local port plus 2, not the port the
-                    // device bound.
-                    this.mmsfileLocalPort = newFileLocalPort;
+                    else
+                    {
+                        // Without ADB nothing is forwarded, so the desktop connects straight to
+                        // the port the device bound.
+                        this.mmsfileLocalPort = this.mmsBindPort;
+                    }
                 }
             }
 
