@@ -45,14 +45,12 @@ namespace ZALRELIN.Device.Android
         #region Methods of IAlarmClockList
 
         /// <summary>
-        /// Ids come from a local counter, so a new alarm gets one more than the highest id handed
-        /// out here, e.g. 3 then 4.
+        /// Ids come from a local counter, so a new alarm gets one more than the highest id loaded
+        /// or handed out here, e.g. 3 then 4.
         /// </summary>
         public IAlarmClock Add(string label, int hour, int minutes, AlarmRepeats repeats, bool snooze, bool vibrate)
         {
             AlarmClockItem item = new AlarmClockItem(this.owner, label, hour, minutes, repeats, snooze, vibrate);
-            // Loaded items never update maxId, so locally assigned ids can start at 1 even when
-            // loaded items exist.
             item.Id = ++this.maxId;
             this.Add(item);
             return item;
@@ -105,6 +103,7 @@ namespace ZALRELIN.Device.Android
                         ac.Enabled = item.enabled;
                         ac.RingTone = item.ringtone;
                         ac.Id = item.id;
+                        this.maxId = System.Math.Max(this.maxId, item.id);
                         this.ListAdd(ac);
                         // Accepting changes right away keeps loaded items out of GetChanges, so a
                         // later save does not echo them back.

@@ -7,7 +7,7 @@ using System.IO;
 namespace ZALRELIN.Device.Android
 {
 	/// <summary>
-	/// Recording list that gives new items ids counting up from 1 within this list.
+	/// Recording list that gives a new item an id one above every id it holds, loaded ones too.
 	/// </summary>
 	class RecordingList : ObjectKeyMediaList<RecordingMedia, IRecordingMedia>, IRecordingList
 	{
@@ -51,6 +51,8 @@ namespace ZALRELIN.Device.Android
 			}
 
 			// The category argument is ignored; new items are always Recordings.
+			foreach (RecordingMedia item in this)
+				maxId = System.Math.Max(maxId, System.Convert.ToInt64(item.Id));
 			var recording = new RecordingMedia(owner, ++maxId, extFileName, MediaCategoryType.Recording);
 
 			this.Add(recording);

@@ -38,8 +38,10 @@ namespace ZALRELIN.Device.Android
             {
                 pathName = PathUtils.ReplaceFileNameInvalidChars(destFileName);
             }
-            // Ids start at 1 and only rise within this instance, because maxId is not restored
-            // from loaded records. The category argument is ignored, and UnKnown is always stored.
+            // A new id is one above every id in the list, loaded ones too. The category argument
+            // is ignored, and UnKnown is always stored.
+            foreach (Ringtone item in this)
+                maxId = System.Math.Max(maxId, System.Convert.ToInt64(item.Id));
             Ringtone ringtone = new Ringtone(owner, ++maxId, pathName,
                 MediaCategoryType.UnKnown
                 );

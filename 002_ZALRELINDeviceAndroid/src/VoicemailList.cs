@@ -37,6 +37,7 @@ namespace ZALRELIN.Device.Android
             // stale data is not used.
             task.ExecuteTask(owner.Device.MusicManager.Playlists.Load(SyncLoadKind.Reload));
             IPlaylist playlist = owner.Device.MusicManager.Playlists.CheckAdd(VoicemailPlaylistName);
+            playlist.Items.Clear();
             foreach (IVoicemail voicemail in this)
             {
                 object id = voicemail.Id;
@@ -63,6 +64,8 @@ namespace ZALRELIN.Device.Android
                     foreach (VoicemailRecord voicemailRecord in voicemailContent.Voicemails)
                     {
                         Voicemail voicemail = new Voicemail(owner, voicemailRecord);
+                        if (voicemail.Id != null)
+                            this.maxId = Math.Max(this.maxId, Convert.ToInt64(voicemail.Id));
                         this.ListAdd(voicemail);
                         voicemail.AcceptChanges();
                     }

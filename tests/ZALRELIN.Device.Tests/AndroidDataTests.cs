@@ -137,7 +137,8 @@ namespace ZALRELIN.Device.Tests
                 IAlarmClockList alarms = phone.Device.AlarmManager.Alarms;
                 Assert.True(alarms.Load(null, null).WaitDone(Timeout));
                 Assert.Equal("Wake", alarms.Find(1).Label);
-                alarms.Add("Nap", 14, 0, AlarmRepeats.Default, false, true);
+                IAlarmClock nap = alarms.Add("Nap", 14, 0, AlarmRepeats.Default, false, true);
+                Assert.Same(nap, alarms.Find(nap.Id));
                 Assert.True(alarms.Save(null, null).WaitDone(Timeout));
                 Assert.Equal(new[] { "Wake", "Nap" }, phone.Records("alarm").Select(a => (string)a.Element("title")));
             }
@@ -205,6 +206,7 @@ namespace ZALRELIN.Device.Tests
             {
                 Directory.CreateDirectory(phone.Local("/sdcard/Sounds"));
                 File.WriteAllText(phone.Local("/sdcard/Sounds/memo.m4a"), "memo");
+                phone.Seed("media", Record(new XElement("path", "/sdcard/Music/song.mp3")));
                 Assert.True(phone.WaitConnected());
                 AndroidDevice device = phone.Device;
 
@@ -239,6 +241,10 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(left.Id.ToString(), (string)phone.Records("media").Single(m => (string)m.Element("path") == left.Path).Element("id"));
                 Assert.True(voicemails.Load(null, null).WaitDone(Timeout));
                 Assert.Equal("555", voicemails.Cast<IVoicemail>().Single().Number);
+                // A list read afresh gives a new voicemail an id of its own.
+                VoicemailList reread = new VoicemailList((VoicemailManager)device.VoicemailManager);
+                Assert.True(reread.Load(null, null).WaitDone(Timeout));
+                Assert.NotEqual(left.Id, reread.Add("v2.amr", "556", DateTime.Now, 4, VoicemailState.Unreaded).Id);
             }
         }
 
