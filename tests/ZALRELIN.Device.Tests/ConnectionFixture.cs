@@ -164,6 +164,8 @@ namespace ZALRELIN.Device.Tests
         public IAsyncTask ChangeState(DeviceNodeStateChange change)
         {
             Changes.Add(change);
+            if (ReplugWorks)
+                Status = DeviceNodeStatus.Ok;
             return new DummyAsyncTask(ReplugWorks, null);
         }
 

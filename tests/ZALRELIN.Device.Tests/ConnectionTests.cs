@@ -164,6 +164,7 @@ namespace ZALRELIN.Device.Tests
 
             Assert.Equal(new[] { DeviceNodeStateChange.NeedReplug }, connection.Node.Changes);
             Assert.Equal(1, connection.Node.Refreshes);
+            Assert.Equal(DeviceConnectionStatus.Normal, connection.Status);
             Assert.Equal(PreventingEvents.None, connection.PreventingEvents);
         }
 

@@ -240,6 +240,7 @@ namespace ZALRELIN.Device.Connection
             protected override void OnCompleted(SyncCompletedEventArgs e)
             {
                 base.OnCompleted(e);
+                connection.ConnectStepChanged -= this.OnStepChanged;
                 // Any driver download still running is cancelled once the connect task ends.
                 CancelDownload();
 
@@ -408,10 +409,10 @@ namespace ZALRELIN.Device.Connection
                                 || node.Status == DeviceNodeStatus.Dodgy
                                 || (childNode != null && childNode.Status == DeviceNodeStatus.NotWork)))
                         {
-                            // A successful repair sets bSuccess, so this continue ends the loop
-                            // and the task reports success.
-                            bSuccess = ExecuteTask(connection.GetFixOfflineTask(true),0.0);
-                            if (bSuccess)
+                            // A successful repair starts a new pass, which checks and connects
+                            // again.
+                            bool bFixed = ExecuteTask(connection.GetFixOfflineTask(true),0.0);
+                            if (bFixed)
                             {
                                 continue;
                             }
