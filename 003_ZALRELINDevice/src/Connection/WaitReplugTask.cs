@@ -10,6 +10,8 @@ namespace ZALRELIN.Device.Connection
     {
         USBDeviceConnection connection;
         bool isLosted;
+        // Timers are kept referenced so they are not collected before they fire.
+        System.Collections.Generic.List<System.Threading.Timer> lostTimers = new System.Collections.Generic.List<System.Threading.Timer>();
 
         public WaitReplugTask(USBDeviceConnection connection)
         {
@@ -21,6 +23,8 @@ namespace ZALRELIN.Device.Connection
             var node = connection.DeviceInfo.DeviceNode;
             // A device already unconnected at the start counts as lost.
             this.isLosted = node.ConnectionStatus == USBConnectionStatus.Unconnected;
+            if (this.isLosted)
+                this.OnLosted(this, EventArgs.Empty);
 
             this.connection.Plugged += OnPlugged;
             this.connection.Losted += OnLosted;
@@ -59,7 +63,7 @@ namespace ZALRELIN.Device.Connection
             this.isLosted = true;
             // Each loss starts its own 20-second timer; a replug inside that window completes the
             // task first.
-            new System.Threading.Timer(this.OnLostTimeout, null, 20 * 1000, System.Threading.Timeout.Infinite);
+            this.lostTimers.Add(new System.Threading.Timer(this.OnLostTimeout, null, 20 * 1000, System.Threading.Timeout.Infinite));
         }
 
         public bool IsLosted { get { return this.isLosted; } }
