@@ -323,7 +323,7 @@ namespace ZALRELIN.Device.Base
                 NSPropertyList plist2 = new NSPropertyList();
                 plist2.ContentDict.Add("$archiver", "NSKeyedArchiver");
                 NSArray objects = new NSArray();
-                plist2.ContentDict.Add("objects", objects);
+                plist2.ContentDict.Add("$objects", objects);
                 objects.Add("$null");
                 NSDictionary item = new NSDictionary();
                 objects.Add(item);
@@ -337,7 +337,7 @@ namespace ZALRELIN.Device.Base
                 NSDictionary top = new NSDictionary();
                 plist2.ContentDict.Add("$top", top);
                 top.Add("root", new NSUID(1));
-                top.Add("$version", 100000);
+                plist2.ContentDict.Add("$version", 100000);
                 helper.ExecuteNonQuery("INSERT INTO metadata (key, value) VALUES('server_change_token.plist', @value)", new SQLiteParameter("@value", plist2.GetBytes(NSPropertyListFormat.OpenStep)));
             }
             catch { }
