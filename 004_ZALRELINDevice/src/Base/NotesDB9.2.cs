@@ -150,6 +150,7 @@ namespace ZALRELIN.Device.Base
             catch (Exception ex)
             {
                 Loger.WriteLine("InsertUserFolder failed: ", ex);
+                throw;
             }
         }
 
