@@ -480,7 +480,7 @@ namespace ZALRELIN.Device.Base
             public static string SelectAllFolders =
                 "select Z_PK as folderid from ZICCLOUDSYNCINGOBJECT where " +
                 "ZIDENTIFIER != 'TrashFolder-LocalAccount' " +
-                "and ZIDENTIFIER = 'TrashFolder-CloudKit' and ZOWNER = @folderid";
+                "and ZIDENTIFIER != 'TrashFolder-CloudKit' and ZOWNER = @folderid";
 
             /// <summary>
             /// Live notes only. Appended after a where clause.
@@ -839,7 +839,7 @@ namespace ZALRELIN.Device.Base
                 "@uid, @accountname, '', @name)";
 
             public static string updateRootFolderNameObject =
-                "update ZICCLOUDSYNCINGOBJECT set NAME = @name where Z_PK = @folderid";
+                "update ZICCLOUDSYNCINGOBJECT set ZNAME = @name where Z_PK = @folderid";
 
             public static string SelectZACCOUNTCloumnNames = "select name from " +
                                                              " pragma_table_info (@tablename) where name glob 'ZACCOUNT?'";
