@@ -308,7 +308,7 @@ namespace ZALRELIN.Device.Base
                     // The attachment area is split on this four-byte marker, and each piece
                     // between markers is parsed on its own for attachment identifiers.
                     byte[] s1 = new byte[] { 0x12, 0x02, 0x18, 0x01 };
-                    offset += clen;
+                    offset = 0;
                     int beginIndex = offset;
                     while (offset < bycontent.Length)
                     {
