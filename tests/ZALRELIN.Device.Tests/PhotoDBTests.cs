@@ -17,9 +17,9 @@ namespace ZALRELIN.Device.Tests
 
         /// <summary>
         /// Photos.sqlite with the columns PhotoDB5 reads: a camera roll and a user album "Trip";
-        /// asset 1 a favourite live HEIC photo, 2 a video in Trip, 3 trashed. iOS 14 keeps assets
+        /// asset 1 a favourite live HEIC photo with Anna's face, 2 a video in Trip, 3 trashed. iOS 14 keeps assets
         /// in ZASSET and names the album join by the Asset entity, iOS 13 in ZGENERICASSET by its
-        /// super entity.
+        /// super entity; iOS 17 links a face by ZPERSONFORFACE and ZASSETFORFACE.
         /// </summary>
         internal static string CreatePhotos(TestDb db, int major)
         {
@@ -51,13 +51,17 @@ namespace ZALRELIN.Device.Tests
                 "create table Z_26ASSETS (Z_26ALBUMS integer, Z_3ASSETS integer, Z_FOK_3ASSETS integer)",
                 "insert into Z_26ASSETS values (2, 2, 1)",
                 "create table ZFACECROP (ZPERSON integer)",
+                "insert into ZFACECROP values (1)",
                 "create table ZPERSON (Z_PK integer, ZPERSONUUID varchar, ZFACECOUNT integer, ZFULLNAME varchar)",
-                "create table ZDETECTEDFACE (ZPERSON integer, ZASSET integer)");
+                "insert into ZPERSON values (1, 'PERSON-1', 1, 'Anna')",
+                major >= 17 ? "create table ZDETECTEDFACE (ZPERSONFORFACE integer, ZASSETFORFACE integer)" : "create table ZDETECTEDFACE (ZPERSON integer, ZASSET integer)",
+                "insert into ZDETECTEDFACE values (1, 1)");
         }
 
         [Theory]
         [InlineData(13)]
         [InlineData(14)]
+        [InlineData(17)]
         public void ListsAlbumsFavouritesAndPhotos(int major)
         {
             using (TestDb db = new TestDb())
@@ -88,6 +92,7 @@ namespace ZALRELIN.Device.Tests
 
                 Assert.Equal(new[] { "PHOTO-1" }, MediaIds(photos.GetPhotos((IBaseIOSFavoriteFolder)new Folder { SubClass = FavoriteSubClass.Favorites })));
                 Assert.Equal(new[] { "VIDEO-2" }, MediaIds(photos.GetPhotos((IBaseIOSFavoriteFolder)new Folder { SubClass = FavoriteSubClass.UserAlbum, IntId = trip.id })));
+                Assert.Equal(new[] { "PHOTO-1" }, MediaIds(photos.GetPhotos((IBaseIOSFavoriteFolder)new Folder { SubClass = FavoriteSubClass.People, IntId = Find(favourites, FavoriteSubClass.People).id })));
                 Assert.Equal("IMG_0003.JPG", photos.GetPhoto("PHOTO-3").filename);
             }
         }

@@ -2423,7 +2423,7 @@ namespace ZALRELIN.Device.Base.Photos
             // ZPERSON. QueryPeopleAlbums switches its album query at the same version.
             if(version.Major>=17)
             {
-                selectCameraPeople = selectPhotosSql + "where ZTRASHEDSTATE = 0 and asset.Z_PK in (select distinct ZASSET from ZDETECTEDFACE where ZPERSONFORFACE = @folderid)";
+                selectCameraPeople = selectPhotosSql + "where ZTRASHEDSTATE = 0 and asset.Z_PK in (select distinct ZASSETFORFACE from ZDETECTEDFACE where ZPERSONFORFACE = @folderid)";
             }
             // From 15 depth photos are chosen by ZDEPTHTYPE, earlier by ZCUSTOMRENDEREDVALUE.
             // QueryDepthEffectAlbum counts with the same split, so album count and contents follow
