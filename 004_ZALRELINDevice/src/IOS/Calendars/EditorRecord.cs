@@ -219,9 +219,9 @@ namespace ZALRELIN.Device.IOS.Calendars
             }
             set
             {
-                // The recurrence owner reference uses prefix 3 while the getter ignores the
-                // prefix, so setting 9 stores "3/9" and reading it back gives 9.
-                this.owner = new string[] { string.Format(NumberFormatInfo.InvariantInfo, "{0}/{1}", new object[] { 3, value }) };
+                // Recurrence owners are events, so the reference uses prefix 2. Setting 9 stores
+                // "2/9" and reading it back gives 9.
+                this.owner = new string[] { string.Format(NumberFormatInfo.InvariantInfo, "{0}/{1}", new object[] { 2, value }) };
             }
         }
 
