@@ -22,6 +22,9 @@ namespace ZALRELIN.Device.Tests
             number.name = "Cabin";
             number.OnSerialization(null);
             Assert.Equal(new[] { "other", "Cabin" }, new[] { number.type, number.label });
+            number.name = ((int)PropertyLabelId.iPhone).ToString();
+            number.OnSerialization(null);
+            Assert.Equal(new[] { "other", "iPhone" }, new[] { number.type, number.label });
             number.type = "home";
             number.label = null;
             number.OnDeserialization(null);
@@ -32,6 +35,8 @@ namespace ZALRELIN.Device.Tests
             im.service = "Skype";
             im.OnDeserialization(null);
             Assert.Equal(((int)PropertyLabelId.Skype).ToString(), im.name);
+            im.OnSerialization(null);
+            Assert.Equal(new[] { "skype", "Skype" }, new[] { im.service, im.label });
 
             GroupRecord group = new GroupRecord();
             group.Key = "Group/7";

@@ -196,10 +196,10 @@ namespace ZALRELIN.Device.IOS.Contacts
                         // A non-preset but known label, such as a user label, is sent with type
                         // "other" and the label text in label.
                         this.type = PropertyLabelMapping.GetLabelName(PropertyLabelId.Other);
-                        // The raw name becomes the label unless it merely says "other". A numeric
-                        // name also takes this path, so the label then holds the device string for
+                        // The raw name becomes the label unless it merely says "other" or is a
+                        // numeric id; then the label holds the device string for
                         // that id.
-                        if (!string.Equals(this.type, this.name, StringComparison.CurrentCultureIgnoreCase))
+                        if (!int.TryParse(this.name, out id) && !string.Equals(this.type, this.name, StringComparison.CurrentCultureIgnoreCase))
                         {
                             this.label = this.name;
                         }
@@ -347,7 +347,7 @@ namespace ZALRELIN.Device.IOS.Contacts
                                 this.type = IMServiceMapping.GetLabelName(PropertyLabelId.Other);
                             }
                             this.service = IMServiceMapping.GetIMService(labelType);
-                            this.label = this.name;
+                            this.label = int.TryParse(this.name, out id) ? IMServiceMapping.GetLabelName(labelType) : this.name;
                         }
                     }
                 }
