@@ -91,16 +91,22 @@ namespace ZALRELIN.Device.MTP
         }
 
         List<MtpObject> mCacheItems;
+        bool mCacheLoaded = false;
         public List<MtpObject> GetCacheItems()
         {
             //所有的操作都加锁减少一致性的问题
             lock (this)
             {
                 // An empty cache counts as not loaded and is fetched again; the live list is
-                // returned, so callers share it with AddCacheItem.
-                if (mCacheItems.Count <= 0)
+                // returned, so callers share it with AddCacheItem. Items added before the first
+                // load are kept after the fetched ones.
+                if (!mCacheLoaded || mCacheItems.Count <= 0)
                 {
+                    List<MtpObject> added = mCacheItems;
                     mCacheItems = PlatformAdapter.GetAllMtpItems(this);
+                    if (!mCacheLoaded && added.Count > 0 && mCacheItems != null)
+                        mCacheItems.AddRange(added);
+                    mCacheLoaded = true;
                 }
                 return mCacheItems;
             }
@@ -111,8 +117,8 @@ namespace ZALRELIN.Device.MTP
             //所有的操作都加锁减少一致性的问题
             lock (this)
             {
-                // If this runs before the first load, the cache is no longer empty and
-                // GetCacheItems will not fetch from the device.
+                // If this runs before the first load, GetCacheItems still fetches from the
+                // device and keeps this item.
                 mCacheItems.Add(newItem);
             }
 
