@@ -1,5 +1,7 @@
 // Stand-in for android.app.PendingIntent: an intent that another party (here the USB service)
-// broadcasts later in the Context it was made in, with extras of its own added.
+// broadcasts later in the Context it was made in, with extras of its own added. From API 31 the
+// flags must say whether those extras may be added; only Mutable, which lets them in, is offered.
+using System;
 using Android.Content;
 
 namespace Android.App
@@ -17,6 +19,10 @@ namespace Android.App
 
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
+            if (Android.OS.Build.VERSION.SdkInt >= 31 && (flags & PendingIntentFlags.Mutable) == 0)
+            {
+                throw new ArgumentException("Targeting S+ (version 31 and above) requires that one of FLAG_IMMUTABLE or FLAG_MUTABLE be specified when creating a PendingIntent.");
+            }
             return new PendingIntent(context, new Intent(intent));
         }
 

@@ -3,6 +3,7 @@ namespace Android.App
 {
     public enum PendingIntentFlags
     {
+        Mutable = 0x02000000,
         UpdateCurrent = 0x08000000
     }
 }

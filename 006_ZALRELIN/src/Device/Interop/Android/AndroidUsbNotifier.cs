@@ -241,9 +241,10 @@ namespace ZALRELIN.Device.Interop.Android
             filter.AddAction(UsbManager.ActionUsbDeviceDetached);
             filter.AddAction(ACTION_USB_PERMISSION);
 
-            // Flags 0 here, unlike the UpdateCurrent intent built in RequestDevicePermission. This
-            // field is not used for requests in the code shown.
-            permissionIntent = PendingIntent.GetBroadcast(context, 0, new Intent(ACTION_USB_PERMISSION), 0);
+            // Mutable, so the USB service can add its extras, but without the UpdateCurrent of the
+            // intent built in RequestDevicePermission. This field is not used for requests in the
+            // code shown.
+            permissionIntent = PendingIntent.GetBroadcast(context, 0, new Intent(ACTION_USB_PERMISSION), PendingIntentFlags.Mutable);
 
             usbReceiver = new UsbBroadcastReceiver(manager);
             context.RegisterReceiver(usbReceiver, filter);
@@ -419,9 +420,18 @@ namespace ZALRELIN.Device.Interop.Android
             {
                 deviceList.Remove(path);
 
-                // Only an entry registered under the device name is removed. Interface entries
-                // keyed "name#id" stay in devices and in deviceHandleMap.
+                // The entry registered under the device name is removed, along with interface
+                // entries keyed "name#id" in devices, deviceHandleMap and intfHandles.
                 devices.Remove(path, out info);
+                foreach (var key in devices.Keys.Where(k => k.StartsWith(path + "#")).ToList())
+                {
+                    devices.Remove(key);
+                }
+                foreach (var key in deviceHandleMap.Where(kv => kv.Value != null && kv.Value.StartsWith(path + "#")).Select(kv => kv.Key).ToList())
+                {
+                    deviceHandleMap.Remove(key);
+                    intfHandles.Remove(key);
+                }
                 deviceHandleMap.Remove(new IntPtr(device.DeviceId));
                 // intfHandles is keyed by interface peer handles, so removing by DeviceId only
                 // matches by coincidence.
@@ -535,7 +545,7 @@ namespace ZALRELIN.Device.Interop.Android
                 // of keeping the old ones.
                 PendingIntent permissionIntent = PendingIntent.GetBroadcast(
                 newactivity, 0, new Intent(ACTION_USB_PERMISSION),
-                PendingIntentFlags.UpdateCurrent);
+                PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable);
 
                 manager.RequestPermission(device, permissionIntent);
 
