@@ -56,6 +56,7 @@ namespace ZALRELIN.Device.Interop {
         public USBDeviceDescInfo(SafeHandle handle, string path, string name, string className, NSDictionary properties) {
             this.handle = handle;
             this.id = path;
+            this.name = name;
             this.className = className;
             if (properties != null) {
                 this.locationID = properties.TryGetValue("locationID", 0);
@@ -79,8 +80,8 @@ namespace ZALRELIN.Device.Interop {
                 this.clientClass = properties.TryGetValue("IOUserClientClass", string.Empty);
                 this.speed = (USBConnectionSpeed)properties.TryGetValue("Device Speed", 0);
                 this.bcdDevice = properties.TryGetValue("bcdDevice", 0);
-                // bcdUSB is cast to byte, so only its low eight bits are kept: 0x0200 becomes 0.
-                this.bcdUSB = (byte)properties.TryGetValue("bcdUSB", 0);
+                // bcdUSB is kept as a full 16-bit value, so 0x0200 stays 0x0200.
+                this.bcdUSB = (ushort)properties.TryGetValue("bcdUSB", 0);
                 this.maxPacketSize0 = (byte)properties.TryGetValue("bMaxPacketSize0", 0);
                 this.numConfigurations = (byte)properties.TryGetValue("bNumConfigurations", 0);
                 this.plugInTypes = properties.TryGetValue<NSDictionary>("IOCFPlugInTypes", null);
