@@ -109,6 +109,23 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
+        public void EachInsertedItemKeepsItsOwnColumnsAndACustomImProtocolStaysCustom()
+        {
+            TRawContact c = NewContact("Mary", "Somerville", "555-0800");
+            c.numbers = c.addItem(c.numbers, new TypeItem { type = "1", value = "" });
+            c.ims = c.addItem(c.ims, new TypeItem { type = "Signal", value = "mary.sig" });
+            c.addresses = c.addItem(c.addresses, new TAddress { type = "1", street = "1 Chelsea Row", city = "London" });
+            c.addresses = c.addItem(c.addresses, new TAddress { type = "2", city = "Naples" });
+
+            manager.insert(c);
+            TRawContact back = Load(c);
+
+            Assert.Equal("555-0800", back.numbers.Single().value);
+            Assert.Equal("Signal:mary.sig", back.ims.Select(i => i.type + ":" + i.value).Single());
+            Assert.Equal(new[] { "London/1 Chelsea Row", "Naples/" }, back.addresses.Select(a => a.city + "/" + a.street));
+        }
+
+        [Fact]
         public void UpdateWritesTheChangedItemsAndReadsBackTheDisplayName()
         {
             TRawContact c = NewContact("Grace", "Hopper", "555-0200");

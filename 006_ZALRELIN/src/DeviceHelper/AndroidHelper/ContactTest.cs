@@ -154,7 +154,7 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
 			}
 			else
 			{
-				values.Put(type, 0);
+				values.Put(type, custom);
 				values.Put(label, item.type);
 			}
 		}
@@ -228,8 +228,8 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
 		}
 
 		/// <summary>
-		/// Unlike the single-item insert, this neither checks updateTo's result nor clears values,
-		/// so columns set for one item carry over into the next item's insert.
+		/// Like the single-item insert, values are cleared for each item and items rejected by
+		/// updateTo are skipped.
 		/// </summary>
 		public void batchInsert(long rawContactId, List<T> items, List<ContentProviderOperation> ops, List<object> items2)
 		{
@@ -241,10 +241,12 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
 
 			foreach (T item in items)
 			{
-				items2.Add(item);
+				values.Clear();
 				values.Put("raw_contact_id", rawContactId);
 				values.Put("mimetype", mimetype);
-				updateTo(item, values);
+				if (!updateTo(item, values))
+					continue;
+				items2.Add(item);
 				ops.Add(ContentProviderOperation.NewInsert(ContactsContract.Data.ContentUri).WithValues(values).Build());
 			}
 		}
@@ -693,7 +695,7 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
 		{
 			updatePrimaryColumns(item, values);
 			updateColumn(values, "data1", item.value);
-			updateType(item, values, "data5", 0, "data6");
+			updateType(item, values, "data5", -1, "data6");
 			return (item.value != null && item.value.Length > 0);
 		}
 
