@@ -442,7 +442,8 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
 				record.iCount++;
 				if (names != null && names.displayName != null)
 				{
-					copy.names = new TPersonName();
+					if (copy.names == null)
+						copy.names = new TPersonName();
 					copy.names.displayName = names.displayName;
 				}
 			}
