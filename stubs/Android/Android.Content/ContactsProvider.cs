@@ -1,9 +1,8 @@
-// Part of the stand-in for the phone's contacts provider (authority com.android.contacts, and the
-// old "contacts" one for whole contacts): the tables raw_contacts, data and groups, kept in
-// memory. Each raw contact is its own contact (no joining of raw contacts). Deleting a raw
-// contact, a whole contact or a group marks its rows deleted=1, as the provider does for a caller
-// that is not a sync adapter; deleting data rows removes them. A name row written without a
-// display name (data1) gets one joined from its parts.
+// Part of the stand-in for the phone's contacts provider (authority com.android.contacts): the
+// tables raw_contacts, data and groups, kept in memory. Each raw contact is its own contact (no
+// joining of raw contacts). Deleting a raw contact, a whole contact or a group marks its rows
+// deleted=1, as the provider does for a caller that is not a sync adapter; deleting data rows
+// removes them. A name row written without a display name (data1) gets one joined from its parts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,7 +14,6 @@ namespace Android.Content
     internal class ContactsProvider
     {
         public const string Authority = "com.android.contacts";
-        const string LegacyAuthority = "contacts";
         const string NameType = "vnd.android.cursor.item/name";
         const int MaxBatchSize = 500;
 
@@ -168,11 +166,7 @@ namespace Android.Content
         {
             string[] segments = uri.PathSegments;
             id = null;
-            if (uri.Authority == LegacyAuthority)
-            {
-                segments = new[] { "contacts" }.Concat(segments).ToArray();
-            }
-            else if (uri.Authority != Authority || segments.Length == 0)
+            if (uri.Authority != Authority || segments.Length == 0)
             {
                 throw new ArgumentException("Unknown URI " + uri);
             }

@@ -3,6 +3,11 @@ namespace Android.Provider
 {
     public static class ContactsContract
     {
+        public static class Contacts
+        {
+            public static readonly Android.Net.Uri ContentUri = Android.Net.Uri.Parse("content://com.android.contacts/contacts");
+        }
+
         public static class RawContacts
         {
             public static readonly Android.Net.Uri ContentUri = Android.Net.Uri.Parse("content://com.android.contacts/raw_contacts");

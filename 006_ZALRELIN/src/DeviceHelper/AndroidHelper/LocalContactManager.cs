@@ -1176,8 +1176,8 @@ namespace ZALRELIN.DeviceHelper.AndroidHelper
                         }
 						if (!allDeleted)
 						{
-							// The id is appended to Android.Provider.Contacts.ContentUri.
-							uri = ContentUris.WithAppendedId(Android.Provider.Contacts.ContentUri, contact_id);
+							// The id is appended to Android.Provider.ContactsContract.Contacts.ContentUri.
+							uri = ContentUris.WithAppendedId(Android.Provider.ContactsContract.Contacts.ContentUri, contact_id);
 							count += contentResolver.Delete(uri, null, null);
 						}
 					}
