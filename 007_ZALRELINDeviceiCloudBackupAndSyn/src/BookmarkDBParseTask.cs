@@ -123,8 +123,8 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 }
                 folderId2Childrens[bookmarkItem.parentid].Add(bookmarkItem);
             }
-            // Holds ids already handled by Merge, including children inserted under a synced
-            // folder. This keeps the top-level pass from inserting them again.
+            // Holds ids already inserted or handled by Merge, including children inserted under a
+            // synced folder. This keeps either pass from inserting them again.
             Dictionary<int, bool> hasAddedDic = new Dictionary<int, bool>();
             foreach (var bookmarkIdPair in bakID2RecordDict)
             {
@@ -188,6 +188,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                     Bookmark bookmark = new Bookmark(owner, bakRecord);//backup insert
                     owner.Bookmarks.ListAdd(bookmark);
                     bookmark.AcceptChanges();
+                    hasAddedDic[bakRecord.id] = true;
                 }
             }
         }
@@ -210,6 +211,18 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 {
                     foreach (BaseIOSBookmarkRecord bakChildRecord in children)
                     {
+                        if (hasAddedDic.ContainsKey(bakChildRecord.id))
+                        {
+                            // Inserted by the top-level pass before this folder was merged: it
+                            // moves under the synced folder, as the else branch below puts it.
+                            Bookmark added = owner.Bookmarks.Find(bakChildRecord.id);
+                            if (added != null && added.ParentId != synbookmark.Id)
+                            {
+                                added.ParentId = synbookmark.Id;
+                                synbookmark.ChildrenCount++;
+                            }
+                            continue;
+                        }
                         // Marked in both branches, so the top-level pass never inserts this child
                         // a second time.
                         hasAddedDic[bakChildRecord.id] = true;
