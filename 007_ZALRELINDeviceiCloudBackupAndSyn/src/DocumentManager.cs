@@ -109,6 +109,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 {
                     Document document = new Document(this, new Document.DocumentRecord(data));
                     this.documentList.Add(document);
+                    this.documentDic[data.RowID.ToString()] = document;
                 }
                 this.documentList.AcceptChanges();
                 this.syncState = SyncState.Synced;
@@ -139,9 +140,9 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
             try
             {
                 string where;
-                // Only rows returned by this method are recorded in documentDic, so while it is
-                // empty the query has no filter and returns every row. With keys "3" and "7" the
-                // filter is " WHERE RowID NOT IN (3,7)".
+                // Rows loaded by LoadSqliteDocument or returned by this method are recorded in
+                // documentDic, so while it is empty the query has no filter and returns every row.
+                // With keys "3" and "7" the filter is " WHERE RowID NOT IN (3,7)".
                 if (this.documentDic != null && this.documentDic.Count > 0)
                 {
                     string[] keyArray = new string[this.documentDic.Keys.Count];

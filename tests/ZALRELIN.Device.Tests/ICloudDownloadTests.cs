@@ -61,6 +61,7 @@ namespace ZALRELIN.Device.Tests
                 DocumentManager documents = account.Device.DocumentManager;
                 Assert.True(ICloudAccount.Run(documents.Load(null, null)));
                 Assert.Equal(SyncState.Synced, documents.SyncState);
+                Assert.Null(documents.UpdatePhoto());
                 Assert.Equal(new[] { "anna", "trip" }, documents.Documents.Select(d => d.Title).OrderBy(t => t));
                 Document trip = documents.Documents.Cast<Document>().Single(d => d.Title == "trip");
                 Assert.Equal(("json", "trip.json"), (trip.Extension, trip.FileName));
