@@ -56,7 +56,10 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 {
                     downloadProcessInfo.CompleteFlg = false;
                 }
-                this.ErrorCode = erro;
+                if (erro != 0)
+                {
+                    this.ErrorCode = erro;
+                }
                 if (this.StepProgressChanged != null)
                 {
                     StepProgressChanged(downloadProcessInfo, new AsyncTaskStepProgressChangedEventArgs(this, string.Empty, downloadProcessInfo.DownloadDateType, 0, null));
@@ -232,33 +235,37 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 {
                     downList.Add(8);
                     this.ToalCount++;
+                    iCloudDownData(8);
                 }
 
                 if ((this.selectDownloadType & iCloudBackupContentTypes.Calendar) == iCloudBackupContentTypes.Calendar)
                 {
                     downList.Add(2);
                     this.ToalCount++;
+                    iCloudDownData(2);
                 }
 
                 if ((this.selectDownloadType & iCloudBackupContentTypes.Reminders) == iCloudBackupContentTypes.Reminders)
                 {
                     downList.Add(16);
                     this.ToalCount++;
+                    iCloudDownData(16);
                 }
                 if ((this.selectDownloadType & iCloudBackupContentTypes.Photos) == iCloudBackupContentTypes.Photos)
                 {
                     // Only Photos asks for its count and size up front.
                     // iCloudApiToDeviceDimInfoCallBack stores them in Total, which the photo
                     // progress math divides by.
-                    GetiCloudDataInfo(22, new iCloudApiToDeviceDimInfo(this.iCloudApiToDeviceDimInfoCallBack));
                     downList.Add(22);
                     this.ToalCount++;
+                    GetiCloudDataInfo(22, new iCloudApiToDeviceDimInfo(this.iCloudApiToDeviceDimInfoCallBack));
                 }
 
                 if ((this.selectDownloadType & iCloudBackupContentTypes.Contacts) == iCloudBackupContentTypes.Contacts)
                 {
                     downList.Add(1);
                     this.ToalCount++;
+                    iCloudDownData(1);
                 }
             }
             // With nothing selected this returns success at once. isRealCompleted stays false, so
@@ -279,8 +286,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 }
             }
             System.Diagnostics.Trace.WriteLine("<GetiCloudDataInfoTask> complete: " + this.ErrorCode);
-            // ErrorCode holds the last code reported by any type, so one failure fails the whole
-            // task.
+            // ErrorCode keeps a failure any type reported, so one failure fails the whole task.
             if (this.ErrorCode != 0)
             {
                 return false;
@@ -344,8 +350,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
 
         protected override void Complete(SyncCompletedEventArgs e)
         {
-            // The base completion runs only after a real completion or a cancel. Otherwise it is
-            // not forwarded.
+            // The base completion is always forwarded. Only a real completion writes the record.
             if (isRealCompleted)
             {
                 Loger.Trace("<GetiCloudDataInfoTask> Complete." + e.Status);
@@ -360,7 +365,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 record.Save();
                 base.Complete(e);
             }
-            if (IsCancelled)
+            if (IsCancelled || !isRealCompleted)
             {
                 base.Complete(e);
             }

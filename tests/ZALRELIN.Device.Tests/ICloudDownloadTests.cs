@@ -41,7 +41,8 @@ namespace ZALRELIN.Device.Tests
                 Assert.True(ICloudAccount.Run(new iCloudLoginTask(account.AppleId, account.Password, null, null, null)));
                 Assert.Equal(account.AppleId, iCloudBackupAndSyncManager.LoginAccountId);
 
-                GetiCloudDataInfoTask info = new GetiCloudDataInfoTask(backup, iCloudBackupContentTypes.Photos, null, null);
+                Assert.True(ICloudAccount.Run(new GetiCloudDataInfoTask(backup, iCloudBackupContentTypes.None, null, null)));
+                GetiCloudDataInfoTask info = new GetiCloudDataInfoTask(backup, iCloudBackupContentTypes.Photos | iCloudBackupContentTypes.Notes, null, null);
                 List<(int, double)> sizes = new List<(int, double)>();
                 info.StepProgressChanged += (sender, e) => sizes.Add((((DownloadProcessInfo)sender).Total, ((DownloadProcessInfo)sender).TotalSize));
                 Assert.True(ICloudAccount.Run(info), info.ErrorText);
