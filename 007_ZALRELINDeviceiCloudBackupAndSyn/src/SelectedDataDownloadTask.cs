@@ -219,23 +219,23 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 {
                     // The numbers passed to iCloudDownData are the same codes that GetContentTypes
                     // maps back from reqType in the callbacks. Both places must change together.
-                    iCloudDownData(8);
                     downList.Add(8);
                     ToalCount++;
+                    iCloudDownData(8);
                 }
 
                 if (iCloudBackupContentTypes.Calendar == (this.selectDownloadType & iCloudBackupContentTypes.Calendar))
                 {
-                    iCloudDownData(2);
                     downList.Add(2);
                     ToalCount++;
+                    iCloudDownData(2);
                 }
 
                 if (iCloudBackupContentTypes.Reminders == (this.selectDownloadType & iCloudBackupContentTypes.Reminders))
                 {
-                    iCloudDownData(16);
                     downList.Add(16);
                     ToalCount++;
+                    iCloudDownData(16);
                 }
 
                 if (iCloudBackupContentTypes.Photos == (this.selectDownloadType & iCloudBackupContentTypes.Photos))
@@ -258,16 +258,16 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                         SetSelectedSet(ref nPtrs[0], nPtrs.Length);
                         Trace.WriteLine("<SelectedDataDownload> SetSelectedSet end.");
                     }
-                    iCloudDownData(4);
                     downList.Add(4);
                     ToalCount++;
+                    iCloudDownData(4);
                 }
 
                 if (iCloudBackupContentTypes.Contacts == (this.selectDownloadType & iCloudBackupContentTypes.Contacts))
                 {
-                    iCloudDownData(1);
                     downList.Add(1);
                     ToalCount++;
+                    iCloudDownData(1);
                 }
             }
             //ダウンロードを行うデータがない場合は終了
@@ -317,7 +317,10 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 {
                     this.downloadProcessInfo.CompleteFlg = false;
                 }
-                ErrorCode = erro;
+                if (0 != erro)
+                {
+                    ErrorCode = erro;
+                }
                 IAsyncTaskStepProgressChangedEventHandler progress = this.StepProgressChanged;
                 // Non-photo types send their completion with no photo data. The Photos completion
                 // also clears the ID selection and attaches the refreshed photo list.
@@ -356,9 +359,12 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
                 DownloadCompleted = true;
             }
             Trace.WriteLine(string.Format("iCloudApiToDeviceErrorLocal:{0},{1}", reqType, erro));
-            // ErrorCode is overwritten by every callback, including ones for types not in
-            // downList, so OnWork sees the code of the last callback, not the first failure.
-            ErrorCode = erro;
+            // ErrorCode is set by every failing callback, including ones for types not in
+            // downList; a later success does not clear an earlier failure.
+            if (0 != erro)
+            {
+                ErrorCode = erro;
+            }
             // Code 710 stops all remaining downloads at once and fires a failed completion instead
             // of waiting for the other types to report.
             if (710 == erro && CanContinue)

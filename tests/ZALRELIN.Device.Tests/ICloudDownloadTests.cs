@@ -110,7 +110,7 @@ namespace ZALRELIN.Device.Tests
                 iCloudBackupAndSyncManager.LoginAccountId = account.AppleId;
                 iCloudBackupAndSyncManager.LoginPassword = account.Password;
                 iCloudBackupAndSyncManager.LoginTime = DateTime.Now.AddHours(-1);
-                SelectedDataDownloadTask download = new SelectedDataDownloadTask(account.Device.BackupDirectoryInfo, iCloudBackupContentTypes.Photos,
+                SelectedDataDownloadTask download = new SelectedDataDownloadTask(account.Device.BackupDirectoryInfo, iCloudBackupContentTypes.Photos | iCloudBackupContentTypes.Contacts,
                     new[] { "IMG_0002.MOV", "IMG_9999.JPG" }, null, null);
                 Assert.False(ICloudAccount.Run(download));
                 Assert.Equal(404, download.ErrorCode);
