@@ -49,7 +49,7 @@ namespace Servers
                 case "database/1/com.apple.reminders/production/private/records/lookup":
                     return ReminderLists(appleId, body, ref status);
                 case "database/1/com.apple.reminders/production/private/records/query":
-                    return ReminderRecords(appleId, (string)body?["query"]?["filterBy"]?["fieldValue"]?["value"]?["recordName"]);
+                    return ReminderRecords(appleId, (string)body?["query"]?["filterBy"]?[0]?["fieldValue"]?["value"]?["recordName"]);
             }
             status = 404;
             return Error("not found");

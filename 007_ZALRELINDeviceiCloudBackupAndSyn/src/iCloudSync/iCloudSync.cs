@@ -580,7 +580,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync
             jsonArrayfilterBy.Add(jsonFilterBy);
             JObject jsonQueryT = new JObject();
             jsonQueryT.Add("recordType", "LookupValidatingReferences");
-            jsonQueryT.Add("filterBy", jsonFilterBy);
+            jsonQueryT.Add("filterBy", jsonArrayfilterBy);
             JObject jsonZoneID = new JObject();
             jsonZoneID.Add("zoneName", "Reminders");
             jsonZoneID.Add("ownerRecordName", userRecordName);
