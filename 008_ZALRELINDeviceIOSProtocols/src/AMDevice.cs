@@ -48,7 +48,7 @@ namespace ZALRELIN.Device.IOS.Protocols
             // events, which are compared ordinal-ignore-case.
             this.psn = psn.TrimEnd('\x00');
             DeviceListener.Start();
-            this.id = DeviceListener.Devices.FindDevice(psn);
+            this.id = DeviceListener.Devices.FindDevice(this.psn);
             DeviceListener.Attached += new AMDeviceListChangeEventHandler(OnAttached);
             DeviceListener.Detached += new AMDeviceListChangeEventHandler(OnDeteached);
             bQuickBackup = false;
@@ -314,20 +314,28 @@ namespace ZALRELIN.Device.IOS.Protocols
 
         public NSPropertyList GetValuesWithSession(string domain)
         {
-            // NewSession is null when no device is attached. The using statement allows that, but
-            // the call inside does not check for it.
+            // NewSession is null when no device is attached. The using statement allows that, and
+            // null is returned then.
             using (Session session = this.NewSession)
             {
-                return session.GetValues(domain);
+                if (session != null)
+                {
+                    return session.GetValues(domain);
+                }
             }
+            return null;
         }
 
         public NSDictionary GetDictValueWithSession(string domain)
         {
             using (Session session = this.NewSession)
             {
-                return session.GetDictValue(domain);
+                if (session != null)
+                {
+                    return session.GetDictValue(domain);
+                }
             }
+            return null;
         }
 
         /// <summary>
@@ -495,24 +503,24 @@ namespace ZALRELIN.Device.IOS.Protocols
 
         public void BeginLockRes(AMDeviceResKey keys)
         {
-            object resLock = null;
+            List<object> resLockList = new List<object>();
             lock (this.resSyncObject)
             {
-              // The keys are tested as flags, but resLock is overwritten on each match. Only the
-              // lock for the last matching value, in enum order, is entered.
+              // The keys are tested as flags, and the lock of every matching value is entered in
+              // enum order.
               foreach  (AMDeviceResKey key in Enum.GetValues(typeof(AMDeviceResKey)))
               {
                     if ((keys & key) == key)
                     {
-                        resLock = GetResLock(key);
+                        resLockList.Add(GetResLock(key));
                     }
               }
             }
-            // The monitor is entered after resSyncObject is released, so waiting for a busy
+            // The monitors are entered after resSyncObject is released, so waiting for a busy
             // resource does not block other lock lookups. EndLockRes must be given the same keys
             // on the same thread, because Monitor.Exit throws if this thread does not own the
             // lock.
-            if (resLock != null)
+            foreach (object resLock in resLockList)
             {
                 Monitor.Enter(resLock);
             }
@@ -522,8 +530,8 @@ namespace ZALRELIN.Device.IOS.Protocols
         {
             try
             {
-                // Both branches below overwrite flag when they reach their request. The device
-                // counts as rebooted only if the reply Status is "Success".
+                // Both branches below overwrite flag. The device counts as rebooted only if the
+                // reply Status is "Success".
                 bool flag = (this.AutoConnect() == LockdownErrorCode.Success);
                 if ((this.lockdown != null) && this.lockdown.IsRestoreService)
                 {
@@ -540,6 +548,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                     }
                     using (Service service = new Service(this, name))
                     {
+                        flag = false;
                         if (service.Start())
                         {
                             NSDictionary dictionary2 = new NSDictionary();
@@ -609,20 +618,20 @@ namespace ZALRELIN.Device.IOS.Protocols
 
         public void EndLockRes(AMDeviceResKey keys)
         {
-            object resLock = null;
+            List<object> resLockList = new List<object>();
             lock (this.resSyncObject)
             {
                 foreach (AMDeviceResKey key in Enum.GetValues(typeof(AMDeviceResKey)))
                 {
                     if ((keys & key) == key)
                     {
-                        resLock = GetResLock(key);
+                        resLockList.Add(GetResLock(key));
                     }
                 }
             }
-            if (resLock != null)
+            for (int i = resLockList.Count - 1; i >= 0; i--)
             {
-                Monitor.Exit(resLock);
+                Monitor.Exit(resLockList[i]);
             }
         }
 

@@ -77,6 +77,7 @@ namespace ZALRELIN.Device.Tests
                 Assert.False(absent.IsArrived);
                 Assert.Equal(LockdownErrorCode.Undefined, absent.Pair());
                 Assert.Null(absent.GetValueWithSession(null, "DeviceName"));
+                Assert.Null(absent.GetValuesWithSession(null));
                 Assert.Equal(LockdownErrorCode.NotConnected, absent.SetValueWithSession(null, "DeviceName", "x"));
             }
         }
