@@ -429,6 +429,9 @@ namespace ZALRELIN.Device.IOS.Protocols {
 			public void End() {
 				this.beginCount--;
 
+				if (this.allcondition[this.allcondition.Length - 1] == '(') {
+					this.allcondition.Append("1 = 1");
+				}
 				this.allcondition.Append(")");
 				this.haveContition = true;
 			}
