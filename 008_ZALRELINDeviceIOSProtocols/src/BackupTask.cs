@@ -200,7 +200,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         protected override bool OnWork(object workUserState)
         {
             // Returns success without doing anything while a backup is running or after one has
-            // finished for this device.
+            // succeeded for this device.
             if (device.IsBackuping || device.IsHaveBackup)
             {
                 return true;
@@ -223,8 +223,8 @@ namespace ZALRELIN.Device.IOS.Protocols
             }
 
 
-            // Outside quick mode, the result rests only on whether a manifest database is present,
-            // and this overrides what the tools library reported.
+            // Outside quick mode, a missing manifest database marks the backup as failed, whatever
+            // the tools library reported.
             if (!isQuickBackup)
             {
                 if (!source.FileExists(ManifestdbFileName) && !source.FileExists(ManifestmbdbFileName))
@@ -232,7 +232,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                     result = false;
                     Loger.WriteLine("Backup failed: not backup manifest.db, dir path is: " + source.FullName, LogLevel.Debug);
                 }
-                else
+                else if (result)
                 {
                     result = true;
                     base.ErrorCode = 0;
@@ -253,9 +253,9 @@ namespace ZALRELIN.Device.IOS.Protocols
                 Loger.WriteLine("Call backup stepchange: " + StepName, LogLevel.Debug);
             }
             Loger.WriteLine("backup result is: " + result.ToString(), LogLevel.Debug);
-            // Set on both success and failure, so a later OnWork call on this device returns
-            // early.
-            device.IsHaveBackup = true;
+            // Set only on success, so a later OnWork call on this device returns early only after
+            // a completed backup.
+            device.IsHaveBackup = result;
             device.IsBackuping = false;
             OnStepChanged("BackupEnd", "BackupEnd", result ? TaskCompletedStatus.Success : TaskCompletedStatus.Failed);
             return result;

@@ -35,6 +35,11 @@ namespace ZALRELIN.Device.Tests
                     File.ReadAllBytes(Stored(backup, AddressBookId)));
                 Assert.False(File.Exists(Stored(backup, BackupService.GetBackupFileId("CameraRollDomain", "Media/DCIM/100APPLE/IMG_0001.HEIC"))));
                 Assert.True(device.IsHaveBackup);
+
+                // A backup that fails is not taken for the earlier one left in the folder.
+                Directory.Delete(phone.BackupFolder, true);
+                device.IsHaveBackup = false;
+                Assert.False(new FullBackupTask(device, backup, default(AppleBackupOptions), null, null).Start(true));
             }
         }
 
@@ -57,7 +62,7 @@ namespace ZALRELIN.Device.Tests
         }
 
         [Fact]
-        public void ABackupWithoutAManifestFailsAndTheDeviceIsNotBackedUpAgain()
+        public void ABackupWithoutAManifestFailsAndTheDeviceIsBackedUpAgain()
         {
             using (TestIPhone phone = new TestIPhone(withBackup: false))
             using (AMDevice device = phone.Open())
@@ -68,8 +73,8 @@ namespace ZALRELIN.Device.Tests
                 FullBackupTask task = new FullBackupTask(device, phone.Root.Path("backup"), default(AppleBackupOptions), null, null);
 
                 Assert.False(task.Start(true));
-                // A device backed up once, even in vain, is not backed up again by later tasks.
-                Assert.True(new FullBackupTask(device, phone.Root.Path("backup"), default(AppleBackupOptions), null, null).Start(true));
+                // A backup made in vain is not taken as done: the next task backs the device up again.
+                Assert.False(new FullBackupTask(device, phone.Root.Path("backup"), default(AppleBackupOptions), null, null).Start(true));
             }
         }
 
