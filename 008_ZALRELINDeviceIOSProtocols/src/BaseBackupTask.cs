@@ -822,9 +822,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                     string fileId = this.source.PathUtils.GetFileName(filePath);
                     if (this.mbdbfiles.TryGetValue(fileId, out record))
                     {
-                        string domainPath;
-                        domainPathMap.TryGetValue(record.Domain, out domainPath);
-                        fileName = UnixPath.Combine(domainPath, record.Path);                        
+                        fileName = GetDomainFullPath(record.Domain, record.Path);
                     }
                 }
                 if (service.SendPacket(Encoding.UTF8.GetBytes(oriFilePath)))
