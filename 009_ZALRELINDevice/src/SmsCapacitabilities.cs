@@ -19,7 +19,7 @@ namespace ZALRELIN.Device
         /// <summary>
         /// 可遍历文件夹
         /// </summary>
-        Folders = 0x02,
+        Folders = 0x04,
         /// <summary>
         /// 可收发彩信
         /// </summary>
