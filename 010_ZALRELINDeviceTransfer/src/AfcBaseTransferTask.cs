@@ -64,7 +64,12 @@ namespace ZALRELIN.Device.Transfer
 					}
 					foreach (string item2 in list)
 					{
-						if (mediaScannerDict[item2])
+						bool scanned;
+						lock (lockObj)
+						{
+							scanned = mediaScannerDict[item2];
+						}
+						if (scanned)
 						{
 							continue;
 						}
@@ -96,7 +101,10 @@ namespace ZALRELIN.Device.Transfer
 						}
 						// Marked done even when the scan threw, so a failing file is never
 						// retried.
-						mediaScannerDict[item2] = true;
+						lock (lockObj)
+						{
+							mediaScannerDict[item2] = true;
+						}
 					}
 				}
 				catch (Exception ex2)
