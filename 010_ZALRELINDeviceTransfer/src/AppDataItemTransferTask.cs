@@ -55,6 +55,10 @@ namespace ZALRELIN.Device.Transfer
                     }
                 }
             }
+            else
+            {
+                result = false;
+            }
 
             this.curTask = IMobileSyncHelper.Save(destAppItem.Appdatas);
             if (this.curTask != null)
