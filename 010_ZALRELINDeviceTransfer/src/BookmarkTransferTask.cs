@@ -209,6 +209,10 @@ namespace ZALRELIN.Device.Transfer
                 {/* if destItem is folder, the sync engine should merge children item automatic, 
                   * but currently iPhone OS 3.0 don't doing it, so there are pre-find children work above
                   */
+                    if (destItem.Type == BookmarkType.Folder)
+                    {
+                        IdMapDict[item.Id] = destItem.Id;
+                    }
                     if (destItem.Type == BookmarkType.Folder &&
                         destItem.Id != item.Id)
                     {
