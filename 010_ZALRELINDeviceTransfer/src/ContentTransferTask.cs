@@ -199,7 +199,7 @@ namespace ZALRELIN.Device.Transfer
 
 		public virtual IAsyncTask LoadDestContent(SyncLoadKind loadKind, MobileResLoadWay loadWays, SyncCompletedHandler completed, object userState)
 		{
-			return PrepareSave(PurposeOfPrepareSave.ComparingContentItem, OnPrepareSave, null);
+			return PrepareSave(PurposeOfPrepareSave.ComparingContentItem, new SyncCompletedHandler(OnPrepareSave) + completed, userState);
 		}
 
 		public virtual IAsyncTask LoadCount(SyncLoadKind loadKind, MobileResLoadWay loadWay, SyncCompletedHandler completed, object userState)
