@@ -444,7 +444,7 @@ namespace ZALRELIN.Device.Transfer
         {
             FireCompleted(e);
             CloseUploadStream();
-            if (!string.IsNullOrEmpty(cacheSourceFilePath))
+            if (!string.IsNullOrEmpty(cacheSourceFilePath) && SourceMedia.StoreMedium != StoreMedium.Local)
             {
                 FileUtils.SafeDeleteFile(cacheSourceFilePath);
             }
