@@ -634,7 +634,9 @@ namespace ZALRELIN.Device.Transfer
                     foreach (IContentTransferTask contentTask in tasks)
                     {
                         if (CanContinue && contentTask.CanContinue && !contentTask.HasLoaded
-                            && !IMobileResManagerHelper.HaveLoadWays(contentTask.SourceContentManager, MobileResLoadWays.Backup))
+                            && ((backupTaskCount == 0 && IMobileResManagerHelper.HaveLoadWays(contentTask.SourceContentManager,
+                                (MobileResLoadWays)(MobileResLoadWay.Full | MobileResLoadWay.Quick | MobileResLoadWay.Tranditional)))
+                                || !IMobileResManagerHelper.HaveLoadWays(contentTask.SourceContentManager, MobileResLoadWays.Backup)))
                         {
                             IAsyncTask task = null;
                             // Ipad with 4.2 can't get camera video file by fileconetent service.
