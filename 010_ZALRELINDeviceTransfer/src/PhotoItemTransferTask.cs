@@ -261,14 +261,14 @@ namespace ZALRELIN.Device.Transfer
                         }
                     }
                 }
-                // When the target is cleared first, the name is used as built, without checking
-                // the names already registered.
-                if (!ClearDest)
-                {
-                    destFileName = this.CheckDestPhotoExistModifyFileName(destFileName, transferArgs.fileNameDict); //目标设备中已存在同名照片则更新目标文件名
-                }
+                // The name is always checked against the names already registered, even when the
+                // target is cleared first, since photos in this transfer may share a name.
+                destFileName = this.CheckDestPhotoExistModifyFileName(destFileName, transferArgs.fileNameDict); //目标设备中已存在同名照片则更新目标文件名
                 destPhoto = destFolder.Items.Add(destFileName, sourcePhoto.MediaType, sourcePhoto.AddedTime, sourcePhoto.ModifiedTime);
-                transferArgs.skipDuplicateDict[photoKey] = destPhoto;
+                if (transferArgs.skipDuplicateDict != null)
+                {
+                    transferArgs.skipDuplicateDict[photoKey] = destPhoto;
+                }
                 // Registered under the name the folder actually gave the item, which is what later
                 // clash checks compare against.
                 transferArgs.fileNameDict[destPhoto.FileName] = destPhoto;  // 必须在文件创建后登记文件名
