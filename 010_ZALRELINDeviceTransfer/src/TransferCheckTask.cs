@@ -95,7 +95,7 @@ namespace ZALRELIN.Device.Transfer
         protected override bool CheckTask(IContentTransferTask subTask,  double itemWeight)
         {
             bool workFlag = true;
-            if (subTask.CanLoad())
+            if (subTask.CanSave())
             {
                 workFlag = ExecuteTask(subTask.CheckSave(ExpectTaskState.Ignore), itemWeight);
             }
