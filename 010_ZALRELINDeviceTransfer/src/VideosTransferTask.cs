@@ -186,6 +186,11 @@ namespace ZALRELIN.Device.Transfer
                     if (destFolder == null)
                     {
                         destFolder = destVideoManager.Folders.Add(destFolderName, sourceFolder.Category);
+                        if (destFolder == null)
+                        {
+                            result = false;
+                            continue;
+                        }
                     }
 
                     if (destFolder != null)
