@@ -191,11 +191,18 @@ namespace ZALRELIN.Device.Transfer
             string attemptFileName = fileName;
             if (destlist != null)
             {
-                foreach (IRingtone ringtone in destlist)
+                bool changed = true;
+                while (changed)
                 {
-                    if (string.Compare(ringtone.FileName, attemptFileName, true) == 0)
+                    changed = false;
+                    foreach (IRingtone ringtone in destlist)
                     {
-                        attemptFileName = TransferUtils.AutoIncreaceFileName(attemptFileName);
+                        if (string.Compare(ringtone.FileName, attemptFileName, true) == 0)
+                        {
+                            attemptFileName = TransferUtils.AutoIncreaceFileName(attemptFileName);
+                            changed = true;
+                            break;
+                        }
                     }
                 }
             }

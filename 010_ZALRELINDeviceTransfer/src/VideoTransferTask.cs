@@ -104,11 +104,18 @@ namespace ZALRELIN.Device.Transfer
             string attemptFileName = fileName;
             if (destFolder != null)
             {
-                foreach (IVideo video in destFolder.Items)
+                bool changed = true;
+                while (changed)
                 {
-                    if (string.Equals(video.FileName, attemptFileName))
+                    changed = false;
+                    foreach (IVideo video in destFolder.Items)
                     {
-                        attemptFileName = TransferUtils.AutoIncreaceFileName(attemptFileName);
+                        if (string.Equals(video.FileName, attemptFileName))
+                        {
+                            attemptFileName = TransferUtils.AutoIncreaceFileName(attemptFileName);
+                            changed = true;
+                            break;
+                        }
                     }
                 }
             }

@@ -17,8 +17,8 @@ namespace ZALRELIN.Device.Transfer
         }
 
         /// <summary>
-        /// Raises the name each time an existing file collides with it. The list is scanned only
-        /// once, so a name that later matches an earlier entry is not checked again.
+        /// Raises the name each time an existing file collides with it. The list is scanned again
+        /// after each change until no entry matches the name.
         /// </summary>
         private string CheckDestMusicExistModifyFilename(IWallpaperList destlist, IWallpaper sourceMedia, string fileName)
         {
@@ -26,11 +26,18 @@ namespace ZALRELIN.Device.Transfer
 
             if (destlist != null)
             {
-                foreach (IWallpaper music in destlist)
+                bool changed = true;
+                while (changed)
                 {
-                    if (string.Equals(music.FileName, toFileName))
+                    changed = false;
+                    foreach (IWallpaper music in destlist)
                     {
-                        toFileName = TransferUtils.AutoIncreaceFileName(toFileName);
+                        if (string.Equals(music.FileName, toFileName))
+                        {
+                            toFileName = TransferUtils.AutoIncreaceFileName(toFileName);
+                            changed = true;
+                            break;
+                        }
                     }
                 }
             }
