@@ -997,7 +997,7 @@ namespace ZALRELIN.Device.Transfer {
                 // When the grouping leaves a single entry, the tasks are run in series instead of
                 // through ParallelTask.
                 if (queue.Count == 1) {
-                    DoSerialExecuteTasks();
+                    result &= DoSerialExecuteTasks();
                     return result;
                 }
                 var mainTask = ParallelTask.ForEach(queue, maxParallelism, task => {

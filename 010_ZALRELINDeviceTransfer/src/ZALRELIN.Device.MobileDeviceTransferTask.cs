@@ -874,7 +874,7 @@ namespace ZALRELIN.Device.Transfer
             // the serial path runs all tasks.
             if (queue.Count == 1)
             {
-                DoSerialExecuteTasks();
+                completed &= DoSerialExecuteTasks();
             }
             else
             {

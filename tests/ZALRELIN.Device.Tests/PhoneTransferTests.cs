@@ -181,6 +181,28 @@ namespace ZALRELIN.Device.Tests
             }
         }
 
+        /// <summary>
+        /// A parallel transfer of the photos alone (one group, run in series) in which an empty
+        /// photo fails reports the failure.
+        /// </summary>
+        [Fact]
+        public void AParallelTransferWithAFailedPhotoFails()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                Put(source, "/sdcard/DCIM/Camera/P1.jpg", 3);
+                Put(source, "/sdcard/DCIM/Camera/P2.jpg", 0);
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device, TransferContentType.Photos, TransferOptions.ParallelTransfer, null, null);
+
+                transfer.Start();
+                Assert.False(transfer.WaitDone(Timeout));
+                Assert.Equal(1, transfer.TotalSucceededCount);
+            }
+        }
+
         [Fact]
         public void AnAlarmMovesFromOnePhoneToAnother()
         {
