@@ -65,21 +65,21 @@ namespace ZALRELIN.Device.Transfer
 				afctimer.Enabled = true;
 				afctimer.Elapsed += DoTimer;
 			}
-			List<AFCFileService> list = device.AFCServicePool as List<AFCFileService>;
+			List<AFCFileService> afcServicePool = device.AFCServicePool as List<AFCFileService>;
 			// Uses no more connections than there are files; with zero files no connection is used
 			// and nothing is pulled.
-			int num = list.Count;
-			if (num > allFileCount)
+			int connectionCount = afcServicePool.Count;
+			if (connectionCount > allFileCount)
 			{
-				num = allFileCount;
+				connectionCount = allFileCount;
 			}
 			pullCount = 0;
 			afcServicePoolDict = new Dictionary<AFCFileService, bool>();
 			// The value is true while the connection has a file in flight; the completion callback
 			// sets it back to false.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < connectionCount; i++)
 			{
-				afcServicePoolDict.Add(list[i], value: false);
+				afcServicePoolDict.Add(afcServicePool[i], value: false);
 			}
 			Stopwatch stopwatch = new Stopwatch();
 			stopwatch.Start();
@@ -87,9 +87,9 @@ namespace ZALRELIN.Device.Transfer
 			afctimer.Start();
 			if (afcTransferTasks != null && afcTransferTasks.Count > 0)
 			{
-				Loger.Warn("<AfcTransferTask> ===== allFileCount:" + allFileCount + ",logicalMax:" + num);
-				List<AFCFileService> list2 = new List<AFCFileService>();
-				list2.AddRange(afcServicePoolDict.Keys);
+				Loger.Warn("<AfcTransferTask> ===== allFileCount:" + allFileCount + ",logicalMax:" + connectionCount);
+				List<AFCFileService> fileServices = new List<AFCFileService>();
+				fileServices.AddRange(afcServicePoolDict.Keys);
 				foreach (IAfcTransferTask afcTransferTask in afcTransferTasks)
 				{
 					if (base.IsCancelled)
@@ -106,13 +106,13 @@ namespace ZALRELIN.Device.Transfer
 						// and moves to the next.
 						while (!base.IsCancelled)
 						{
-							bool flag = false;
-							foreach (AFCFileService item2 in list2)
+							bool started = false;
+							foreach (AFCFileService fileService in fileServices)
 							{
-								if (!afcServicePoolDict[item2])
+								if (!afcServicePoolDict[fileService])
 								{
-									string text = item.Key.Path;
-									string text2 = GetRemoteFilePath(afcTransferTask.TargetFileDir, item.Key);
+									string sourcePath = item.Key.Path;
+									string destPath = GetRemoteFilePath(afcTransferTask.TargetFileDir, item.Key);
 									try
 									{
 										if (item.Key is IIOSPhoto)
@@ -125,15 +125,15 @@ namespace ZALRELIN.Device.Transfer
 											{
 												if (!string.IsNullOrEmpty(iIOSPhoto.AdjustmentPath))
 												{
-													text = iIOSPhoto.AdjustmentPath;
-													string directoryName = UnixPath.GetDirectoryName(text2);
-													string text3 = "adjust_" + UnixPath.GetFileName(text2);
-													text2 = UnixPath.Combine(directoryName, text3);
-													Loger.WriteLine("Photo Adjustments:" + text, LogLevel.All);
+													sourcePath = iIOSPhoto.AdjustmentPath;
+													string directoryName = UnixPath.GetDirectoryName(destPath);
+													string adjustedFileName = "adjust_" + UnixPath.GetFileName(destPath);
+													destPath = UnixPath.Combine(directoryName, adjustedFileName);
+													Loger.WriteLine("Photo Adjustments:" + sourcePath, LogLevel.All);
 												}
 												else
 												{
-													Loger.WriteLine("Adjustments is not exist:" + text, LogLevel.All);
+													Loger.WriteLine("Adjustments is not exist:" + sourcePath, LogLevel.All);
 												}
 											}
 										}
@@ -141,17 +141,17 @@ namespace ZALRELIN.Device.Transfer
 									catch
 									{
 									}
-									afcServicePoolDict[item2] = true;
+									afcServicePoolDict[fileService] = true;
 									// Keyed by source path so the callback can find the media; a
 									// source path seen twice makes Add throw.
-									path2MediaDict.Add(text, item.Key);
-									Loger.Info($"AfcPerformTransferTask src:{text} dest:{text2} size:{item.Key.Size}");
-									item2.GetFileTask(text, text2, afcTask_Completed, null).Start();
-									flag = true;
+									path2MediaDict.Add(sourcePath, item.Key);
+									Loger.Info($"AfcPerformTransferTask src:{sourcePath} dest:{destPath} size:{item.Key.Size}");
+									fileService.GetFileTask(sourcePath, destPath, afcTask_Completed, null).Start();
+									started = true;
 									break;
 								}
 							}
-							if (flag)
+							if (started)
 							{
 								break;
 							}
@@ -163,28 +163,27 @@ namespace ZALRELIN.Device.Transfer
 				// result is returned.
 				while (!base.IsCancelled)
 				{
-					bool flag2 = true;
-					foreach (AFCFileService item3 in list2)
+					bool allIdle = true;
+					foreach (AFCFileService fileService in fileServices)
 					{
-						if (afcServicePoolDict[item3])
+						if (afcServicePoolDict[fileService])
 						{
-							flag2 = false;
+							allIdle = false;
 						}
 					}
-					if (flag2)
+					if (allIdle)
 					{
 						break;
 					}
 					Sleep(1);
 				}
-				list2.Clear();
+				fileServices.Clear();
 			}
 			afcServicePoolDict.Clear();
-			bool result = true;
 			stopwatch.Stop();
 			afctimer.Stop();
 			Loger.Warn("<AfcTransferTask> ===== end cost:" + stopwatch.Elapsed.TotalMilliseconds + " ms");
-			return result;
+			return true;
 		}
 
 		private void DoTimer(object sender, ElapsedEventArgs e)
@@ -195,15 +194,15 @@ namespace ZALRELIN.Device.Transfer
 
 		private string GetRemoteFilePath(string targetFileDir, IMedia media)
 		{
-			string text = media.Title;
-			if (string.IsNullOrEmpty(text))
+			string fileName = media.Title;
+			if (string.IsNullOrEmpty(fileName))
 			{
-				text = Path.GetFileNameWithoutExtension(media.FileName);
+				fileName = Path.GetFileNameWithoutExtension(media.FileName);
 			}
-			text = System.IO.PathUtils.ReplaceFileNameInvalidChars(text);
+			fileName = System.IO.PathUtils.ReplaceFileNameInvalidChars(fileName);
 			// Double quotes are turned into spaces as well as the invalid characters being
 			// replaced.
-			text = text.Replace("\"", " ");
+			fileName = fileName.Replace("\"", " ");
 			if (!Directory.Exists(targetFileDir))
 			{
 				try
@@ -217,37 +216,37 @@ namespace ZALRELIN.Device.Transfer
 			}
 			// Name is the title, then the prefix, then the extension, e.g. "IMG(0)" + prefix +
 			// ".HEIC".
-			return System.IO.PathUtils.Combine(targetFileDir, text + nameprefix + System.IO.Path.GetExtension(media.FileName));
+			return System.IO.PathUtils.Combine(targetFileDir, fileName + nameprefix + System.IO.Path.GetExtension(media.FileName));
 		}
 
 		private void afcTask_Completed(object sender, SyncCompletedEventArgs e)
 		{
 			pullCount++;
 			// Progress is pulled files over all files, e.g. 3 of 12 gives 25.
-			OnProgress((double)pullCount / (double)allFileCount * 100.0);
+			OnProgress((double)pullCount / allFileCount * 100.0);
 			AFCFileService.ReceiveItem receiveItem = sender as AFCFileService.ReceiveItem;
 			if (receiveItem != null)
 			{
 				// Frees the connection first, so the OnWork loop can start the next file on it.
-				afcServicePoolDict[((AFCFileService.TransferTask)receiveItem).FileService] = false;
+				afcServicePoolDict[receiveItem.FileService] = false;
 				if (needAllSize > 0 && File.Exists(receiveItem.destPath))
 				{
 					needAllSize -= new FileInfo(receiveItem.destPath).Length;
 				}
 				if (path2MediaDict.ContainsKey(receiveItem.sourcePath))
 				{
-					bool flag = false;
+					bool found = false;
 					foreach (IAfcTransferTask afcTransferTask in afcTransferTasks)
 					{
 						if (afcTransferTask.AfcPath2TaskDict.ContainsKey(path2MediaDict[receiveItem.sourcePath]))
 						{
-							flag = true;
+							found = true;
 							if (!e.IsSuccessCompleted)
 							{
 								AssignChildTaskResult(e);
 								// A failure on a connection that has stopped disconnects the
 								// device and cancels the whole run.
-								if (!((Service)((AFCFileService.TransferTask)receiveItem).FileService).Started)
+								if (!receiveItem.FileService.Started)
 								{
 									Loger.Warn("<AfcTransferTask> afcTask_Completed afc connect fail. will disconnect device.");
 									device.AFCDisConnect();
@@ -257,7 +256,7 @@ namespace ZALRELIN.Device.Transfer
 							afcTransferTask.OnAfcItemCompleted(sender, new SyncItemCompletedEventArgs(e.Task, e.UserState, e.Result, e.ErrorCode, e.ErrorText));
 						}
 					}
-					if (!flag)
+					if (!found)
 					{
 						Loger.Error("<AfcTransferTask> AfcPath2TaskDict not ContainsKey " + receiveItem.sourcePath);
 					}
