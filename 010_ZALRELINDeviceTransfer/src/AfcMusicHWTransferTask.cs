@@ -22,12 +22,12 @@ namespace ZALRELIN.Device.Transfer
 		{
 			// Besides the base check, .m4p and .movpkg files and anything under "Purchases" count
 			// as copy-protected; the match on extension ignores case.
-			bool num = base.CheckIsDrmFile(sourceMedia, kind) || string.Equals(sourceMedia.Extension, "m4p", StringComparison.OrdinalIgnoreCase) || string.Equals(sourceMedia.Extension, "movpkg", StringComparison.OrdinalIgnoreCase) || sourceMedia.Path.StartsWith("Purchases");
-			if (num)
+			bool isDrm = base.CheckIsDrmFile(sourceMedia, kind) || string.Equals(sourceMedia.Extension, "m4p", StringComparison.OrdinalIgnoreCase) || string.Equals(sourceMedia.Extension, "movpkg", StringComparison.OrdinalIgnoreCase) || sourceMedia.Path.StartsWith("Purchases");
+			if (isDrm)
 			{
 				Loger.Trace($"music '{sourceMedia.Path}' is drm protected.");
 			}
-			return num;
+			return isDrm;
 		}
 	}
 }

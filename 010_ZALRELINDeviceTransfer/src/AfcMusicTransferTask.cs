@@ -40,42 +40,42 @@ namespace ZALRELIN.Device.Transfer
 		/// </summary>
 		protected override void OnLoadContent(object sender, SyncCompletedEventArgs e)
 		{
-			int num = 0;
-			int num2 = 0;
-			long num3 = 0L;
-			Dictionary<string, IMedia> dictionary = new Dictionary<string, IMedia>();
+			int drmCount = 0;
+			int count = 0;
+			long size = 0L;
+			Dictionary<string, IMedia> musicsByTitle = new Dictionary<string, IMedia>();
 			foreach (IPlayableMedia music in sourceDevice.MusicManager.Musics)
 			{
 				if (OnItemFilter(music, ContentFilterKind.Count))
 				{
-					num2++;
-					num3 += music.Size;
+					count++;
+					size += music.Size;
 					if (CheckIsDrmFile(music, ContentFilterKind.Count))
 					{
-						num++;
+						drmCount++;
 					}
 					// A repeated title gets the first free suffix: "Song", "Song" and "Song"
 					// become "Song", "Song(0)" and "Song(1)". The media object's own Title is
 					// changed.
-					if (dictionary.ContainsKey(music.Title))
+					if (musicsByTitle.ContainsKey(music.Title))
 					{
-						int num4 = 0;
-						string text = music.Title + "(" + num4 + ")";
-						while (dictionary.ContainsKey(text))
+						int suffix = 0;
+						string uniqueTitle = music.Title + "(" + suffix + ")";
+						while (musicsByTitle.ContainsKey(uniqueTitle))
 						{
-							num4++;
-							text = music.Title + "(" + num4 + ")";
+							suffix++;
+							uniqueTitle = music.Title + "(" + suffix + ")";
 						}
-						music.Title = text;
+						music.Title = uniqueTitle;
 					}
-					dictionary[music.Title] = music;
+					musicsByTitle[music.Title] = music;
 					// Every counted track is queued, copy-protected ones included.
 					afcPath2TaskDict[music] = this;
 				}
 			}
-			contentCount = num2;
-			contentSize = num3;
-			drmContentCount = num;
+			contentCount = count;
+			contentSize = size;
+			drmContentCount = drmCount;
 			base.OnLoadContent(sender, e);
 		}
 	}

@@ -60,9 +60,9 @@ namespace ZALRELIN.Device.Transfer
 			lock (sourceDevice.PhotoManager.Folders.SyncRoot)
 			{
 				cloudContentCount = 0;
-				Dictionary<string, IMedia> dictionary = new Dictionary<string, IMedia>();
-				long num = 0L;
-				int num2 = 0;
+				Dictionary<string, IMedia> itemsByTitle = new Dictionary<string, IMedia>();
+				long size = 0L;
+				int count = 0;
 				foreach (IPhotoFolder folder in sourceDevice.PhotoManager.Folders)
 				{
 					if (!OnFolderFilter(folder))
@@ -73,28 +73,28 @@ namespace ZALRELIN.Device.Transfer
 					{
 						if (OnItemFilter(item, ContentFilterKind.Count))
 						{
-							num2++;
-							num += item.Size;
+							count++;
+							size += item.Size;
 							// Names are unique across all folders: a second "IMG" becomes
 							// "IMG(0)", a third "IMG(1)".
-							if (dictionary.ContainsKey(item.Title))
+							if (itemsByTitle.ContainsKey(item.Title))
 							{
-								int num3 = 0;
-								string text = item.Title + "(" + num3 + ")";
-								while (dictionary.ContainsKey(text))
+								int suffix = 0;
+								string uniqueTitle = item.Title + "(" + suffix + ")";
+								while (itemsByTitle.ContainsKey(uniqueTitle))
 								{
-									num3++;
-									text = item.Title + "(" + num3 + ")";
+									suffix++;
+									uniqueTitle = item.Title + "(" + suffix + ")";
 								}
-								item.Title = text;
+								item.Title = uniqueTitle;
 							}
-							dictionary[item.Title] = item;
+							itemsByTitle[item.Title] = item;
 							afcPath2TaskDict[item] = this;
 						}
 					}
 				}
-				contentCount = num2;
-				contentSize = num;
+				contentCount = count;
+				contentSize = size;
 			}
 			transferCount = contentCount;
 			base.OnLoadContent(sender, e);
@@ -112,16 +112,16 @@ namespace ZALRELIN.Device.Transfer
 				{
 					// Converts to a temporary "name.HEIC0.jpg", then replaces the original with
 					// "name.HEIC.jpg"; a stale temporary file is removed first.
-					string text = heicPath + "0.jpg";
-					if (File.Exists(text))
+					string tempJpegPath = heicPath + "0.jpg";
+					if (File.Exists(tempJpegPath))
 					{
-						File.Delete(text);
+						File.Delete(tempJpegPath);
 					}
 					Loger.Warn("<AfcPhotosTransferTask> HEIFToJpeg:" + heicPath);
-					if (global::ZALRELIN.Conversion.HEIF.ConvertToJpeg(heicPath, text, forceExit: false))
+					if (global::ZALRELIN.Conversion.HEIF.ConvertToJpeg(heicPath, tempJpegPath, forceExit: false))
 					{
 						File.Delete(heicPath);
-						File.Move(text, heicPath + ".jpg");
+						File.Move(tempJpegPath, heicPath + ".jpg");
 						mediaScannerTask.AddScannerFile(heicPath + ".jpg");
 						this.OnItemCompleted(this, new SyncCompletedEventArgs(null, SyncResult.Succeed, 0, ""));
 					}
