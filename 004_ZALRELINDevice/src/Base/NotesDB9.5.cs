@@ -27,14 +27,14 @@ namespace ZALRELIN.Device.Base
 			{
 				yield break;
 			}
-			string text = NoteSql.GetiOS9AttachmentThumbnails;
+			string thumbnailsSql = NoteSql.GetiOS9AttachmentThumbnails;
 			// Major 18 and above use a different thumbnail query; earlier versions share the
 			// version 9 query.
 			if (version.Major >= 18)
 			{
-				text = NoteSql.GetiOS18AttachmentThumbnails;
+				thumbnailsSql = NoteSql.GetiOS18AttachmentThumbnails;
 			}
-			foreach (ThumbnailItem current in helper.ExecuteDataReader<ThumbnailItem>(text, new SQLiteParameter("@attachmentid", (object)item.id)))
+			foreach (ThumbnailItem current in helper.ExecuteDataReader<ThumbnailItem>(thumbnailsSql, new SQLiteParameter("@attachmentid", item.id)))
 			{
 				BaseIOSNoteAttachmentThumbnailRecord record = new BaseIOSNoteAttachmentThumbnailRecord();
 				current.Fill(record);
@@ -44,39 +44,39 @@ namespace ZALRELIN.Device.Base
 
 		public IEnumerable<BaseNoteRecord> EnumerateFolderNotes(INoteFolder folder)
 		{
-			string text = NoteSql.GetNotesiOS9Fields;
-			string text2 = string.Empty;
+			string fieldsSql = NoteSql.GetNotesiOS9Fields;
+			string extraWhereSql = string.Empty;
 			// Passed to Fill so the reader knows whether the extra 9.3 columns are present in the
 			// result.
 			bool isIOS93 = version >= new Version(9, 3);
 			if (version >= new Version(15, 0))
 			{
-				text = NoteSql.GetNotesiOS15Fields;
+				fieldsSql = NoteSql.GetNotesiOS15Fields;
 			}
 			else if (version >= new Version(10, 0))
 			{
-				text = NoteSql.GetNotesiOS10Fields;
+				fieldsSql = NoteSql.GetNotesiOS10Fields;
 			}
 			else if (isIOS93)
 			{
-				text += NoteSql.GetNotesiOS93Fields;
+				fieldsSql += NoteSql.GetNotesiOS93Fields;
 			}
-			string text3;
+			string notesSql;
 			// From major 11, the local root folder (Notes category, parent id 0) uses its own
 			// filter; every other folder uses the general folder filter.
 			if (version.Major >= 11)
 			{
-				text3 = ((folder.Category != MediaFolderCategory.Notes || folder.ParentId != 0) ? (text + NoteSql.GetNotesiOS9From + NoteSql.GetNotesiOS9Where + NoteSql.SelectFolderNoteRecordsWhereiOS11 + text2 + NoteSql.GetNoteiOS9Order) : (text + NoteSql.GetNotesiOS9From + NoteSql.GetNotesiOS9Where + NoteSql.SelectLoclRootNoteRecordsWhereiOS11 + text2 + NoteSql.GetNoteiOS9Order));
+				notesSql = ((folder.Category != MediaFolderCategory.Notes || folder.ParentId != 0) ? (fieldsSql + NoteSql.GetNotesiOS9From + NoteSql.GetNotesiOS9Where + NoteSql.SelectFolderNoteRecordsWhereiOS11 + extraWhereSql + NoteSql.GetNoteiOS9Order) : (fieldsSql + NoteSql.GetNotesiOS9From + NoteSql.GetNotesiOS9Where + NoteSql.SelectLoclRootNoteRecordsWhereiOS11 + extraWhereSql + NoteSql.GetNoteiOS9Order));
 			}
 			else
 			{
 				// Before 11, folder membership goes through a join whose table and column keys are
 				// formatted into the query text.
-				string arg = string.Format(NoteSql.SelectFolderNoteRecordsFrom, userFolderKey);
-				string arg2 = string.Format(NoteSql.SelectFolderNoteRecordsWhereiOS9, noteKey, userFolderKey);
-				text3 = text + NoteSql.GetNotesiOS9From + arg + NoteSql.GetNotesiOS9Where + arg2 + text2 + NoteSql.GetNoteiOS9Order;
+				string folderFromSql = string.Format(NoteSql.SelectFolderNoteRecordsFrom, userFolderKey);
+				string folderWhereSql = string.Format(NoteSql.SelectFolderNoteRecordsWhereiOS9, noteKey, userFolderKey);
+				notesSql = fieldsSql + NoteSql.GetNotesiOS9From + folderFromSql + NoteSql.GetNotesiOS9Where + folderWhereSql + extraWhereSql + NoteSql.GetNoteiOS9Order;
 			}
-			foreach (NoteDB9Item current in helper.ExecuteDataReader<NoteDB9Item>(text3, new SQLiteParameter("@folderid", (object)((IRWIntIdKeyDataItem)folder).Id)))
+			foreach (NoteDB9Item current in helper.ExecuteDataReader<NoteDB9Item>(notesSql, new SQLiteParameter("@folderid", folder.Id)))
 			{
 				BaseNoteRecord baseNoteRecord = new BaseNoteRecord();
 				current.Fill(baseNoteRecord, isIOS93);
@@ -95,24 +95,24 @@ namespace ZALRELIN.Device.Base
 			// The name dictionary is rebuilt on each enumeration; because this is an iterator, the
 			// clear runs only when enumeration starts.
 			DicFoldersNames.Clear();
-			string text = NoteSql.GetRootFolders;
+			string rootFoldersSql = NoteSql.GetRootFolders;
 			string userFoldersSql = NoteSql.GetUserFolders;
 			if (version.Major >= 16)
 			{
-				text = NoteSql.GetRootFoldersIOS16;
+				rootFoldersSql = NoteSql.GetRootFoldersIOS16;
 				userFoldersSql = NoteSql.GetUserFoldersiOS16;
 			}
 			else if (version.Major >= 15)
 			{
-				text = NoteSql.GetRootFoldersIOS15;
+				rootFoldersSql = NoteSql.GetRootFoldersIOS15;
 			}
 			// Each root folder runs a second query for its child folders, so there is one query
 			// per root.
-			foreach (FolderItem current in helper.ExecuteDataReader<FolderItem>(text, new SQLiteParameter("@accountType", (object)accountFolderKey)))
+			foreach (FolderItem current in helper.ExecuteDataReader<FolderItem>(rootFoldersSql, new SQLiteParameter("@accountType", accountFolderKey)))
 			{
 				BaseIOSNoteFolderRecord rootRecord = new BaseIOSNoteFolderRecord();
 				current.Fill(rootRecord);
-				foreach (FolderItem child in helper.ExecuteDataReader<FolderItem>(userFoldersSql, new SQLiteParameter("@parentid", (object)current.id)))
+				foreach (FolderItem child in helper.ExecuteDataReader<FolderItem>(userFoldersSql, new SQLiteParameter("@parentid", current.id)))
 				{
 					BaseIOSNoteFolderRecord folderRecord = new BaseIOSNoteFolderRecord();
 					child.Fill(folderRecord);
