@@ -40,14 +40,14 @@ namespace ZALRELIN.Net
             MultipartFormDataContent multipart = null;
             foreach (RequestParameter p in parameters)
             {
-                string text = p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Newtonsoft.Json.Formatting.None);
+                string value = p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Newtonsoft.Json.Formatting.None);
                 if (p is RequestFileParameter)
                 {
                     multipart = multipart ?? new MultipartFormDataContent();
-                    multipart.Add(new ByteArrayContent(File.ReadAllBytes(text)), p.Name, Path.GetFileName(text));
+                    multipart.Add(new ByteArrayContent(File.ReadAllBytes(value)), p.Name, Path.GetFileName(value));
                 }
                 else
-                    fields.Add(new KeyValuePair<string, string>(p.Name, text));
+                    fields.Add(new KeyValuePair<string, string>(p.Name, value));
             }
 
             HttpResponseMessage response;
@@ -64,10 +64,10 @@ namespace ZALRELIN.Net
 
             using (response)
             {
-                string text = response.Content.ReadAsStringAsync().Result;
-                Result = text;
+                string body = response.Content.ReadAsStringAsync().Result;
+                Result = body;
                 if (json)
-                    ResultObject = JObject.Parse(text);
+                    ResultObject = JObject.Parse(body);
                 if (!response.IsSuccessStatusCode)
                 {
                     ErrorCode = (int)response.StatusCode;

@@ -108,8 +108,8 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.iCloudSync
                     {
                         byte[] content = response.Content.ReadAsByteArrayAsync().Result;
                         ResponseContentLength = content.LongLength;
-                        string text = Encoding.UTF8.GetString(content).Trim();
-                        jresponse = text.StartsWith("{") ? JObject.Parse(text) : null;
+                        string answer = Encoding.UTF8.GetString(content).Trim();
+                        jresponse = answer.StartsWith("{") ? JObject.Parse(answer) : null;
                         if (!response.IsSuccessStatusCode)
                         {
                             ErrorCode = (int)response.StatusCode;
