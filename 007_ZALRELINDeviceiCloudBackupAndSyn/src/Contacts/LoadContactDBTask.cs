@@ -1371,11 +1371,11 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.Contacts
                     int i = 1;
                     while (true)
                     {
-                        string str2 = str + "_" + i.ToString();
-                        if (!this.accountNameList.Contains(str2))
+                        string uniqueName = str + "_" + i.ToString();
+                        if (!this.accountNameList.Contains(uniqueName))
                         {
-                            this.accountNameList.Add(str2);
-                            return str2;
+                            this.accountNameList.Add(uniqueName);
+                            return uniqueName;
                         }
                         i++;
                     }
