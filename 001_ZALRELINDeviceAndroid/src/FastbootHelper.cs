@@ -25,8 +25,8 @@ namespace ZALRELIN.Device.Android
 			bool ran = task != null ? task.ExecuteTask(process) : process.Start(true);
 			if(ran && process.ExitCode == 0)
 				return string.Empty;
-			string text = (process.ErrorText + process.Output).Trim();
-			return text.Length > 0 ? text : "fastboot failed";
+			string message = (process.ErrorText + process.Output).Trim();
+			return message.Length > 0 ? message : "fastboot failed";
 		}
 
 		/// <summary>

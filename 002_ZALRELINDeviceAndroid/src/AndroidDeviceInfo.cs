@@ -101,8 +101,8 @@ namespace ZALRELIN.Device.Android
             get
             {
                 Version version;
-                string text = OSVersion;
-                return Version.TryParse(text.Contains(".") ? text : text + ".0", out version) ? version : new Version(0, 0);
+                string release = OSVersion;
+                return Version.TryParse(release.Contains(".") ? release : release + ".0", out version) ? version : new Version(0, 0);
             }
         }
 

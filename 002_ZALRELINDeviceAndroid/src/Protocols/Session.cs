@@ -375,9 +375,9 @@ namespace ZALRELIN.Device.Android.Protocols
                 }
             }
             c.Close();
-            string text = lost ? "The session to the phone was lost" : "The session to the phone was closed";
+            string reason = lost ? "The session to the phone was lost" : "The session to the phone was closed";
             foreach (Reply reply in replies)
-                reply.Complete(new IQResponseEventArgs(IQResponseType.disconnected, reply.UserState, null, -1, text));
+                reply.Complete(new IQResponseEventArgs(IQResponseType.disconnected, reply.UserState, null, -1, reason));
             if (wasInSession)
                 Raise(EndSession);
             Raise(DisConnected);
