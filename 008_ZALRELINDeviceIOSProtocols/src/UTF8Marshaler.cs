@@ -19,12 +19,12 @@ namespace ZALRELIN.Device.IOS.Protocols
 
         public IntPtr MarshalManagedToNative(object managedObj)
         {
-            string text = managedObj as string;
-            if (text == null)
+            string managedString = managedObj as string;
+            if (managedString == null)
             {
                 return IntPtr.Zero;
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            byte[] bytes = Encoding.UTF8.GetBytes(managedString);
             IntPtr native = Marshal.AllocHGlobal(bytes.Length + 1);
             Marshal.Copy(bytes, 0, native, bytes.Length);
             Marshal.WriteByte(native, bytes.Length, 0);

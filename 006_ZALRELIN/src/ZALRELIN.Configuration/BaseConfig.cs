@@ -28,9 +28,9 @@ namespace ZALRELIN.Configuration
             if (!File.Exists(fileName))
                 return;
             Section section = GetSection(string.Empty);
-            foreach (string text in File.ReadAllLines(fileName))
+            foreach (string rawLine in File.ReadAllLines(fileName))
             {
-                string line = text.Trim();
+                string line = rawLine.Trim();
                 if (line.Length == 0 || line[0] == ';' || line[0] == '#')
                     continue;
                 if (line[0] == '[' && line[line.Length - 1] == ']')
