@@ -8,9 +8,9 @@ using ZALRELIN.Device.iCloudBackupAndSync;
 namespace ZALRELIN.Device.Tests
 {
     /// <summary>
-    /// Job 23: counting and downloading chosen iCloud data through the native sync library (its
-    /// stand-in), then reading what came down, and the backup's browser history, through the
-    /// device's managers.
+    /// Counting and downloading chosen iCloud data through the native sync library (its stand-in),
+    /// then reading what came down, and the backup's browser history, through the device's
+    /// managers.
     /// </summary>
     [Collection("Connection")]
     public class ICloudDownloadTests

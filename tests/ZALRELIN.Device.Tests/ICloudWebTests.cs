@@ -9,7 +9,7 @@ using ZALRELIN.Device.iCloudBackupAndSync.iCloudSync;
 namespace ZALRELIN.Device.Tests
 {
     /// <summary>
-    /// Job 22: signing in to iCloud's web services (with two-step verification) and loading the
+    /// Signing in to iCloud's web services (with two-step verification) and loading the
     /// account's contacts, calendar, reminders, notes and photos, on the stand-in services.
     /// </summary>
     [Collection("Connection")]
