@@ -1,5 +1,5 @@
 /*
- * Stand-in for the native iCloud sync library (iCloudSyncApi) that 007's download tasks bind. It
+ * Stand-in for the native iCloud sync library (iCloudSyncApi) that the iCloud download tasks bind. It
  * signs in to, counts, sizes and downloads an iCloud account kept in a folder: the same folder
  * the stand-in web services (stubs/Servers) serve, named by the environment variable
  * ICLOUD_STANDIN; the account is $ICLOUD_STANDIN/icloud/APPLEID/ (account.json, and one folder of
