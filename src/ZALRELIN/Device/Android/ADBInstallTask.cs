@@ -79,10 +79,9 @@ namespace ZALRELIN.Device.Android
 
 
                             // With neither location roomy enough the install is still tried on
-                            // /data, with ErrorCode 9 set so the loop reports insufficient
-                            // storage.
+                            // /data, with ErrorCode InsufficientStorage set so the loop reports it.
                             remoteDir = DATA_DEST;
-                            this.ErrorCode = 9; //InsufficientStorage
+                            this.ErrorCode = (int)AndroidAppInstallErrorCode.InsufficientStorage;
                         }
                     }
                 }
@@ -137,13 +136,13 @@ namespace ZALRELIN.Device.Android
                     else if (statFs.IsSuccessCompleted && statFs.Free < source.Length * 2)
                     {
                         // The failed push's own error gives way to the lack of room found above.
-                        this.ErrorCode = 9; //InsufficientStorage
+                        this.ErrorCode = (int)AndroidAppInstallErrorCode.InsufficientStorage;
                     }
                 }
 
                 // On insufficient storage the user is told, and the loop waits 3 seconds before
                 // the next pass.
-                if (!ret && this.ErrorCode == 9)
+                if (!ret && this.ErrorCode == (int)AndroidAppInstallErrorCode.InsufficientStorage)
                 {
                     var retryStep = new AsyncTaskStepEventArgs(this, null, "InsufficientStorage", AndroidAppInstallStep.InsufficientStorage);
                     this.OnStepChanged(retryStep);

@@ -182,10 +182,10 @@ namespace ZALRELIN.Device.Android
                             }
                             else if(line.StartsWith("failed to copy"))
                             {
-                                // A copy failure is treated as insufficient storage, code 9, which
-                                // starts the storage retry loop in ADBInstallTask.
+                                // A copy failure is treated as insufficient storage, which starts the
+                                // storage retry loop in ADBInstallTask.
                                 sb.Append("Insufficient Storage");
-                                this.ErrorCode = 9;
+                                this.ErrorCode = (int)AndroidAppInstallErrorCode.InsufficientStorage;
                                 break;
                             }
                         }
