@@ -55,34 +55,33 @@ namespace ZALRELIN.Device.Transfer
 				try
 				{
 					IDeviceMediaScanner deviceMediaScanner = afcBaseTransferTask.destDevice as IDeviceMediaScanner;
-					List<string> list = new List<string>();
+					List<string> paths = new List<string>();
 					lock (lockObj)
 					{
 						// Keys are copied under the lock so that files added during the scan do
 						// not change the collection being iterated.
-						list.AddRange(mediaScannerDict.Keys);
+						paths.AddRange(mediaScannerDict.Keys);
 					}
-					foreach (string item2 in list)
+					foreach (string path in paths)
 					{
 						bool scanned;
 						lock (lockObj)
 						{
-							scanned = mediaScannerDict[item2];
+							scanned = mediaScannerDict[path];
 						}
 						if (scanned)
 						{
 							continue;
 						}
-						string text = item2;
-						if (File.Exists(text))
+						if (File.Exists(path))
 						{
 							// Size and count are credited here, at scan time, not when the file
 							// arrives; a missing file still adds to the count but not to the size.
-							afcBaseTransferTask.newSucceedSize += new FileInfo(item2).Length;
+							afcBaseTransferTask.newSucceedSize += new FileInfo(path).Length;
 						}
 						else
 						{
-							Loger.Warn("<MediaScannerTask> File not Exists scannerPath:" + text);
+							Loger.Warn("<MediaScannerTask> File not Exists scannerPath:" + path);
 						}
 						afcBaseTransferTask.newSucceedCount++;
 						// On cancel the current file is already counted but is neither scanned nor
@@ -93,23 +92,23 @@ namespace ZALRELIN.Device.Transfer
 						}
 						try
 						{
-							deviceMediaScanner.PerformMediaScanner(text);
+							deviceMediaScanner.PerformMediaScanner(path);
 						}
 						catch (Exception ex)
 						{
-							Loger.Warn("<MediaScannerTask> PerformMediaScanner Exception:" + ((ex != null) ? ex.ToString() : null));
+							Loger.Warn("<MediaScannerTask> PerformMediaScanner Exception:" + ex);
 						}
 						// Marked done even when the scan threw, so a failing file is never
 						// retried.
 						lock (lockObj)
 						{
-							mediaScannerDict[item2] = true;
+							mediaScannerDict[path] = true;
 						}
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					Loger.Warn("<MediaScannerTask> MediaScanner Exception:" + ((ex2 != null) ? ex2.ToString() : null));
+					Loger.Warn("<MediaScannerTask> MediaScanner Exception:" + ex);
 				}
 			}
 
@@ -137,7 +136,7 @@ namespace ZALRELIN.Device.Transfer
 					timer.Start();
 					while (!base.IsCancelled)
 					{
-						bool flag = false;
+						bool pending = false;
 						// Until the owner sets isEndLoop, the loop runs on even with nothing
 						// pending, waiting for more files; after that it stops once every entry is
 						// done.
@@ -147,16 +146,16 @@ namespace ZALRELIN.Device.Transfer
 							{
 								if (!item.Value)
 								{
-									flag = true;
+									pending = true;
 									break;
 								}
 							}
 						}
 						else
 						{
-							flag = true;
+							pending = true;
 						}
-						if (!flag || base.IsCancelled)
+						if (!pending || base.IsCancelled)
 						{
 							break;
 						}
@@ -238,15 +237,15 @@ namespace ZALRELIN.Device.Transfer
 				}
 				Sleep(10);
 			}
-			long num = 0L;
+			long scannedCount = 0L;
 			foreach (KeyValuePair<string, bool> item in mediaScannerTask.mediaScannerDict)
 			{
 				if (item.Value)
 				{
-					num++;
+					scannedCount++;
 				}
 			}
-			Loger.Warn("<AfcBaseTransferTask> mediaScannerDict.Count:" + mediaScannerTask.mediaScannerDict.Count + ",lTemp = " + num);
+			Loger.Warn("<AfcBaseTransferTask> mediaScannerDict.Count:" + mediaScannerTask.mediaScannerDict.Count + ",lTemp = " + scannedCount);
 			// One last pass scans anything added after the loop ended and finalises the counts
 			// before they are copied out.
 			mediaScannerTask.MediaScanner();
