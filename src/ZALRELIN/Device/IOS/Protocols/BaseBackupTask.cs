@@ -308,14 +308,14 @@ namespace ZALRELIN.Device.IOS.Protocols
         /// </summary>
         private void UpdateProgress(NSArray array)
         {
-            string text = ((ArrayList)array)[0].ToString();
+            string messageName = array[0].ToString();
             object backupProgress = null;
-            switch (text)
+            switch (messageName)
             {
                 case DataLinkProto.DLMessageUploadFiles:
-                    if (((ArrayList)array).Count > 2)
+                    if (array.Count > 2)
                     {
-                        backupProgress = ((ArrayList)array)[2];
+                        backupProgress = array[2];
                     }
                     break;
                 case DataLinkProto.DLMessageCreateDirectory:
@@ -325,18 +325,18 @@ namespace ZALRELIN.Device.IOS.Protocols
                 case DataLinkProto.DLMessageMoveItems:
                 case DataLinkProto.DLMessageRemoveFiles:
                 case DataLinkProto.DLMessageRemoveItems:
-                    if (((ArrayList)array).Count > 3)
+                    if (array.Count > 3)
                     {
-                        backupProgress = ((ArrayList)array)[3];
+                        backupProgress = array[3];
                     }
                     break;
             }
             if (backupProgress is double)
             {
-                double i = (double)backupProgress;
-                if (i > 0)
+                double devicePercent = (double)backupProgress;
+                if (devicePercent > 0)
                 {
-                    double progress = this.startBackupPercent + i * backupWeight;
+                    double progress = this.startBackupPercent + devicePercent * backupWeight;
                     // The device value can go backwards. Progress never drops by more than 2
                     // points; instead the scale is rebuilt so the remaining device range fills the
                     // remaining task range. With LastPercent 60 and a device value of 10, the new
@@ -344,9 +344,9 @@ namespace ZALRELIN.Device.IOS.Protocols
                     // weight, so reporting resumes from 60.
                     if (progress + 2 < base.LastPercent)
                     {
-                        Loger.Trace(string.Format("Backup progress from {0} back to {1}, with time:{2}", base.LastPercent, i, WorkingTime));
-                        backupWeight = base.RemainingProgressPercentage / (100 - i);
-                        startBackupPercent = base.LastPercent - i * backupWeight;
+                        Loger.Trace(string.Format("Backup progress from {0} back to {1}, with time:{2}", base.LastPercent, devicePercent, WorkingTime));
+                        backupWeight = base.RemainingProgressPercentage / (100 - devicePercent);
+                        startBackupPercent = base.LastPercent - devicePercent * backupWeight;
                         progress = base.LastPercent;
                     }
                     
@@ -388,13 +388,13 @@ namespace ZALRELIN.Device.IOS.Protocols
                 {
                     NSArray array = response.ContentArray;
                     UpdateProgress(array);
-                    string text = array[0].ToString();
-                    Loger.WriteFormat(LogLevel.Devices, "Backup Response {0}", text);
+                    string messageName = array[0].ToString();
+                    Loger.WriteFormat(LogLevel.Devices, "Backup Response {0}", messageName);
                     // A subclass can return false to take over a message completely. In that case
                     // no reply is built here, but OnAfterDLMessage still runs.
-                    if (this.OnBeforeDLMessage(text, array))
+                    if (this.OnBeforeDLMessage(messageName, array))
                     {
-                        switch (text)
+                        switch (messageName)
                         {
                             case DataLinkProto.DLMessageUploadFiles:
                                 this.ReceiveFiles(service);
@@ -608,7 +608,7 @@ namespace ZALRELIN.Device.IOS.Protocols
                                 }
                         }
                     }
-                    this.OnAfterDLMessage(text, array, ref isComplete);
+                    this.OnAfterDLMessage(messageName, array, ref isComplete);
                 }
                 else
                 {
@@ -864,7 +864,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         private ICollection<string> ParseDownloadFiles(NSPropertyList response)
         {
             List<string> files = new List<string>();
-            NSArray array = ((ArrayList)response.ContentArray)[1] as NSArray;
+            NSArray array = response.ContentArray[1] as NSArray;
             if (array != null)
             {
                 foreach (object path in array)
@@ -1312,8 +1312,8 @@ namespace ZALRELIN.Device.IOS.Protocols
                     this.nQuickBackupFilesCount++;
                     isReqFile = 1;
                     // With 3 of 4 quick-backup files found, progress is reported as 75.
-                    double rc = ((double)this.nQuickBackupFilesCount / (double)this.quickBackupFiles.Count * 1.0);
-                    base.OnProgress(rc * 100);
+                    double foundFraction = (double)this.nQuickBackupFilesCount / this.quickBackupFiles.Count;
+                    base.OnProgress(foundFraction * 100);
                     Loger.WriteLine("Find quick backup file: " + backuphashname, LogLevel.Error);
                 }
             }
@@ -1462,7 +1462,7 @@ namespace ZALRELIN.Device.IOS.Protocols
         {
             if (fileInfo.FileInfo != null && fileInfo.FileInfo.Exists)
             {
-                return this.GetContentInfo((IFileSystemInfo)fileInfo.FileInfo);
+                return this.GetContentInfo(fileInfo.FileInfo);
             }
 
             NSDictionary attrs = new NSDictionary();
