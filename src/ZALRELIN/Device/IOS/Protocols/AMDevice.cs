@@ -96,13 +96,11 @@ namespace ZALRELIN.Device.IOS.Protocols
             // instances back. The loop goes over a copy of the values.
             if (this.schedulers != null)
             {
-                int num = 0;
                 IAsyncTaskScheduler[] destination = new IAsyncTaskScheduler[this.schedulers.Values.Count];
                 this.schedulers.Values.CopyTo(destination, 0);
                 foreach (IAsyncTaskScheduler scheduler in destination)
                 {
                     scheduler.Clear();
-                    num++;
                 }
             }
 
@@ -530,12 +528,12 @@ namespace ZALRELIN.Device.IOS.Protocols
         {
             try
             {
-                // Both branches below overwrite flag. The device counts as rebooted only if the
+                // Both branches below overwrite rebooted. The device counts as rebooted only if the
                 // reply Status is "Success".
-                bool flag = (this.AutoConnect() == LockdownErrorCode.Success);
+                bool rebooted = (this.AutoConnect() == LockdownErrorCode.Success);
                 if ((this.lockdown != null) && this.lockdown.IsRestoreService)
                 {
-                    flag = this.lockdown.RestoreReboot() == LockdownErrorCode.Success;
+                    rebooted = this.lockdown.RestoreReboot() == LockdownErrorCode.Success;
                 }
                 else
                 {
@@ -548,29 +546,29 @@ namespace ZALRELIN.Device.IOS.Protocols
                     }
                     using (Service service = new Service(this, name))
                     {
-                        flag = false;
+                        rebooted = false;
                         if (service.Start())
                         {
-                            NSDictionary dictionary2 = new NSDictionary();
+                            NSDictionary request = new NSDictionary();
                             // Any kind other than Reboot sends a Shutdown request.
                             if (kind == DeviceShutdownKind.Reboot)
                             {
-                                dictionary2.Add("Request", "Restart");
+                                request.Add("Request", "Restart");
                             }
                             else
                             {
-                                dictionary2.Add("Request", "Shutdown");
+                                request.Add("Request", "Shutdown");
                             }
-                            flag = service.SendPacket(dictionary2, NSPropertyListFormat.Xml);
-                            NSDictionary dictionary;
-                            if (flag && service.ReceivePacket(out dictionary))
+                            rebooted = service.SendPacket(request, NSPropertyListFormat.Xml);
+                            NSDictionary reply;
+                            if (rebooted && service.ReceivePacket(out reply))
                             {
-                                flag = (dictionary != null) && (dictionary.TryGetString("Status") == "Success");
+                                rebooted = (reply != null) && (reply.TryGetString("Status") == "Success");
                             }
                         }
                     }
                 }
-                return flag;
+                return rebooted;
             }
             catch (System.Exception exp)
             {
@@ -815,8 +813,8 @@ namespace ZALRELIN.Device.IOS.Protocols
                     this.afcFileServicePool = new List<AFCFileService>();
                     // One service per processor plus two, for example 6 on a 4-core machine. They
                     // are created here but not started.
-                    int num = Environment.ProcessorCount + 2;
-                    for (int k = 0; k < num; k++)
+                    int poolSize = Environment.ProcessorCount + 2;
+                    for (int k = 0; k < poolSize; k++)
                     {
                         AFCFileService svr = new AFCFileService(this);
                         afcFileServicePool.Add(svr);
