@@ -21,7 +21,7 @@ namespace Android.App
         {
             if (Android.OS.Build.VERSION.SdkInt >= 31 && (flags & PendingIntentFlags.Mutable) == 0)
             {
-                throw new ArgumentException("Targeting S+ (version 31 and above) requires that one of FLAG_IMMUTABLE or FLAG_MUTABLE be specified when creating a PendingIntent.");
+                throw new ArgumentException("From API 31 a PendingIntent must be made Mutable or Immutable");
             }
             return new PendingIntent(context, new Intent(intent));
         }
