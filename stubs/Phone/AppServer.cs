@@ -21,7 +21,7 @@ namespace Phone
     /// - a get lists a kind's records as &lt;item&gt; elements, a page of them when pagesize is given;
     /// - a set adds a record (giving it and its new sub-records ids, answered with the desktop's
     ///   ids as oldid), updates the one with its id (only the fields sent), removes it, or removes
-    ///   the whole kind when no record is sent;
+    ///   the whole kind when no record is sent (for sms, its threads and messages);
     /// - bindport opens (or closes) another listener on a port, answering the port it took;
     /// - it pushes &lt;msg&gt;&lt;body ns="calllog" action="CallIn"&gt; for an incoming call.
     /// </summary>
@@ -257,7 +257,12 @@ namespace Phone
                 case "sms":
                     // Each thread or sms element is saved in its own kind; a batch updates them. A
                     // message whose thread the phone does not know goes, as the phone files it, into
-                    // the thread of its address.
+                    // the thread of its address. A remove without a record removes them all.
+                    if (action == "remove" && !query.HasElements)
+                    {
+                        Save("thread", action, null, false);
+                        Save("sms", action, null, false);
+                    }
                     foreach (XElement record in query.Elements().ToList())
                     {
                         XElement threadId = record.Name == "sms" ? record.Element("threadid") : null;

@@ -35,13 +35,13 @@ namespace ZALRELIN.Device.Tests
         }
 
         /// <summary>
-        /// A file of size bytes on the phone's card.
+        /// A file of size bytes on the phone's card, counting up from first.
         /// </summary>
-        private static void Put(AndroidPhone phone, string path, int size)
+        private static void Put(AndroidPhone phone, string path, int size, int first = 0)
         {
             string file = phone.Local(path);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllBytes(file, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
+            File.WriteAllBytes(file, Enumerable.Range(first, size).Select(i => (byte)i).ToArray());
         }
 
         /// <summary>
@@ -112,6 +112,94 @@ namespace ZALRELIN.Device.Tests
                     Assert.Equal(File.ReadAllBytes(source.Local(file)), File.ReadAllBytes(dest.Local(file)));
                 // The call ringtone is cached as ring.ogg.m4r and lands in the destination's ringtone folder.
                 Assert.Equal(File.ReadAllBytes(source.Local("/sdcard/ring.ogg")), File.ReadAllBytes(dest.Local("/sdcard/itransfer/Ringtones/ring.ogg.m4r")));
+            }
+        }
+
+        private static XElement Person(string given, string family, string number, params XElement[] emails)
+        {
+            return Record(new XElement("name", given + " " + family), new XElement("givenname", given), new XElement("familyname", family),
+                new XElement("numbers", new XElement("id", 1), new XElement("name", "mobile"), new XElement("value", number)), emails);
+        }
+
+        private static string[] Names(AndroidPhone phone, string kind, string field)
+        {
+            return phone.Records(kind).Select(r => (string)r.Element(field)).OrderBy(n => n).ToArray();
+        }
+
+        private static string[] Files(AndroidPhone phone, string folder)
+        {
+            return Directory.GetFiles(phone.Local(folder)).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+        }
+
+        /// <summary>
+        /// Both phones hold Ann, Cy (the source's with an e-mail), a message, a call, an event and
+        /// files of the same name with other bytes (CLASH.mp4 of another size); each holds one of
+        /// its own of each. Merge merges the contacts; SkipDuplicate, twice, moves only what the
+        /// destination lacks; ClearDest replaces the destination's records with the source's.
+        /// </summary>
+        [Fact]
+        public void TheOptionsSayWhatBecomesOfWhatTheDestinationHolds()
+        {
+            using (AndroidPhone source = new AndroidPhone(fixture))
+            using (AndroidPhone dest = new AndroidPhone(fixture))
+            {
+                foreach (AndroidPhone phone in new[] { source, dest })
+                {
+                    string own = phone == source ? "Src" : "Dst";
+                    int first = phone == source ? 0 : 7;
+                    phone.Seed("contact", Person("Ann", "Lee", "555-0100"), Person("Cy", "Moe", "555-0200", phone == source ? new[] { new XElement("emails",
+                        new XElement("id", 2), new XElement("name", "home"), new XElement("value", "cy@moe.example")) } : new XElement[0]), Person(own, "Own", own));
+                    phone.Seed("thread", Record(new XElement("address", "555-0100"), new XElement("date", 1000)), Record(new XElement("address", own), new XElement("date", 1000)));
+                    phone.Seed("sms", Record(new XElement("threadid", 1), new XElement("address", "555-0100"), new XElement("body", "Same text"), new XElement("type", 1), new XElement("date", 1000)),
+                        Record(new XElement("threadid", 2), new XElement("address", own), new XElement("body", own), new XElement("type", 1), new XElement("date", 1000)));
+                    phone.Seed("calllog", Record(new XElement("number", "555-0100"), new XElement("time", 1000), new XElement("duration", 30), new XElement("type", "IncomingCall")),
+                        Record(new XElement("number", own), new XElement("time", 1000), new XElement("duration", 30), new XElement("type", "IncomingCall")));
+                    phone.Seed("calendar", Record(new XElement("calendarname", "Home")));
+                    phone.Seed("event", Record(new XElement("calendarid", 1), new XElement("title", "Dentist"), new XElement("dtstart", 1000), new XElement("dtend", 2000)),
+                        Record(new XElement("calendarid", 1), new XElement("title", own), new XElement("dtstart", 1000), new XElement("dtend", 2000)));
+                    Put(phone, "/sdcard/DCIM/Camera/SAME.jpg", 800, first);
+                    Put(phone, "/sdcard/DCIM/Camera/SAMEV.mp4", 700, first);
+                    Put(phone, "/sdcard/Music/SAME.mp3", 500, first);
+                    Put(phone, "/sdcard/DCIM/Camera/CLASH.mp4", phone == source ? 750 : 650, first);
+                    Put(phone, "/sdcard/DCIM/Camera/" + own + "P.jpg", 100, first);
+                    Put(phone, "/sdcard/DCIM/Camera/" + own + "V.mp4", 100, first);
+                    Put(phone, "/sdcard/Music/" + own + "S.mp3", 100, first);
+                }
+                string[] same = { "/sdcard/DCIM/Camera/SAME.jpg", "/sdcard/DCIM/Camera/SAMEV.mp4", "/sdcard/Music/SAME.mp3" };
+                byte[][] destBytes = same.Select(f => File.ReadAllBytes(dest.Local(f))).ToArray();
+                Assert.True(source.WaitConnected());
+                Assert.True(dest.WaitConnected());
+                Action<TransferContentType, TransferOptions> run = delegate(TransferContentType kinds, TransferOptions options)
+                {
+                    MobileDeviceTransferTask transfer = new MobileDeviceTransferTask(source.Device, dest.Device, kinds, options, null, null);
+                    transfer.Start();
+                    Assert.True(transfer.WaitDone(Timeout), transfer.ErrorText);
+                };
+
+                run(TransferContentType.Contacts, TransferOptions.Merge);
+                Assert.Equal(new[] { "Ann", "Cy", "Dst", "Src" }, Names(dest, "contact", "givenname"));
+                Assert.Equal("cy@moe.example", (string)dest.Records("contact").Single(c => (string)c.Element("givenname") == "Cy").Element("emails").Element("value"));
+
+                TransferContentType all = TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar
+                    | TransferContentType.Photos | TransferContentType.Videos | TransferContentType.Music;
+                run(all, TransferOptions.SkipDuplicate);
+                run(all, TransferOptions.SkipDuplicate);
+                Assert.Equal(new[] { "Ann", "Cy", "Dst", "Src" }, Names(dest, "contact", "givenname"));
+                Assert.Equal(new[] { "Dst", "Same text", "Src" }, Names(dest, "sms", "body"));
+                Assert.Equal(new[] { "555-0100", "Dst", "Src" }, Names(dest, "calllog", "number"));
+                Assert.Equal(new[] { "Dentist", "Dst", "Src" }, Names(dest, "event", "title"));
+                // A photo lands under its name and a suffix its id gives, the same in every run.
+                Assert.Equal(new[] { "CLASH(1).mp4", "CLASH(2).mp4", "CLASH.mp4", "DstP.jpg", "DstV.mp4", "SAME.jpg", "SAMEV.mp4", "SAME_567045486.jpg", "SrcP_337174890.jpg", "SrcV.mp4" },
+                    Files(dest, "/sdcard/DCIM/Camera"));
+                Assert.Equal(new[] { "DstS.mp3", "SAME.mp3", "SrcS.mp3" }, Files(dest, "/sdcard/Music"));
+                Assert.Equal(destBytes, same.Select(f => File.ReadAllBytes(dest.Local(f))).ToArray());
+                Assert.Equal(650, new FileInfo(dest.Local("/sdcard/DCIM/Camera/CLASH.mp4")).Length);
+
+                run(TransferContentType.Contacts | TransferContentType.Messages | TransferContentType.CallLogs | TransferContentType.Calendar, TransferOptions.ClearDest);
+                Assert.Equal(Names(source, "contact", "givenname"), Names(dest, "contact", "givenname"));
+                Assert.Equal(Names(source, "sms", "body"), Names(dest, "sms", "body"));
+                Assert.Equal(Names(source, "calllog", "number"), Names(dest, "calllog", "number"));
+                Assert.Equal(Names(source, "event", "title"), Names(dest, "event", "title"));
             }
         }
 

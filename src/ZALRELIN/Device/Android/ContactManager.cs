@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ZALRELIN.Device.Android.Protocols;
+using ZALRELIN.Device.Android.Protocols.Packets;
 
 namespace ZALRELIN.Device.Android
 {
@@ -8,8 +9,10 @@ namespace ZALRELIN.Device.Android
     /// A load reads the groups and accounts before the contacts, so that the groups' member counts
     /// are made as the contacts come. The contacts of the phone's own store are saved in the file
     /// manager's transaction when one is open (IMobileTransaction), in batches at its commit.
+    /// Before a transfer's save (IMobilePrepareSaveSync) it loads the contacts to compare with, or
+    /// removes them from the phone.
     /// </summary>
-    internal class ContactManager : IContactManager, IMobileTransaction
+    internal class ContactManager : IContactManager, IMobileTransaction, IMobilePrepareSaveSync
     {
         private readonly AndroidDevice device;
         private readonly ContactList contacts;
@@ -135,6 +138,36 @@ namespace ZALRELIN.Device.Android
         public void Rollback()
         {
             device.FileManager.Rollback();
+        }
+
+        /// <summary>
+        /// Removes every contact on the phone through the app; the list is emptied once it answers.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
+        {
+            return Session.SendIQPacket(new IQPacket(IQPacketType.set, new MediaIQQuery("contact", MediaAction.remove)), OnClearAll, completed, userState);
+        }
+
+        private void OnClearAll(object sender, IQResponseEventArgs e)
+        {
+            if (e.State != IQResponseType.response)
+            {
+                syncState = SyncState.Error;
+                return;
+            }
+            contacts.ListClear();
+            contacts.SyncState = SyncState.Loaded;
+            syncState = SyncState.Loaded;
+        }
+
+        public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return IMobilePrepareSaveSyncHelper.PrepareSave(purpose, syncState == SyncState.Loaded, Load, ClearAll, completed, userState);
+        }
+
+        public IAsyncTask CheckSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return null;
         }
 
         internal void Reset()

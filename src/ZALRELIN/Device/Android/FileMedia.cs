@@ -128,10 +128,14 @@ namespace ZALRELIN.Device.Android
             return FileManager.GetFile(Path, storage, completed, userState);
         }
 
+        /// <summary>
+        /// Once the file is on the phone, the media is one the phone holds (Unchanged).
+        /// </summary>
         public virtual IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState)
         {
             Size = source.Length;
-            return FileManager.PutFile(Path, source, completed, userState);
+            SyncCompletedHandler accepted = delegate(object sender, SyncCompletedEventArgs e) { if (e.IsSuccessCompleted) AcceptChanges(); };
+            return FileManager.PutFile(Path, source, accepted + completed, userState);
         }
 
         public IAsyncTask Save(SyncItemCompletedHandler completed, object userState)

@@ -4,8 +4,9 @@ namespace ZALRELIN.Device.Android
     /// The phone's media of one kind (photos, videos), folder by folder (MediaFolderList), read and
     /// written through the device's file manager. A file is put on the phone by itself, so there
     /// is nothing left to save at the end. Its folder (IFolderAbsolutePath) is the camera's.
+    /// Before a transfer's save (IMobilePrepareSaveSync) it loads the folders to compare with.
     /// </summary>
-    abstract class FolderMediaManager<T, TI> : IFolderAbsolutePath
+    abstract class FolderMediaManager<T, TI> : IFolderAbsolutePath, IMobilePrepareSaveSync
         where T : MediaFolder, TI
         where TI : class
     {
@@ -70,6 +71,30 @@ namespace ZALRELIN.Device.Android
         public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
         {
             return Save(allCompleted, userState);
+        }
+
+        /// <summary>
+        /// Deletes no file on the card: only the list is emptied.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
+        {
+            lock (folders.SyncRoot)
+            {
+                folders.ListClear();
+                folders.IncVersion();
+            }
+            folders.SyncState = SyncState.Loaded;
+            return new DummyAsyncTask(true, completed, userState);
+        }
+
+        public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return IMobilePrepareSaveSyncHelper.PrepareSave(purpose, folders.SyncState == SyncState.Loaded, Load, ClearAll, completed, userState);
+        }
+
+        public IAsyncTask CheckSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return null;
         }
 
         internal void Reset()

@@ -7,9 +7,10 @@ namespace ZALRELIN.Device.Android
     /// The phone's music: the song files under Music of its card, read and written through the
     /// device's file manager; a song put on the phone is scanned into its media store. The
     /// playlists of its media store the app serves (the voicemails keep one); it serves no
-    /// categories: those throw NotSupportedException.
+    /// categories: those throw NotSupportedException. Before a transfer's save
+    /// (IMobilePrepareSaveSync) it loads the songs to compare with.
     /// </summary>
-    class MusicManager : IMusicManager
+    class MusicManager : IMusicManager, IMobilePrepareSaveSync
     {
         private static readonly string[] supportFileExtensions = { "mp3", "aac", "ogg", "m4a", "flac", "wav" };
 
@@ -116,6 +117,30 @@ namespace ZALRELIN.Device.Android
         public IAsyncTask Save(SyncCompletedHandler allCompleted, SyncItemCompletedHandler itemCompleted, object userState)
         {
             return Save(allCompleted, userState);
+        }
+
+        /// <summary>
+        /// Deletes no file on the card: only the list is emptied.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
+        {
+            lock (musics.SyncRoot)
+            {
+                musics.ListClear();
+                musics.IncVersion();
+            }
+            musics.SyncState = SyncState.Loaded;
+            return new DummyAsyncTask(true, completed, userState);
+        }
+
+        public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return IMobilePrepareSaveSyncHelper.PrepareSave(purpose, musics.SyncState == SyncState.Loaded, Load, ClearAll, completed, userState);
+        }
+
+        public IAsyncTask CheckSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return null;
         }
 
         internal void Reset()

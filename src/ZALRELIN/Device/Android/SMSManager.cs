@@ -8,9 +8,11 @@ namespace ZALRELIN.Device.Android
     /// <summary>
     /// The phone's messages, by thread and all together. A load reads every thread and message
     /// (get on ns "sms"); a save of either list writes what changed in both (SaveSmsTask): the
-    /// changed threads and messages in one batch, new and deleted ones each by itself.
+    /// changed threads and messages in one batch, new and deleted ones each by itself. Before a
+    /// transfer's save (IMobilePrepareSaveSync) it loads the messages to compare with, or removes
+    /// them from the phone.
     /// </summary>
-    internal class SMSManager : ISmsManager
+    internal class SMSManager : ISmsManager, IMobilePrepareSaveSync
     {
         private readonly AndroidDevice device;
         private readonly SmsThreadList threads;
@@ -126,6 +128,42 @@ namespace ZALRELIN.Device.Android
             task.Completed += delegate(object sender, SyncCompletedEventArgs e) { SyncState = e.IsSuccessCompleted ? SyncState.Loaded : SyncState.Error; };
             task.Start();
             return task;
+        }
+
+        /// <summary>
+        /// Removes every thread and message on the phone through the app; the lists are emptied
+        /// once it answers.
+        /// </summary>
+        public IAsyncTask ClearAll(SyncCompletedHandler completed, object userState)
+        {
+            return device.Session.SendIQPacket(new IQPacket(IQPacketType.set, new MediaIQQuery("sms", MediaAction.remove)), OnClearAll, completed, userState);
+        }
+
+        private void OnClearAll(object sender, IQResponseEventArgs e)
+        {
+            if (e.State != IQResponseType.response)
+            {
+                SyncState = SyncState.Error;
+                return;
+            }
+            lock (threads.SyncRoot)
+            {
+                threads.ListClear();
+                allSms.ListClear();
+                threads.IncVersion();
+                allSms.IncVersion();
+            }
+            SyncState = SyncState.Loaded;
+        }
+
+        public IAsyncTask PrepareSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return IMobilePrepareSaveSyncHelper.PrepareSave(purpose, SyncState == SyncState.Loaded, Load, ClearAll, completed, userState);
+        }
+
+        public IAsyncTask CheckSave(PurposeOfPrepareSave purpose, SyncCompletedHandler completed, object userState)
+        {
+            return null;
         }
 
         internal void Reset()

@@ -1130,12 +1130,12 @@ namespace ZALRELIN.Device.Transfer
         }
 
         /// <summary>
-        /// Same rule as IsSameNumbers: both empty counts as a match, one shared address is enough,
-        /// and one empty side never matches.
+        /// A side without addresses matches, so that a merge can add them; else one shared address
+        /// is enough.
         /// </summary>
         private bool IsSameEmails(IContact sContact, IContact destContact)
         {
-            if (sContact.Emails.Count == 0 && destContact.Emails.Count == 0)
+            if (sContact.Emails.Count == 0 || destContact.Emails.Count == 0)
             {
                 return true;
             }

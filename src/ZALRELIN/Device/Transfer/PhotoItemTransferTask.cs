@@ -156,10 +156,10 @@ namespace ZALRELIN.Device.Transfer
                 object photoID = sourcePhoto.Id;
                 if (photoID != null)
                 {
-                    // The unchecked cast keeps the suffix positive: a hash of -1 gives
-                    // "_4294967295".
+                    // The first four bytes of the id's MD5, unsigned: the same id gives the same
+                    // suffix in every run, where a string's hash code changes from run to run.
                     destFileName = UnixPath.AppendFileName(destFileName,
-                        "_" + unchecked((uint)photoID.GetHashCode()).ToString(CultureInfo.InvariantCulture));
+                        "_" + System.BitConverter.ToUInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(photoID.ToString())), 0).ToString(CultureInfo.InvariantCulture));
                 }
             }
 
