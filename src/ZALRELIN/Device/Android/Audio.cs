@@ -21,5 +21,10 @@ namespace ZALRELIN.Device.Android
         {
             get { return device.FileManager; }
         }
+
+        protected override bool SavedByPut
+        {
+            get { return true; }
+        }
     }
 }

@@ -129,12 +129,20 @@ namespace ZALRELIN.Device.Android
         }
 
         /// <summary>
-        /// Once the file is on the phone, the media is one the phone holds (Unchanged).
+        /// Whether putting the file is the media's whole save, with no save of its list after.
+        /// </summary>
+        protected virtual bool SavedByPut
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// A media saved by its put is, once the file is on the phone, one the phone holds.
         /// </summary>
         public virtual IAsyncTask Put(IFileProvider source, SyncCompletedHandler completed, object userState)
         {
             Size = source.Length;
-            SyncCompletedHandler accepted = delegate(object sender, SyncCompletedEventArgs e) { if (e.IsSuccessCompleted) AcceptChanges(); };
+            SyncCompletedHandler accepted = delegate(object sender, SyncCompletedEventArgs e) { if (e.IsSuccessCompleted && SavedByPut) AcceptChanges(); };
             return FileManager.PutFile(Path, source, accepted + completed, userState);
         }
 

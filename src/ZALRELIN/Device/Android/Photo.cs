@@ -22,6 +22,11 @@ namespace ZALRELIN.Device.Android
             get { return folder.Device.FileManager; }
         }
 
+        protected override bool SavedByPut
+        {
+            get { return true; }
+        }
+
         public object Id
         {
             get { return Path; }

@@ -22,6 +22,11 @@ namespace ZALRELIN.Device.Android
             get { return device.FileManager; }
         }
 
+        protected override bool SavedByPut
+        {
+            get { return true; }
+        }
+
         public System.Drawing.Size Resolution
         {
             get { return System.Drawing.Size.Empty; }
