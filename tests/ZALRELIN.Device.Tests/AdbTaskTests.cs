@@ -70,8 +70,8 @@ namespace ZALRELIN.Device.Tests
             ADBCreateDirectoryTask mkdir = new ADBCreateDirectoryTask(phone.Serial, "/sdcard/My Files (2)/new", true, null, null);
             Assert.True(mkdir.Start(true), mkdir.ErrorText);
             Assert.True(Directory.Exists(phone.Local("/sdcard/My Files (2)/new")));
-            Assert.False(new ADBCreateDirectoryTask(phone.Serial, "/sdcard/other", null, null).Start(true));
-            Assert.False(Directory.Exists(phone.Local("/sdcard/other")));
+            Assert.True(new ADBCreateDirectoryTask(phone.Serial, "/sdcard/other", null, null).Start(true));
+            Assert.True(Directory.Exists(phone.Local("/sdcard/other")));
 
             string listing;
             Assert.True(AdbHelper.Execute(null, "shell ls /sdcard", phone.Serial, out listing));

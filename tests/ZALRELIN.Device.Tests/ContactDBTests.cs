@@ -73,6 +73,7 @@ namespace ZALRELIN.Device.Tests
                 Load(manager);
 
                 Assert.Equal(new[] { "Local", "Work Mail" }, manager.Accounts.Select(a => a.Name));
+                Assert.Equal(new[] { true, false }, manager.Accounts.Select(a => a.CanAdd));
                 ContactGroup family = manager.Groups.Cast<ContactGroup>().Single();
                 Assert.Equal("Family", family.Name);
                 Assert.Equal(new[] { "1" }, family.Record.members);

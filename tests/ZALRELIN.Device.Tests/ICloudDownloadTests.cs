@@ -58,6 +58,8 @@ namespace ZALRELIN.Device.Tests
                 Assert.Equal(MediaType.Video, photos[1].MediaType);
                 Assert.Equal(new byte[] { 0xff, 0xd8, 1 }, File.ReadAllBytes(photos[0].Path));
                 Assert.StartsWith(account.DownloadFolder, photos[0].Path);
+                new SelectedDataDownloadTask(backup, iCloudBackupContentTypes.Notes, null, null, null).Cancel();
+                Assert.Equal((false, iCloudBackupDownloadState.None), (backup.IsSyncLoaded, backup.DownloadState));
 
                 DocumentManager documents = account.Device.DocumentManager;
                 Assert.True(ICloudAccount.Run(documents.Load(null, null)));

@@ -99,7 +99,9 @@ namespace ZALRELIN.Device.Tests
                 one.FamilyName = "Uno";
                 one.SetModified();
                 contacts.Add(name, null, "Two").PhoneNumbers.Add("2", "301");
-                Assert.True(contacts.Save(null, null).WaitDone(20000));
+                ConcurrentBag<SyncItemAction> actions = new ConcurrentBag<SyncItemAction>();
+                Assert.True(contacts.Save(null, (s, e) => actions.Add(e.Action), null).WaitDone(20000));
+                Assert.Equal(new[] { SyncItemAction.Add, SyncItemAction.Saving }, actions.OrderBy(a => a));
 
                 TRawContact[] stored = LocalContactManager.Instance.query(false).Where(c => c.names != null && c.names.givenName == name).ToArray();
                 Assert.Equal(new[] { "Two", "Uno" }, stored.Select(c => c.names.familyName).OrderBy(n => n));
@@ -138,6 +140,7 @@ namespace ZALRELIN.Device.Tests
                         IMobileDevice source, gone;
                         Assert.True(changes.TryTake(out source, 20000));
                         Assert.Equal(phone.Udid, source.Connection.DeviceInfo.Id);
+                        Assert.True(Interop.DeviceHelper.IsDeviceExists(usb.DeviceName));
                         Assert.True(SpinWait.SpinUntil(() => source.Connection.Status == DeviceConnectionStatus.FinalConnect, 15000));
                         OTGHuaWeiDeviceTransferTask transfer = new OTGHuaWeiDeviceTransferTask(source, device, TransferContentType.Contacts, TransferOptions.None, null, null);
                         transfer.Tasks.Add(new ContactsTransferTask(source, device, TransferOptions.None, null, null));
@@ -149,6 +152,7 @@ namespace ZALRELIN.Device.Tests
                         StandInPhone.Usb.Detach(usb);
                         Assert.True(changes.TryTake(out gone, 5000));
                         Assert.Same(source, gone);
+                        Assert.False(Interop.DeviceHelper.IsDeviceExists(usb.DeviceName));
                         Assert.DoesNotContain(source, DeviceManager.Devices);
                         StandInPhone.Usb.Attach(usb);
                         Assert.True(changes.TryTake(out source, 20000));

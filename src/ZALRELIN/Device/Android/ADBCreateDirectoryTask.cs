@@ -37,8 +37,7 @@ namespace ZALRELIN.Device.Android
         private bool CreateRemoteDirectory(string remotePath)
         {
             var ret = false;
-            // Only the directory form is handled: a task built with isdir false does nothing and
-            // reports failure.
+            // Both forms make the directory: isdir adds -p.
             if (isdir)
             {
                 // With -p an existing directory or missing parents do not make mkdir fail.
@@ -46,7 +45,7 @@ namespace ZALRELIN.Device.Android
             }
             else
             {
-                return false;
+                return CreateDirectory(string.Format("shell:mkdir {0}", remotePath));
             }
 
             return ret;

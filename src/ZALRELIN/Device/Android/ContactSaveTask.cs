@@ -18,6 +18,8 @@ namespace ZALRELIN.Device.Android
             this.contact = contact;
             this.callback = callback;
             this.completed = completed;
+            this.action = contact.ItemState == DataItemState.Added ? SyncItemAction.Add
+                : contact.ItemState == DataItemState.Deleted ? SyncItemAction.Remove : SyncItemAction.Saving;
         }
 
         protected override bool OnWork(object workUserState)
@@ -234,7 +236,6 @@ namespace ZALRELIN.Device.Android
         protected override void OnCompleted(SyncCompletedEventArgs e)
         {
             if (callback != null) callback(this, new IQResponseEventArgs(e.Status, e.UserState));
-            // action is never assigned in this class, so handlers receive its default value.
             if (completed != null) completed(this, new SyncItemCompletedEventArgs(e, action));
             base.OnCompleted(e);            
         }

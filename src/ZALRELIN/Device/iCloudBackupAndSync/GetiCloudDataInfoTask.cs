@@ -306,16 +306,15 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
         {
             base.Cancel();
             iCloudLoginTask.StopDown(31);
-            // Cancelling still marks the backup as fully downloaded and saves the record, the same
-            // as a real completion.
-            this.backupInfo.IsSyncLoaded = true;
+            // Cancelling marks the backup as not loaded and not downloaded, and saves that record.
+            this.backupInfo.IsSyncLoaded = false;
             if (!Directory.Exists(this.backupInfo.FilePath))
             {
                 Directory.CreateDirectory(this.backupInfo.FilePath);
             }
-            this.backupInfo.DownloadState = iCloudBackupDownloadState.All;
+            this.backupInfo.DownloadState = iCloudBackupDownloadState.None;
             DownloadRecord record = new DownloadRecord(this.backupInfo);
-            record.Composited = true;
+            record.Composited = false;
             record.Save();
         }
 

@@ -537,16 +537,15 @@ namespace ZALRELIN.Device.iCloudBackupAndSync
         {
             base.Cancel();
             iCloudLoginTask.StopDown(31);
-            // Cancelling still marks the backup as loaded with every type downloaded and saves the
-            // record, the same as a normal finish.
-            backupInfo.IsSyncLoaded = true;
+            // Cancelling marks the backup as not loaded and not downloaded, and saves that record.
+            backupInfo.IsSyncLoaded = false;
             if (!Directory.Exists(backupInfo.FilePath))
             {
                 Directory.CreateDirectory(backupInfo.FilePath);
             }
-            backupInfo.DownloadState = iCloudBackupDownloadState.All; ///ダウンロード完了ステータス
+            backupInfo.DownloadState = iCloudBackupDownloadState.None;
             DownloadRecord download = new DownloadRecord(backupInfo);
-            download.Composited = true;
+            download.Composited = false;
             download.Save();
         }
 

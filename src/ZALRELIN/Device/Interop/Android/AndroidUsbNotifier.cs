@@ -555,10 +555,11 @@ namespace ZALRELIN.Device.Interop.Android
 
         public static bool IsDeviceExists(string deviceId)
         {
-            // A device counts as existing when the id derived from its name is positive; the id
-            // comes from UsbDevice.GetDeviceId.
+            // A device counts as existing when the id derived from its name is positive and is that
+            // of an attached device; the id comes from UsbDevice.GetDeviceId.
             int id = UsbDevice.GetDeviceId(deviceId);
-            return id > 0;
+            lock (syncObect)
+                return id > 0 && deviceList.Values.Any(d => d.DeviceId == id);
         }
 
         public static string GetParentId(string deviceId)

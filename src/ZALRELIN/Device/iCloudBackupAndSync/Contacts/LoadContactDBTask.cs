@@ -666,7 +666,7 @@ namespace ZALRELIN.Device.iCloudBackupAndSync.Contacts
                         }
                         break;
                 }
-                account.CanAdd = account.Type == AccountType.Phone.ToString();
+                account.CanAdd = account.Type == GetAccountType(AccountType.Phone);
                 account.UUID= uuid ;
                 return account;
             }
